@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>
+	/// Plays Unity's part for the game: sets up the engine stand-in, builds the scenes and prefabs it asks for,
+	/// runs the player loop (paced to the wall clock, or as fast as it can for tests) and carries out the
+	/// player's commands.
+	/// </summary>
+	public class Host
+	{
+		/// <summary>The app's version, as Application.version gives it.</summary>
+		public const string AppVersion = "1.3.2";
+		public const float FrameTime = 0.02f;
+		readonly bool paced;
+		readonly TextWriter output;
+
+		public Host(string dataPath, TextWriter output, bool paced = false)
+		{
+			this.paced = paced;
+			this.output = output;
+			Statics.Reset(typeof(Engine).Assembly, typeof(IntroGame).Assembly);
+			Directory.CreateDirectory(dataPath);
+			Engine.DataPath = dataPath;
+			Engine.Version = AppVersion;
+			Engine.Log = output;
+			Engine.SceneResolver = Scenes.Resolve;
+			Engine.SceneBuilder = Scenes.Build;
+			Engine.AssetProvider = Prefabs.Load;
+		}
+
+		bool stopped;
+		public bool Stopped => stopped || Engine.QuitRequested;
+
+		public void Start() => Engine.LoadScene("SceneIntro");
+
+		/// <summary>Runs the loop for a number of seconds of game time.</summary>
+		public void Wait(float seconds)
+		{
+			var clock = Stopwatch.StartNew();
+			int frames = (int)Math.Round(seconds / FrameTime);
+			for (int i = 0; i < frames && !Stopped; i++)
+			{
+				Engine.Frame(FrameTime);
+				if (paced)
+				{
+					int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+					if (ahead > 0) Thread.Sleep(ahead);
+				}
+			}
+		}
+
+		/// <summary>Carries out one command line; unknown commands are reported.</summary>
+		public void Command(string line)
+		{
+			string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || words[0].StartsWith("#")) return;
+			string rest = words.Length > 1 ? words[1] : "";
+			switch (words[0])
+			{
+				case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+				case "click": { var p = rest.Split(' ', 2); Click(p[0], p.Length > 1 ? p[1] : null); break; }
+				case "type": { var p = rest.Split(' ', 2); Type(p[0], p.Length > 1 ? p[1] : ""); break; }
+				case "show": output.Write(Show()); break;
+				case "quit": stopped = true; break;
+				default: output.WriteLine("? unknown command: " + words[0]); break;
+			}
+		}
+
+		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given).</summary>
+		public bool Click(string name, string arg = null)
+		{
+			var button = Find<Button>(name);
+			if (button == null) { output.WriteLine("? no active button " + name); return false; }
+			if (!button.interactable) { output.WriteLine("? button " + name + " is not interactable"); return false; }
+			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(button.gameObject);
+			if (arg == null) button.onClick.Invoke(); else button.onClick.InvokeWith(arg);
+			Engine.Frame(FrameTime);
+			return true;
+		}
+
+		/// <summary>Types into the active input field of that name.</summary>
+		public bool Type(string name, string text)
+		{
+			var field = Find<InputField>(name);
+			if (field == null) { output.WriteLine("? no active input field " + name); return false; }
+			field.text = text;
+			field.onEndEdit.Invoke(text);
+			return true;
+		}
+
+		static T Find<T>(string name) where T : Component =>
+			Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+		/// <summary>The scene's name and every active Text (and IMGUI label) as "name: text".</summary>
+		public string Show()
+		{
+			var w = new StringWriter();
+			w.WriteLine("scene: " + Engine.ActiveScene);
+			foreach (var g in Engine.SceneObjects())
+			{
+				var t = g.GetComponent<Text>();
+				if (t != null && t.isActiveAndEnabled) w.WriteLine(g.name + ": " + t.text.Replace("\n", " / "));
+			}
+			foreach (string label in GUI.labels) w.WriteLine("label: " + label);
+			return w.ToString();
+		}
+
+		public void Quit() => Engine.Quit();
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Play
+{
+	/// <summary>SceneIntro: the launch scene, with IntroGame.</summary>
+	static class SceneIntro
+	{
+		public static void Build()
+		{
+			new GameObject("IntroGame").AddComponent<IntroGame>();
+		}
+	}
+}

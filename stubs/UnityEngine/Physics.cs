@@ -1,0 +1,364 @@
+// Stand-in for Unity's physics: rigidbodies integrated each fixed step, colliders as boxes, push-out from solid
+// colliders, OnTrigger/OnCollision Enter/Stay/Exit for touching pairs, and raycasts against the boxes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	[Flags]
+	public enum RigidbodyConstraints
+	{
+		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
+		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+	}
+	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
+	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity;
+		public Vector3 angularVelocity;
+		public float mass = 1f;
+		public float drag;
+		public float angularDrag = 0.05f;
+		public bool useGravity = true;
+		public bool isKinematic;
+		public bool detectCollisions = true;
+		public float maxAngularVelocity = 7f;
+		public RigidbodyConstraints constraints;
+		public RigidbodyInterpolation interpolation;
+		public CollisionDetectionMode collisionDetectionMode;
+		public Vector3 centerOfMass;
+		[NonSerialized] internal Vector3 pendingAcceleration, pendingVelocity;
+
+		public bool freezeRotation
+		{
+			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
+			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
+		}
+		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
+		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+		public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
+		public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
+		public void AddForce(float x, float y, float z, ForceMode mode) => AddForce(new Vector3(x, y, z), mode);
+		public void AddForce(Vector3 force, ForceMode mode)
+		{
+			switch (mode)
+			{
+				case ForceMode.Force: pendingAcceleration += force / mass; break;
+				case ForceMode.Acceleration: pendingAcceleration += force; break;
+				case ForceMode.Impulse: pendingVelocity += force / mass; break;
+				default: pendingVelocity += force; break;
+			}
+		}
+		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
+		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
+		public void MovePosition(Vector3 p) => transform.position = p;
+		public void MoveRotation(Quaternion r) => transform.rotation = r;
+		public void Sleep() { velocity = Vector3.zero; }
+		public void WakeUp() { }
+		public bool IsSleeping() => velocity == Vector3.zero;
+	}
+
+	public class PhysicMaterial : Object
+	{
+		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
+	}
+
+	public struct Bounds
+	{
+		public Vector3 center, extents;
+		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
+		public Vector3 size { get { return extents * 2; } set { extents = value / 2; } }
+		public Vector3 min => center - extents;
+		public Vector3 max => center + extents;
+		public bool Contains(Vector3 p) =>
+			Math.Abs(p.x - center.x) <= extents.x && Math.Abs(p.y - center.y) <= extents.y && Math.Abs(p.z - center.z) <= extents.z;
+		public bool Intersects(Bounds b) =>
+			Math.Abs(b.center.x - center.x) <= b.extents.x + extents.x && Math.Abs(b.center.y - center.y) <= b.extents.y + extents.y
+			&& Math.Abs(b.center.z - center.z) <= b.extents.z + extents.z;
+	}
+
+	public class Collider : Component
+	{
+		bool enabledField = true;
+		public bool enabled { get { return enabledField; } set { enabledField = value; } }
+		public bool isTrigger;
+		public PhysicMaterial sharedMaterial;
+		public PhysicMaterial material
+		{
+			get { return sharedMaterial ?? (sharedMaterial = new PhysicMaterial { name = name + " (Instance)" }); }
+			set { sharedMaterial = value; }
+		}
+		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+		internal virtual Vector3 LocalCenter => Vector3.zero;
+		internal virtual Vector3 LocalSize => Vector3.one;
+		public Bounds bounds
+		{
+			get
+			{
+				Vector3 half = Vector3.Scale(LocalSize, transform.lossyScale) / 2;
+				half = new Vector3(Math.Abs(half.x), Math.Abs(half.y), Math.Abs(half.z));
+				Quaternion q = transform.rotation;
+				Vector3 ax = q * Vector3.right, ay = q * Vector3.up, az = q * Vector3.forward;
+				var e = new Vector3(
+					Math.Abs(ax.x) * half.x + Math.Abs(ay.x) * half.y + Math.Abs(az.x) * half.z,
+					Math.Abs(ax.y) * half.x + Math.Abs(ay.y) * half.y + Math.Abs(az.y) * half.z,
+					Math.Abs(ax.z) * half.x + Math.Abs(ay.z) * half.y + Math.Abs(az.z) * half.z);
+				return new Bounds(transform.TransformPoint(LocalCenter), e * 2);
+			}
+		}
+		internal bool Live => !destroyed && enabledField && go != null && !go.isAsset && go.activeInHierarchy;
+	}
+
+	public class BoxCollider : Collider
+	{
+		public Vector3 center;
+		public Vector3 size = Vector3.one;
+		internal override Vector3 LocalCenter => center;
+		internal override Vector3 LocalSize => size;
+	}
+
+	public class SphereCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		internal override Vector3 LocalCenter => center;
+		internal override Vector3 LocalSize => Vector3.one * radius * 2;
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f;
+		public float height = 2f;
+		public int direction = 1;
+		internal override Vector3 LocalCenter => center;
+		internal override Vector3 LocalSize
+		{
+			get
+			{
+				var s = Vector3.one * radius * 2;
+				s[direction] = Math.Max(height, radius * 2);
+				return s;
+			}
+		}
+	}
+
+	public class MeshCollider : Collider
+	{
+		public bool convex;
+		public Mesh sharedMesh;
+	}
+
+	public struct ContactPoint
+	{
+		public Vector3 point, normal;
+		public Collider thisCollider, otherCollider;
+	}
+
+	public class Collision
+	{
+		public Collider collider { get; internal set; }
+		public GameObject gameObject => collider.gameObject;
+		public Transform transform => collider.transform;
+		public Rigidbody rigidbody => collider.attachedRigidbody;
+		public Vector3 relativeVelocity { get; internal set; }
+		public ContactPoint[] contacts { get; internal set; }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; internal set; }
+		public Transform transform => collider?.transform;
+		public Rigidbody rigidbody => collider?.attachedRigidbody;
+	}
+
+	public struct LayerMask
+	{
+		public int value;
+		public static implicit operator int(LayerMask m) => m.value;
+		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+		public static int NameToLayer(string name) => name == "Ignore Raycast" ? 2 : name == "UI" ? 5 : name == "Default" ? 0 : -1;
+		public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
+	}
+
+	public static class Physics
+	{
+		public const int DefaultRaycastLayers = ~4;
+		public const int IgnoreRaycastLayer = 4;
+		public const int AllLayers = ~0;
+		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		public static bool queriesHitTriggers = true;
+		const float Touch = 0.005f;
+		static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
+
+		static Collider[] Colliders() => Engine.SceneObjects().Where(g => g.activeInHierarchy)
+			.SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Live).ToArray();
+
+		internal static void Step(float dt)
+		{
+			var all = Colliders();
+			foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).Where(r => !r.destroyed).ToArray())
+			{
+				Vector3 v = rb.velocity + rb.pendingVelocity + rb.pendingAcceleration * dt;
+				rb.pendingVelocity = rb.pendingAcceleration = Vector3.zero;
+				if (rb.isKinematic) continue;
+				if (rb.useGravity) v += gravity * dt;
+				if (rb.drag > 0) v *= Math.Max(0, 1 - rb.drag * dt);
+				v = Frozen(rb, v);
+				rb.velocity = v;
+				rb.transform.position += v * dt;
+				PushOut(rb, all);
+			}
+			RaiseContacts(all);
+		}
+
+		static Vector3 Frozen(Rigidbody rb, Vector3 v)
+		{
+			if ((rb.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+			if ((rb.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+			if ((rb.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+			return v;
+		}
+
+		static void PushOut(Rigidbody rb, Collider[] all)
+		{
+			var own = all.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToArray();
+			foreach (var mine in own)
+				foreach (var other in all)
+				{
+					if (other.isTrigger || other.attachedRigidbody == rb) continue;
+					Bounds a = mine.bounds, b = other.bounds;
+					if (!a.Intersects(b)) continue;
+					Vector3 d = a.center - b.center, pen = a.extents + b.extents - new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z));
+					int axis = -1;
+					for (int i = 0; i < 3; i++)
+						if (((int)rb.constraints & (2 << i)) == 0 && pen[i] > 0 && (axis < 0 || pen[i] < pen[axis])) axis = i;
+					if (axis < 0) continue;
+					float sign = d[axis] >= 0 ? 1 : -1;
+					Vector3 move = Vector3.zero;
+					move[axis] = sign * pen[axis];
+					rb.transform.position += move;
+					Vector3 v = rb.velocity;
+					if (v[axis] * sign < 0) { v[axis] = 0; rb.velocity = v; }
+				}
+		}
+
+		static bool Touching(Collider a, Collider b)
+		{
+			Bounds x = a.bounds, y = b.bounds;
+			x.extents += Vector3.one * Touch;
+			return x.Intersects(y);
+		}
+
+		static void RaiseContacts(Collider[] all)
+		{
+			var now = new Dictionary<(Collider, Collider), bool>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+				{
+					Collider a = all[i], b = all[j];
+					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+					if (ra == null && rb == null || ra != null && ra == rb) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (!trigger && !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic)) continue;
+					if (Touching(a, b)) now[(a, b)] = trigger;
+				}
+			foreach (var pair in now.Keys.ToArray())
+			{
+				bool trigger = now[pair];
+				string phase = contacts.ContainsKey(pair) ? "Stay" : "Enter";
+				Notify(pair.Item1, pair.Item2, trigger, phase);
+			}
+			foreach (var pair in contacts.Keys.ToArray())
+				if (!now.ContainsKey(pair) && pair.Item1.Live && pair.Item2.Live)
+					Notify(pair.Item1, pair.Item2, contacts[pair], "Exit");
+			contacts = now;
+		}
+
+		static void Notify(Collider a, Collider b, bool trigger, string phase)
+		{
+			Send(a, b, trigger, phase);
+			Send(b, a, trigger, phase);
+		}
+
+		static void Send(Collider self, Collider other, bool trigger, string phase)
+		{
+			if (!self.Live || !other.Live) return;
+			var targets = new List<GameObject> { self.gameObject };
+			var body = self.attachedRigidbody;
+			if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
+			object arg = other;
+			if (!trigger)
+			{
+				var mine = body != null ? body.velocity : Vector3.zero;
+				var theirs = other.attachedRigidbody != null ? other.attachedRigidbody.velocity : Vector3.zero;
+				arg = new Collision
+				{
+					collider = other,
+					relativeVelocity = theirs - mine,
+					contacts = new[] { new ContactPoint { point = other.bounds.center, normal = (self.bounds.center - other.bounds.center).normalized, thisCollider = self, otherCollider = other } }
+				};
+			}
+			string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
+			foreach (var g in targets)
+				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
+					if (!b.destroyed && b.awoken && b.go.activeInHierarchy) Engine.Send(b, message, arg);
+		}
+
+		// ---- raycasts ----
+		static bool Cast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask)
+		{
+			hit = new RaycastHit();
+			direction = direction.normalized;
+			float best = maxDistance;
+			bool any = false;
+			foreach (var c in Colliders())
+			{
+				if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !queriesHitTriggers) continue;
+				Bounds b = c.bounds;
+				if (b.Contains(origin)) continue;
+				float tmin = 0, tmax = best;
+				int axis = -1;
+				bool miss = false;
+				for (int i = 0; i < 3 && !miss; i++)
+				{
+					float o = origin[i], d = direction[i], lo = b.min[i], hi = b.max[i];
+					if (Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) miss = true; continue; }
+					float t1 = (lo - o) / d, t2 = (hi - o) / d;
+					if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
+					if (t1 > tmin) { tmin = t1; axis = i; }
+					tmax = Math.Min(tmax, t2);
+					if (tmin > tmax) miss = true;
+				}
+				if (miss || tmin > best) continue;
+				Vector3 normal = Vector3.zero;
+				if (axis >= 0) normal[axis] = direction[axis] > 0 ? -1 : 1;
+				hit = new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin, normal = normal };
+				best = tmin;
+				any = true;
+			}
+			return any;
+		}
+
+		public static bool Raycast(Vector3 origin, Vector3 direction) => Cast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers);
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Cast(origin, direction, out _, maxDistance, DefaultRaycastLayers);
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => Cast(origin, direction, out _, maxDistance, layerMask);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Cast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Cast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(origin, direction, out hitInfo, maxDistance, layerMask);
+		public static bool Raycast(Ray ray) => Cast(ray.origin, ray.direction, out _, float.PositiveInfinity, DefaultRaycastLayers);
+		public static bool Raycast(Ray ray, float maxDistance) => Cast(ray.origin, ray.direction, out _, maxDistance, DefaultRaycastLayers);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Cast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
+		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
+	}
+}

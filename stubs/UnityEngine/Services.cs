@@ -1,0 +1,181 @@
+// Stand-in for UnityEngine's services: PlayerPrefs (a file in the data folder), Application, Debug, Resources,
+// SceneManager, and the small settings classes (Screen, SystemInfo, QualitySettings, Handheld).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, object> prefs;
+		static string FilePath => Path.Combine(Engine.DataPath, "PlayerPrefs.json");
+
+		// The file holds each key as [kind, value]: "i" int, "f" float, "s" string.
+		static Dictionary<string, object> Prefs
+		{
+			get
+			{
+				if (prefs != null) return prefs;
+				prefs = new Dictionary<string, object>();
+				if (File.Exists(FilePath))
+					foreach (var p in JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(FilePath)))
+						prefs[p.Key] = p.Value[0] == "i" ? int.Parse(p.Value[1], CultureInfo.InvariantCulture)
+							: p.Value[0] == "f" ? float.Parse(p.Value[1], CultureInfo.InvariantCulture) : (object)p.Value[1];
+				return prefs;
+			}
+		}
+
+		public static void SetInt(string key, int value) => Prefs[key] = value;
+		public static void SetFloat(string key, float value) => Prefs[key] = value;
+		public static void SetString(string key, string value) => Prefs[key] = value ?? "";
+		public static int GetInt(string key) => GetInt(key, 0);
+		public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+		public static float GetFloat(string key) => GetFloat(key, 0f);
+		public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+		public static string GetString(string key) => GetString(key, "");
+		public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+		public static bool HasKey(string key) => Prefs.ContainsKey(key);
+		public static void DeleteKey(string key) => Prefs.Remove(key);
+		public static void DeleteAll() => Prefs.Clear();
+		public static void Save()
+		{
+			Directory.CreateDirectory(Engine.DataPath);
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(Prefs.ToDictionary(p => p.Key, p => new[] {
+				p.Value is int ? "i" : p.Value is float ? "f" : "s", Convert.ToString(p.Value, CultureInfo.InvariantCulture) })));
+		}
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public static string persistentDataPath => Path.GetFullPath(Engine.DataPath);
+		public static string dataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "Data"));
+		public static string temporaryCachePath => persistentDataPath;
+		public static string version => Engine.Version;
+		public static RuntimePlatform platform => Engine.Platform;
+		public static bool isEditor => false;
+		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string loadedLevelName => Engine.ActiveScene;
+		public static void OpenURL(string url) => Debug.Log("[Application.OpenURL] " + url);
+		public static void Quit()
+		{
+			Debug.Log("[Application.Quit]");
+			Engine.QuitRequested = true;
+		}
+		public static AsyncOperation LoadLevelAsync(string name)
+		{
+			var op = new AsyncOperation();
+			Engine.RequestScene(name, op);
+			return op;
+		}
+		public static void LoadLevel(string name) => Engine.RequestScene(name, null);
+	}
+
+	public static class Debug
+	{
+		public static void Log(object message) => Engine.Log.WriteLine(message);
+		public static void Log(object message, Object context) => Log(message);
+		public static void LogWarning(object message) => Engine.Log.WriteLine(message);
+		public static void LogWarning(object message, Object context) => LogWarning(message);
+		public static void LogError(object message) => Engine.Log.WriteLine("[error] " + message);
+		public static void LogError(object message, Object context) => LogError(message);
+		public static void LogException(Exception exception) => Engine.LogException(exception);
+		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void Break() { }
+	}
+
+	public static class Resources
+	{
+		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+		public static Object Load(string path, Type type)
+		{
+			string key = type.Name + ":" + path;
+			if (loaded.TryGetValue(key, out var asset) && asset) return asset;
+			asset = Engine.AssetProvider?.Invoke(path, type);
+			if (asset == null && !typeof(GameObject).IsAssignableFrom(type) && type != typeof(Object))
+				asset = Placeholder(type, path);
+			if (asset != null) loaded[key] = asset;
+			return asset;
+		}
+		/// <summary>A blank asset of a type that has no art here (sprite, texture, clip, material).</summary>
+		public static Object Placeholder(Type type, string path)
+		{
+			var asset = (Object)Activator.CreateInstance(type, true);
+			asset.name = path.Substring(path.LastIndexOf('/') + 1);
+			return asset;
+		}
+		public static void UnloadUnusedAssets() { }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static int sleepTimeout { get; set; }
+		public static float dpi => 320;
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public static class SystemInfo
+	{
+		public static string deviceModel => "Stand-in device";
+		public static string deviceUniqueIdentifier => "stand-in-device-0001";
+		public static string deviceName => "stand-in";
+		public static string operatingSystem => "stand-in OS";
+	}
+
+	public static class QualitySettings
+	{
+		public static float shadowDistance { get; set; } = 150;
+		public static int vSyncCount { get; set; }
+	}
+
+	public static class Handheld
+	{
+		public static void Vibrate() => Debug.Log("[Handheld.Vibrate]");
+	}
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public struct Scene
+	{
+		public string name { get; internal set; }
+		public bool isLoaded => true;
+		public int buildIndex => 0;
+	}
+
+	public enum LoadSceneMode { Single, Additive }
+
+	public static class SceneManager
+	{
+		public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
+		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName, null);
+		public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestScene(sceneName, null);
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			var op = new AsyncOperation();
+			Engine.RequestScene(sceneName, op);
+			return op;
+		}
+	}
+}

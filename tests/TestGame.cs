@@ -1,0 +1,48 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Play;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>A run of the game through play/'s host, unpaced, on a fresh data folder.</summary>
+	public sealed class TestGame : IDisposable
+	{
+		public readonly string DataPath;
+		public readonly StringWriter Output = new StringWriter();
+		public Host Host { get; private set; }
+
+		public TestGame(string dataPath = null)
+		{
+			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Host = new Host(DataPath, Output);
+			Host.Start();
+		}
+
+		/// <summary>Runs player commands, one a line, and gives what the game printed meanwhile.</summary>
+		public string Run(string commands)
+		{
+			int start = Output.GetStringBuilder().Length;
+			foreach (string line in commands.Split('\n')) Host.Command(line);
+			return Output.ToString().Substring(start);
+		}
+
+		/// <summary>Quits and starts the game again on the same data folder.</summary>
+		public void Restart()
+		{
+			Host.Quit();
+			Host = new Host(DataPath, Output);
+			Host.Start();
+		}
+
+		public void Dispose()
+		{
+			Host.Quit();
+			try { Directory.Delete(DataPath, true); } catch (IOException) { }
+		}
+	}
+}
