@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using fastJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Ixrario;

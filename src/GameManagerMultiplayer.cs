@@ -457,7 +457,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		yield return new WaitForSeconds(0.5f);
 		// Coins go only to a winner; trophies and level are saved either way.
 		if (player_Ctrl.heWon) {
-			mpftrsnc_script.updateUserVC("SC", amountSoft);
+			mpftrsnc_script.updateUserVC("SC", amountSoft, null, null, true);
 		}
 	}
 

@@ -314,7 +314,7 @@ public class MyFacebook : MonoBehaviour {
 		if (pfmngr_script.btnLoginFB!=null)
 			pfmngr_script.btnLoginFB.interactable = true;
 
-		Ixrario.ACTPlayerPrefs.SetIntACT("facebookLogin", 0);
+		PlayerPrefs.SetInt("facebookLogin", 0);
 	}
 	
 	void RefreshCallback (IAccessTokenRefreshResult result) {

@@ -73,7 +73,7 @@ public class PanelManager : MonoBehaviour
 
 
 		if (freeCoinsTXT != null)
-			freeCoinsTXT.text = "+" + Fingerway.PlayerPrefs.GetIntACT ("videoReward").ToString();
+			freeCoinsTXT.text = "+" + Ixrario.PlayerPrefs.GetIntACT ("videoReward").ToString();
 	}
 
     public void OnEnable()
@@ -250,11 +250,11 @@ public class PanelManager : MonoBehaviour
         
         if (anim.name.ToLower().Contains("play"))
         {
-            Fingerway.PlayerPrefs.SetBoolACT("toPlaySubmenu", true);
+            Ixrario.PlayerPrefs.SetBoolACT("toPlaySubmenu", true);
         }
         else
         {
-            Fingerway.PlayerPrefs.SetBoolACT("toPlaySubmenu", false);
+            Ixrario.PlayerPrefs.SetBoolACT("toPlaySubmenu", false);
         }
 
 
@@ -332,8 +332,8 @@ public class PanelManager : MonoBehaviour
     {
 		// Both mode flags are reset on every call so a later non-lobby scene never inherits
 		// multiplayer or LAN state.
-		Fingerway.PlayerPrefs.SetBoolACT ("isMultiplayerMode", false);
-		Fingerway.PlayerPrefs.SetBoolACT ("isLanMode", false);
+		Ixrario.PlayerPrefs.SetBoolACT ("isMultiplayerMode", false);
+		Ixrario.PlayerPrefs.SetBoolACT ("isLanMode", false);
 
         if (discipAndOpp.ToLower().Contains("mainmenu"))
         {
@@ -368,14 +368,14 @@ public class PanelManager : MonoBehaviour
 			// stores "3" and loads "Lobbypseudo".
 			if (discipAndOpp.ToLower().Contains("pseudo"))
             {
-                Fingerway.PlayerPrefs.SetStringACT("multipEventId", discipAndOpp.Substring(discipAndOpp.Length - 1, 1));
+                Ixrario.PlayerPrefs.SetStringACT("multipEventId", discipAndOpp.Substring(discipAndOpp.Length - 1, 1));
                 discipAndOpp = discipAndOpp.Substring(0, discipAndOpp.Length - 1);
             }
 
-			Fingerway.PlayerPrefs.SetBoolACT("isMultiplayerMode", true);
+			Ixrario.PlayerPrefs.SetBoolACT("isMultiplayerMode", true);
 
 			if (discipAndOpp.ToLower().Contains ("lan"))
-				Fingerway.PlayerPrefs.SetBoolACT ("isLanMode", true);
+				Ixrario.PlayerPrefs.SetBoolACT ("isLanMode", true);
 
 			SceneManager.LoadScene(discipAndOpp);
 
@@ -403,9 +403,9 @@ public class PanelManager : MonoBehaviour
 		string     oppoName = ((object)sceneOpp [1]).ToString ();
 
 
-		Fingerway.PlayerPrefs.SetStringACT ("currentOpponent", oppoName);
+		Ixrario.PlayerPrefs.SetStringACT ("currentOpponent", oppoName);
 
-		string[] sequenceArray = Fingerway.PlayerPrefs.GetStringArrayACT ("opponentSequence", ",");
+		string[] sequenceArray = Ixrario.PlayerPrefs.GetStringArrayACT ("opponentSequence", ",");
 
 		// These events use a fixed opponent order instead of the stored sequence; index 0 is a
 		// blank so opponents are numbered from 1.
@@ -423,7 +423,7 @@ public class PanelManager : MonoBehaviour
 
 		for (int i = 0; i < sequenceArray.Length; i++) {
 			if (oppoName == sequenceArray [i]) {
-				Fingerway.PlayerPrefs.SetIntACT ("currOppID", i);
+				Ixrario.PlayerPrefs.SetIntACT ("currOppID", i);
 				break;
 			}
 		}
@@ -432,20 +432,20 @@ public class PanelManager : MonoBehaviour
 
 		// The first opponent is always playable; later ones need the previous opponent marked
 		// defeated.
-		if (Fingerway.PlayerPrefs.GetIntACT ("currOppID") != 1) {
+		if (Ixrario.PlayerPrefs.GetIntACT ("currOppID") != 1) {
 			if (PlayerPrefs.GetInt ("guestLogin") == 0) {
 				// Index of the previous opponent across events, four per event, with the event
 				// number at character 5: "event2" with currOppID 3 gives 4*2-(4-3)-1 = 6, read at
 				// position 5.
 				int oppIndex = 4 * int.Parse (scene.Substring (5, 1)) - 
-							(4 - Fingerway.PlayerPrefs.GetIntACT ("currOppID")) - 1;
+							(4 - Ixrario.PlayerPrefs.GetIntACT ("currOppID")) - 1;
 
 				oppDefeated = (string)GameVariables.oppDefeated [oppIndex - 1];
 			}
 
 			if (PlayerPrefs.GetInt ("guestLogin") == 1) {
 				if (scene.ToLower ().Contains ("event1"))
-					oppDefeated = DBmanager.savedData.opponentDefeated [Fingerway.PlayerPrefs.GetIntACT ("currOppID") - 2];
+					oppDefeated = DBmanager.savedData.opponentDefeated [Ixrario.PlayerPrefs.GetIntACT ("currOppID") - 2];
 				else
 					oppDefeated = "0";
 			}
@@ -457,7 +457,7 @@ public class PanelManager : MonoBehaviour
 		if (oppDefeated == string.Empty || oppDefeated == "1") {
 			callingScene = true;
 
-			Fingerway.PlayerPrefs.SetBoolACT("toPlaySubmenu", true);
+			Ixrario.PlayerPrefs.SetBoolACT("toPlaySubmenu", true);
 			StartCoroutine (this.loading ("Scene" + scene));
 
 			// Stores the event number, the single character at position 5 of the scene name.
@@ -465,7 +465,7 @@ public class PanelManager : MonoBehaviour
 
 			//CUSTOM EVENT ANALYTICS --  Player against opponent X
 			string customEvent = "CAMPAIGN " + scene.ToUpper().Substring(0, 6) + " - Player against Opp" + 
-									Fingerway.PlayerPrefs.GetIntACT ("currOppID");
+									Ixrario.PlayerPrefs.GetIntACT ("currOppID");
 
 			CustomEvents.AN_OppParamEvent (customEvent, GameVariables.playerIdKey, oppoName.ToUpper ());
 			CustomEvents.AN_EventALevel (customEvent);

@@ -424,7 +424,7 @@ public class PlayerController1 : MonoBehaviour {
 				_guiManager.hideControls();
 				_anim.SetBool("running",false);
 				_anim.SetFloat("speed",0.25f);
-                _gm.Networkfinished = true;
+                _gm.finished = true;
 
                 Ixrario.PlayerPrefs.SetBool("playerWin", false);
                 UnityEngine.PlayerPrefs.SetFloat("playerScore", 1111f);
@@ -438,7 +438,7 @@ public class PlayerController1 : MonoBehaviour {
             {
                 _anim.SetBool("fallHigh",true);
                 StartCoroutine(makeFall());
-                _gm.Networkfinished = true;
+                _gm.finished = true;
                 // The landing counts as a win only if the bar was not knocked down earlier in the
                 // attempt.
                 bool failure = Ixrario.PlayerPrefs.GetBool("fault");
@@ -543,7 +543,7 @@ public class PlayerController1 : MonoBehaviour {
 
         arrived = true;
 		
-		_gm.Networkfinished = true;
+		_gm.finished = true;
 
         if (_rb)
         {

@@ -8,7 +8,6 @@ using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Stores;
 
 /// <summary>
 /// Loads store and catalog items from PlayFab and buys one fixed item with soft currency, updating

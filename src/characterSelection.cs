@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using ArabicSupport;
 
 /// <summary>
 /// Character selection screen: shows one character at a time from characterList, its prices and

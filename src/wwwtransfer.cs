@@ -1,7 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using Facebook.Unity;
 using Ixrario;
-using Ricimi;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -38,6 +38,22 @@ namespace UnityEngine
 		static AsyncOperation pendingOperation;
 		static float fixedAccumulator;
 
+		static List<KeyValuePair<int, Action>> later = new List<KeyValuePair<int, Action>>();
+
+		/// <summary>Stand-ins: runs an answer on the next frame (after the scripts' Update), never inside the call.</summary>
+		internal static void Later(Action answer) => later.Add(new KeyValuePair<int, Action>(Time.frames, answer));
+
+		static void RunLater()
+		{
+			var due = later.Where(l => l.Key < Time.frames).ToArray();
+			later.RemoveAll(l => l.Key < Time.frames);
+			foreach (var a in due)
+			{
+				try { a.Value(); }
+				catch (Exception e) { LogException(e); }
+			}
+		}
+
 		class InvokeEntry { public MonoBehaviour target; public string method; public float at, repeat; public bool cancelled; }
 
 		public static IEnumerable<GameObject> SceneObjects() => objects.Where(g => !g.destroyed).ToArray();
@@ -528,6 +544,7 @@ namespace UnityEngine
 			}
 			Animator.Tick(dt);
 			CallAll("Update");
+			RunLater();
 			RunInvokes();
 			ResumeCoroutines(Phase.Update);
 			CallAll("LateUpdate");

@@ -1,0 +1,8 @@
+using System;
+
+public partial class MyLobbyManager {
+
+	void nextStep() {
+		throw new NotImplementedException();
+	}
+}
