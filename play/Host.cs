@@ -101,7 +101,7 @@ namespace Play
 		static T Find<T>(string name) where T : Component =>
 			Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
 
-		/// <summary>The scene's name and every active Text (and IMGUI label) as "name: text".</summary>
+		/// <summary>The scene's name and every active Text that says something (and IMGUI label) as "name: text".</summary>
 		public string Show()
 		{
 			var w = new StringWriter();
@@ -109,7 +109,7 @@ namespace Play
 			foreach (var g in Engine.SceneObjects())
 			{
 				var t = g.GetComponent<Text>();
-				if (t != null && t.isActiveAndEnabled) w.WriteLine(g.name + ": " + t.text.Replace("\n", " / "));
+				if (t != null && t.isActiveAndEnabled && t.text != "") w.WriteLine(g.name + ": " + t.text.Replace("\n", " / "));
 			}
 			foreach (string label in GUI.labels) w.WriteLine("label: " + label);
 			return w.ToString();

@@ -64,6 +64,9 @@ namespace PlayFab
 		static State state;
 		static string statePath;
 
+		/// <summary>The title data (tests may change it for their run).</summary>
+		public static Dictionary<string, string> TitleData => SeedData.TitleData;
+
 		/// <summary>The account the client is signed in to, or null.</summary>
 		public static string Session { get; private set; }
 
@@ -133,7 +136,7 @@ namespace PlayFab
 
 		static Account Create()
 		{
-			var a = new Account { PlayFabId = (0x5A000000 + Data.NextId++).ToString("X8"), Created = Now };
+			var a = new Account { PlayFabId = (0x5A3F000000000000L + Data.NextId++).ToString("X16"), Created = Now };
 			foreach (var c in SeedData.InitialVirtualCurrency) a.Currency[c.Key] = c.Value;
 			Data.Accounts.Add(a);
 			return a;
