@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator (parameters that read back, a state table the host gives, animation events fired
-// after a set time in a state) and the legacy Animation component.
+// after a set time in a state, clips' curves that move the object, a state's speed parameter) and the legacy
+// Animation component.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,6 +22,10 @@ namespace UnityEngine
 		public string eventMethod;
 		public object eventArgument;
 		public float eventTime;
+		/// <summary>The clip's curves: they set the object's transform from the time in the state while it plays.</summary>
+		public Action<Transform, float> curves;
+		/// <summary>The float parameter that multiplies the state's speed (Unity's speed multiplier), or null.</summary>
+		public string speedParameter;
 	}
 
 	public struct AnimatorStateInfo
@@ -99,7 +104,8 @@ namespace UnityEngine
 				eventFired = false;
 			}
 			if (current == null || dt <= 0) return;
-			stateTime += dt * speed;
+			stateTime += dt * speed * (current.speedParameter != null ? GetFloat(current.speedParameter) : 1f);
+			current.curves?.Invoke(transform, stateTime);
 			if (current.eventMethod != null && !eventFired && stateTime >= current.eventTime)
 			{
 				eventFired = true;
