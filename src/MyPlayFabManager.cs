@@ -1004,6 +1004,8 @@ public class MyPlayFabManager : MonoBehaviour {
         }
 
         Debug.Log("-RecordEventJSON: " + result.InfoResultPayload.UserData.ContainsKey("RecordEvent"));
+        GameVariables.recordEvent.Clear();
+        GameVariables.recordEventChar.Clear();
         if (result.InfoResultPayload.UserData.ContainsKey("RecordEvent")) {
             var recEvent = (Dictionary<string, object>)Json.Deserialize(result.InfoResultPayload.UserData["RecordEvent"].Value);
             if (recEvent != null) {
@@ -1033,6 +1035,7 @@ public class MyPlayFabManager : MonoBehaviour {
         }
 
         Debug.Log("-OpponentDefeatedJSON: " + result.InfoResultPayload.UserData.ContainsKey("OpponentDefeated"));
+        GameVariables.oppDefeated.Clear();
         if (result.InfoResultPayload.UserData.ContainsKey("OpponentDefeated")) {
             var oppDef = (Dictionary<string, object>)Json.Deserialize(result.InfoResultPayload.UserData["OpponentDefeated"].Value);
             if (oppDef != null) {
@@ -1689,8 +1692,8 @@ public class MyPlayFabManager : MonoBehaviour {
         }
 
         if (newsNew > 0 && newsCount != null) {
-            newsCount.GetComponentInChildren<Text>().text = newsNew.ToString();
             newsCount.SetActive(true);
+            newsCount.GetComponentInChildren<Text>().text = newsNew.ToString();
         }
 
     }

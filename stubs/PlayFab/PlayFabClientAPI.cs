@@ -1,5 +1,6 @@
 // Stand-in for the PlayFab client SDK's PlayFabClientAPI: each call goes to the stand-in game server in this
-// process (PlayFabServer) and its callback comes on a later frame, never inside the call.
+// process (PlayFabServer) and its callback comes on a later frame, never inside the call. With the device off the
+// network (Application.internetReachability NotReachable) a request gets no answer.
 using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
@@ -12,6 +13,7 @@ namespace PlayFab
 		static void Call<TRequest, TResult>(TRequest request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback,
 			object customData, Func<TRequest, TResult> serve) where TRequest : PlayFabRequestCommon where TResult : PlayFabResultCommon
 		{
+			if (UnityEngine.Application.internetReachability == UnityEngine.NetworkReachability.NotReachable) return;
 			TResult result = null;
 			PlayFabError error = null;
 			try { result = serve(request); }

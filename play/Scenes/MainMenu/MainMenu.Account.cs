@@ -11,10 +11,10 @@ namespace Play
 
 		static void BuildAccount()
 		{
-			var accountCanvas = Make.Panel("AccountCanvas", null);
-			var account = Make.Panel("account", accountCanvas).gameObject;
+			accountCanvas = Make.Panel("AccountCanvas", null);
+			account = Make.Panel("account", accountCanvas).gameObject;
 			var manager = account.AddComponent<MyPlayFabManager>();
-			var panels = account.AddComponent<AccountPanels>();
+			var accountPanels = account.AddComponent<AccountPanels>();
 			var guestLink = account.AddComponent<GuestLinkPF>();
 			account.AddComponent<MyFacebook>();
 			account.AddComponent<wwwtransfer>();
@@ -27,12 +27,12 @@ namespace Play
 
 			// the sign-in choice
 			var login = Make.Panel("LoginPanel", account.transform);
-			panels.loginPanel = login.gameObject;
+			accountPanels.loginPanel = login.gameObject;
 			manager.btnLoginFB = Make.Button("BtnLoginFB", login, manager, "loginInFacebook", label: "Facebook");
 			manager.btnGuest = Make.Button("BtnGuest", login, label: "Play as guest");
 			// the nickname or email sign-in
 			var ixrario = Make.Panel("IxrarioPanel", account.transform, false);
-			panels.ixrarioPanel = ixrario.gameObject;
+			accountPanels.ixrarioPanel = ixrario.gameObject;
 			manager.btnLoginFW = Make.Button("BtnLoginFW", login, ixrario.gameObject, "SetActive", true, "Nickname or email");
 			manager.userFieldLogin = Make.Input("UserFieldLogin", ixrario);
 			manager.emailFieldLogin = Make.Input("EmailFieldLogin", ixrario, InputField.ContentType.EmailAddress);
@@ -45,7 +45,7 @@ namespace Play
 			manager.btnLoggingFW = Make.Button("BtnLogging", ixrario, manager, "loginInPlayfab", label: "Login");
 			// the new account form
 			var create = Make.Panel("CreatePanel", account.transform, false);
-			panels.createPanel = create.gameObject;
+			accountPanels.createPanel = create.gameObject;
 			Make.Button("BtnToCreate", ixrario, create.gameObject, "SetActive", true, "New account");
 			manager.userField = Make.Input("UserField", create);
 			manager.emailField = Make.Input("EmailField", create, InputField.ContentType.EmailAddress);
@@ -57,14 +57,14 @@ namespace Play
 			Make.Text("forgotNote", forgotLink);
 			// the forgotten password form
 			var forgot = Make.Panel("ForgotPanel", account.transform, false);
-			panels.forgotPanel = forgot.gameObject;
+			accountPanels.forgotPanel = forgot.gameObject;
 			Make.Button("BtnToForgot", ixrario, forgot.gameObject, "SetActive", true, "Forgot password");
 			manager.emailFieldForgot = Make.Input("EmailFieldForgot", forgot, InputField.ContentType.EmailAddress);
 			Make.Button("BtnSendForgot", forgot, manager, "toForgotPass", label: "Send");
 			Make.Button("BtnCloseForgot", forgot, forgot.gameObject, "SetActive", false, "Close");
 			// a newer version is needed
 			var version = Make.Panel("VersionPanel", account.transform, false);
-			panels.versionPanel = version.gameObject;
+			accountPanels.versionPanel = version.gameObject;
 			Make.Text("VersionText", version, "A new version is available");
 			Make.Button("BtnAppStore", version, manager, "toAppStore", label: "Update");
 			// messages
@@ -101,7 +101,7 @@ namespace Play
 			manager.stars = new[] { Make.Sprite("star1"), Make.Sprite("star2"), Make.Sprite("star3") };
 			transac.txtCoins = manager.userSoftTXT;
 			transac.txtGems = manager.userHardTXT;
-			var news = Make.Panel("NewsPanel", canvas, false);
+			var news = Panel("NewsMenu").transform;
 			manager.newsCount = Make.Panel("NewsCount", header).gameObject;
 			Make.Text("NewsCountText", manager.newsCount.transform);
 			for (int n = 1; n <= 3; n++)
@@ -128,7 +128,7 @@ namespace Play
 				typeof(MyPlayFabManager).GetField("candadosEvent" + e).SetValue(manager, locks);
 			}
 			Make.Fill(manager, "chestManagerGO");
-			Make.Fill(panels);
+			Make.Fill(accountPanels);
 			Make.Fill(guestLink);
 		}
 	}

@@ -4,14 +4,22 @@ using UnityEngine.EventSystems;
 namespace Play
 {
 	/// <summary>
-	/// SceneMainMenu_07, the main menu, built in parts: the account canvas (MainMenu.Account.cs), the menu panels,
-	/// and the screens reached from them. "Canvas" is the menu's UI root, with MyPlayFabTransac on it.
+	/// SceneMainMenu_07, the main menu, built in parts: the menu panels (MainMenu.Menu.cs), the account canvas
+	/// (MainMenu.Account.cs), and the screens reached from the panels. "Canvas" is the menu's UI root, with
+	/// PanelManager and MyPlayFabTransac on it; each menu panel has an Animator that PanelManager opens and closes.
 	/// </summary>
 	static partial class MainMenu
 	{
-		static RectTransform canvas, header;
+		static RectTransform canvas, header, accountCanvas;
+		static GameObject account;
 		static MyPlayFabTransac transac;
+		static PanelManager panelManager;
+		static System.Collections.Generic.Dictionary<string, Animator> panels;
 		static RectTransform[] eventPanels;
+		/// <summary>The opponents of each event, in the order the menu offers them.</summary>
+		public static readonly string[][] Opponents = {
+			new[] { "thumby", "pinky", "yubi", "toe" }, new[] { "thumby", "pinky", "toe", "yubi" }, new[] { "thumby", "yubi", "toe", "pinky" },
+			new[] { "toe", "thumby", "yubi", "pinky" }, new[] { "thumby", "yubi", "toe", "pinky" } };
 
 		[Scene("SceneMainMenu_07")]
 		static void Build()
@@ -19,10 +27,11 @@ namespace Play
 			Make.Object("EventSystem", null, typeof(EventSystem));
 			canvas = Make.Panel("Canvas", null);
 			transac = canvas.gameObject.AddComponent<MyPlayFabTransac>();
+			panelManager = canvas.gameObject.AddComponent<PanelManager>();
 			header = Make.Panel("Header", canvas);
-			eventPanels = new RectTransform[5];
-			for (int i = 0; i < 5; i++) eventPanels[i] = Make.Panel("Event" + (i + 1) + "Menu", canvas, false);
+			BuildPanels();
 			BuildAccount();
+			BuildMenu();
 		}
 	}
 }

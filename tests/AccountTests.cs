@@ -1,0 +1,147 @@
+using System.Linq;
+using PlayFab;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class AccountTests
+	{
+		public const string Register = "wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField sprinter7\ntype EmailField sprinter7@example.com\ntype PassField secret77\nclick BtnCreate\nwait 8";
+
+		static string Text(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
+
+		[Fact]
+		public void RegisterChecksTheFormThenCreatesTheAccountAndSignsIn()
+		{
+			using var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\nclick BtnCreate");
+			Assert.Equal("Nickname can't be empty", Text("ErrorTXT"));
+			game.Run("type UserField sprint\ntype PassField secret77\ntype EmailField not-an-email\nclick BtnCreate");
+			Assert.Equal("Invalid Email Address", Text("ErrorTXT"));
+			game.Run("type UserField short\ntype EmailField sprinter7@example.com\nclick BtnCreate");
+			Assert.Equal("Nickname is invalid (6-24 characters)", Text("ErrorTXT"));
+
+			string shown = game.Run("type UserField sprinter7\nclick BtnCreate\nwait 8\nshow");
+			Assert.Contains("UserName: sprinter7", shown);
+			Assert.Contains("UserCoins: 1.000", shown);
+			Assert.Contains("TrophiesLevel: 0/25", shown);
+			var account = PlayFabServer.FindByUsername("sprinter7");
+			Assert.Equal("1", account.Data["Level"].Value);
+			Assert.Contains("\"opp1event1\":\"0\"", account.Data["OpponentDefeated"].Value);
+			Assert.Equal(1, PlayerPrefs.GetInt("ixrarioLogin"));
+			Assert.Contains(Backend.GameBackend.Posts()["insert_player"], p => p["playfab_id"] == account.PlayFabId);
+		}
+
+		[Fact]
+		public void SignInByNicknameOrEmailShowsAWrongPasswordAndTheNextStartSignsInByItself()
+		{
+			using var game = new TestGame();
+			game.Run(Register);
+			game.Restart();
+			game.Run("wait 6\nclick BtnSettings\nclick BtnLogout\nwait 3\nclick BtnLoginFW\nclick BtnEmail\ntype EmailFieldLogin sprinter7@example.com\ntype PassFieldLogin wrong777\nclick BtnLogging\nwait 1");
+			Assert.Equal("Wrong password for that user", Text("ErrorTXT"));
+			game.Run("click BtnNickname\ntype UserFieldLogin sprinter7\ntype PassFieldLogin secret77\nclick BtnLogging\nwait 6");
+			Assert.Equal("sprinter7", Text("UserName"));
+			Assert.Equal(20, GameVariables.oppDefeated.Count);
+
+			game.Restart();
+			Assert.Contains("UserName: sprinter7", game.Run("wait 6\nshow"));
+		}
+
+		[Fact]
+		public void ForgottenPasswordSendsTheMailOnlyForAKnownAddress()
+		{
+			using var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToForgot\ntype EmailFieldForgot nobody@example.com\nclick BtnSendForgot\nwait 1");
+			Assert.Equal("That account could not be found", Text("ErrorTXT"));
+			game.Run("type EmailFieldForgot old.runner@example.com\nclick BtnSendForgot\nwait 1");
+			Assert.Equal("Email sent (check your inbox)", Text("ErrorTXT"));
+		}
+
+		[Fact]
+		public void ThePasswordCanBeShownAndHiddenWhileTyping()
+		{
+			using var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\ntype PassFieldLogin secret77");
+			var field = GameObject.Find("PassFieldLogin").GetComponent<UnityEngine.UI.InputField>();
+			Assert.Equal(UnityEngine.UI.InputField.ContentType.Password, field.contentType);
+			game.Run("click BtnShowPassword");
+			Assert.Equal(UnityEngine.UI.InputField.ContentType.Alphanumeric, field.contentType);
+			game.Run("click BtnShowPassword");
+			Assert.Equal(UnityEngine.UI.InputField.ContentType.Password, field.contentType);
+		}
+
+		[Fact]
+		public void LogoutEmptiesTheFormThenClearsEveryFlagAndReloadsTheMenuWhereSignInOpensAgain()
+		{
+			using var game = new TestGame();
+			game.Run(Register + "\nclick BtnSettings\nclick BtnLogoutFW");
+			Assert.Equal("", Text("UserName"));
+			Assert.Equal("", PlayerPrefs.GetString("ixrarioUser"));
+			game.Run("click BtnLogout\nwait 2");
+			Assert.Equal(0, PlayerPrefs.GetInt("ixrarioLogin"));
+			Assert.Equal("playerId", GameVariables.playerIdKey);
+			Assert.Equal(20, GameVariables.oppDefeated.Count);
+			Assert.False(Ixrario.PlayerPrefs.GetBoolACT("inGame"));
+			Assert.Contains("[scene] SceneMainMenu_07", game.Output.ToString().Split("BtnLogout").Last());
+
+			Assert.NotNull(GameObject.Find("LoginPanel"));
+			game.Run("wait 2\nclick BtnSettings\nclick BtnLoginIxrarioSettings");
+			Assert.NotNull(GameObject.Find("IxrarioPanel"));
+		}
+
+		[Fact]
+		public void ALostConnectionShowsTheReconnectMessageAndRestartsTheApp()
+		{
+			using var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 0.02");
+			Application.internetReachability = NetworkReachability.NotReachable;
+			game.Run("wait 49");
+			Assert.NotEqual("check your connection and try again...", Text("ErrorTXT"));
+			game.Run("wait 2");
+			Assert.Equal("check your connection and try again...", Text("ErrorTXT"));
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			game.Run("click BtnReconnect");
+			Assert.Equal("SceneIntro", Engine.ActiveScene);
+		}
+
+		[Fact]
+		public void AnOlderAppThanTitleDataAsksIsSentToTheStore()
+		{
+			using var game = new TestGame();
+			PlayFabServer.TitleData["opponentSequence"] = ",thumby,pinky,yubi,toe,9.9.9,2";
+			game.Run(Register);
+			Assert.NotNull(GameObject.Find("VersionPanel"));
+			string shown = game.Run("click BtnAppStore");
+			Assert.Contains("[Application.OpenURL] https://play.google.com/store/apps/details?id=", shown);
+			Assert.True(game.Host.Stopped);
+		}
+
+		[Fact]
+		public void OldFormatUserDataIsMigratedAtLogin()
+		{
+			using var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 12");
+			var data = PlayFabServer.FindByUsername("oldrunner").Data;
+			Assert.Contains("\"recordEvent1\":\"13.500\"", data["RecordEvent"].Value);
+			Assert.Contains("\"opp2event1\":\"1\"", data["OpponentDefeated"].Value);
+			Assert.DoesNotContain(data.Keys, k => k.StartsWith("OpponentDefeated1Event") || k == "RecordEvent1" || k.StartsWith("AchievementEvent"));
+			Assert.Equal(0, PlayFabServer.FindByUsername("oldrunner").Currency["HC"]);
+			Assert.Equal("1", GameVariables.oppDefeated[1]);
+		}
+
+		[Fact]
+		public void NewsFillTheirPanelsAndCountTheUnread()
+		{
+			using var game = new TestGame();
+			game.Run(Register + "\nwait 1");
+			Assert.Equal("3", Text("NewsCountText"));
+			game.Run("click BtnNews");
+			Assert.Equal("New runner: Yubi", Text("NewsTitle1"));
+			game.Restart();
+			game.Run("wait 8");
+			Assert.Null(GameObject.Find("NewsCount"));
+		}
+	}
+}
