@@ -1,8 +1,10 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The panels of the account canvas: the sign-in choice, the nickname or email sign-in, the new account form,
-/// the forgotten password form and the new version notice.
+/// the forgotten password form and the new version notice. The guest entry starts guest mode and reloads the
+/// menu, whose sign-in then loads the guest file and signs in to the guest account.
 /// </summary>
 public class AccountPanels : MonoBehaviour {
 
@@ -19,5 +21,12 @@ public class AccountPanels : MonoBehaviour {
 		ixrarioPanel.SetActive(!facebook);
 		createPanel.SetActive(false);
 		forgotPanel.SetActive(false);
+	}
+
+	// Plays on the shared guest account, with the progress kept in the local guest file.
+	public void playAsGuest() {
+		PlayerPrefs.SetInt("guestLogin", 1);
+		PlayerPrefs.SetString("guestName", "Guest" + Random.Range(1000, 10000));
+		SceneManager.LoadScene(SceneManager.GetActiveScene().name);
 	}
 }

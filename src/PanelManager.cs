@@ -125,7 +125,7 @@ public class PanelManager : MonoBehaviour
 				this.registerPanel.gameObject.SetActive (true);
 				registerPanel rgstrPnl = this.registerPanel.GetComponentInChildren<registerPanel> ();
 				if(rgstrPnl != null)
-					rgstrPnl.setGUI("fingerway");
+					rgstrPnl.setGUI("ixrario");
 			}
 			return;
 		}
@@ -190,9 +190,9 @@ public class PanelManager : MonoBehaviour
         {
             Text tx = btnFingerway.GetComponentInChildren<Text>();
 
-            if (PlayerPrefs.HasKey("fingerwayLogin") && tx != null)
+            if (PlayerPrefs.HasKey("ixrarioLogin") && tx != null)
             {
-                if (PlayerPrefs.GetInt("fingerwayLogin") == 0)
+                if (PlayerPrefs.GetInt("ixrarioLogin") == 0)
                 {
                     tx.text = "Login";
                 }
@@ -359,7 +359,7 @@ public class PanelManager : MonoBehaviour
 					this.registerPanel.gameObject.SetActive (true);
 					registerPanel rgstrPnl = this.registerPanel.GetComponentInChildren<registerPanel> ();
 					if(rgstrPnl != null)
-						rgstrPnl.setGUI("fingerway");
+						rgstrPnl.setGUI("ixrario");
 				}
 				return;
 			}

@@ -29,7 +29,7 @@ namespace Play
 			var login = Make.Panel("LoginPanel", account.transform);
 			accountPanels.loginPanel = login.gameObject;
 			manager.btnLoginFB = Make.Button("BtnLoginFB", login, manager, "loginInFacebook", label: "Facebook");
-			manager.btnGuest = Make.Button("BtnGuest", login, label: "Play as guest");
+			manager.btnGuest = Make.Button("BtnGuest", login, accountPanels, "playAsGuest", label: "Play as guest");
 			// the nickname or email sign-in
 			var ixrario = Make.Panel("IxrarioPanel", account.transform, false);
 			accountPanels.ixrarioPanel = ixrario.gameObject;
