@@ -10,8 +10,8 @@ namespace Tests
 		static TestGame Training()
 		{
 			var game = new TestGame();
-			game.Run("wait 2");
-			Engine.LoadScene("SceneTraining");
+			game.Run("wait 2\nclick BtnPlay\nclick BtnTraining");
+			Assert.Equal("SceneTraining", Engine.ActiveScene);
 			return game;
 		}
 
