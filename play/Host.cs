@@ -70,6 +70,7 @@ namespace Play
 				case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "click": { var p = rest.Split(' ', 2); Click(p[0], p.Length > 1 ? p[1] : null); break; }
 				case "type": { var p = rest.Split(' ', 2); Type(p[0], p.Length > 1 ? p[1] : ""); break; }
+				case "drag": { var p = rest.Split(' '); Drag(p[0], Number(p, 1), Number(p, 2)); break; }
 				case "show": output.Write(Show()); break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
@@ -95,6 +96,29 @@ namespace Play
 			if (field == null) { output.WriteLine("? no active input field " + name); return false; }
 			field.text = text;
 			field.onEndEdit.Invoke(text);
+			return true;
+		}
+
+		static float Number(string[] words, int i) => words.Length > i ? float.Parse(words[i], CultureInfo.InvariantCulture) : 0f;
+
+		/// <summary>
+		/// Drags across the active object of that name by (dx, dy), a frame apart: its EventTrigger gets BeginDrag,
+		/// Drag and EndDrag, and a ScrollRect on it moves its content along the axes it scrolls.
+		/// </summary>
+		public bool Drag(string name, float dx, float dy)
+		{
+			var g = Engine.SceneObjects().FirstOrDefault(o => o.name == name && o.activeInHierarchy);
+			if (g == null) { output.WriteLine("? no active object " + name); return false; }
+			var trigger = g.GetComponent<EventTrigger>();
+			var scroll = g.GetComponent<ScrollRect>();
+			var data = new PointerEventData(EventSystem.current) { delta = new Vector2(dx, dy) };
+			if (trigger != null) trigger.Raise(EventTriggerType.BeginDrag, data);
+			if (scroll != null && scroll.content != null)
+				scroll.content.anchoredPosition += new Vector2(scroll.horizontal ? dx : 0, scroll.vertical ? dy : 0);
+			if (trigger != null) trigger.Raise(EventTriggerType.Drag, data);
+			Engine.Frame(FrameTime);
+			if (trigger != null) trigger.Raise(EventTriggerType.EndDrag, data);
+			Engine.Frame(FrameTime);
 			return true;
 		}
 

@@ -1,0 +1,86 @@
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+	public class CharacterTests
+	{
+		/// <summary>Registers a new player through the main menu's account canvas.</summary>
+		static TestGame SignedIn()
+		{
+			var game = new TestGame();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField runner\ntype EmailField a@b.com\ntype PassField secret77\nclick BtnCreate\nwait 8");
+			return game;
+		}
+
+		/// <summary>Plays as a guest whose file holds these balances.</summary>
+		static TestGame Guest(int coins, int gems)
+		{
+			var game = new TestGame();
+			PlayerPrefs.SetInt("guestLogin", 1);
+			PlayerPrefs.SetString("guestName", "Guest4821");
+			DBmanager.LoadDB();
+			DBmanager.savedData.softCurrency = coins;
+			DBmanager.savedData.hardCurrency = gems;
+			DBmanager.SaveDB();
+			game.Run("wait 3");
+			return game;
+		}
+
+		/// <summary>Goes from the main menu to the character screen (the runner is DIGIT until one is chosen).</summary>
+		static string Open(TestGame game)
+		{
+			if (Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter") == null) Ixrario.PlayerPrefs.SetStringACT("multiplayerCharacter", "A01");
+			Engine.LoadScene("Character_Selection");
+			return game.Run("wait 1\nshow");
+		}
+
+		[Fact]
+		public void BrowsingShowsEachCharactersNamePricesSkillsAndOwnership()
+		{
+			using var game = SignedIn();
+			string shown = Open(game);
+			Assert.Contains("CharName: DIGIT", shown);
+			Assert.Contains("BtnSelectedText: Selected", shown);
+			Assert.Contains("BtnSelectText: Select", game.Run("click BtnNaily\nshow"));
+			shown = game.Run("click BtnKnuckle\nshow");
+			Assert.Contains("CharName: KNUCKLE", shown);
+			Assert.Contains("PriceCoins: 1500", shown);
+			Assert.DoesNotContain("PriceGems", shown);
+			Assert.Contains("Skills: Strong and steady.", shown);
+			Assert.Contains("BtnBuyText: Buy", shown);
+			// a drag of almost three buttons' width, then the scroll settles on SHIZHI
+			shown = game.Run("drag CharacterScroll -550\nwait 1\nshow");
+			Assert.Contains("CharName: SHIZHI", shown);
+			Assert.Contains("PriceGems: 25", shown);
+			Assert.Equal(-1000f, GameObject.Find("Content").GetComponent<RectTransform>().anchoredPosition.x, 0);
+		}
+
+		[Fact]
+		public void SelectingACharacterMakesItTheRunner()
+		{
+			using var game = Guest(1000, 0);
+			Open(game);
+			Assert.Contains("BtnSelectedText: Selected", game.Run("click BtnNaily\nclick BtnSelect\nshow"));
+			Assert.Equal("A02", Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter"));
+			Assert.Equal("A02", GameVariables.currentCharacterKey);
+			game.Restart();
+			game.Run("wait 3");
+			string shown = Open(game);
+			Assert.Contains("CharName: NAILY", shown);
+			Assert.Contains("BtnSelectedText: Selected", shown);
+		}
+
+		[Fact]
+		public void TheCustomPanelChangesTheMaterialAndThePreviewFaceMoves()
+		{
+			using var game = Guest(1000, 0);
+			Open(game);
+			var face = GameObject.Find("digitMesh").GetComponent<SkinnedMeshRenderer>();
+			Assert.True(face.GetBlendShapeWeight(7) > 90);
+			Assert.Equal(15f, face.GetBlendShapeWeight(2));
+			game.Run("click BtnDigitBlue");
+			Assert.Equal("digitBlue", face.material.name);
+		}
+	}
+}
