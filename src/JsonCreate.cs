@@ -57,6 +57,8 @@ public class JsonCreate : MonoBehaviour {
 			else {
 				//EXTRAI STRING COM OS DADOS DOS PERSONAGENS
 				tmpString = Ixrario.PlayerPrefs.GetStringArrayACT("CharacterFeatures" + tmpIndex, ",");
+				// A character never saved has no entry yet: its fields go up empty.
+				if(tmpString.Length < 3) tmpString = new string[] { string.Empty, string.Empty, string.Empty };
 
 
 				//INSERIR OS DADOS DO PERSONAGEM NA PLAYFAB

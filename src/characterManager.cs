@@ -88,8 +88,7 @@ public class characterManager : MonoBehaviour {
 		}
 		temp = temp.Remove(temp.Length-1);
 		var request = new UpdateUserDataRequest { Data = new Dictionary<string, string> {
-				{"CharacterPurchased", temp},
-				{"CharacterFeatures", "{\"id\":\"" + (idChar+1).ToString() + "\",\"level\":\"1\"}"}},
+				{"CharacterPurchased", temp}},
 			Permission = UserDataPermission.Public };
 		PlayFabClientAPI.UpdateUserData (request, result => {
 			Debug.Log ("Successfully updated user data");

@@ -1,3 +1,4 @@
+using PlayFab;
 using UnityEngine;
 using Xunit;
 
@@ -81,6 +82,26 @@ namespace Tests
 			Assert.Equal(15f, face.GetBlendShapeWeight(2));
 			game.Run("click BtnDigitBlue");
 			Assert.Equal("digitBlue", face.material.name);
+		}
+
+		[Fact]
+		public void SavedFeaturesGoToPlayFabAndComeBackAtTheNextLoginAfterAPurchase()
+		{
+			using var game = SignedIn();
+			GameObject.Find("Canvas").GetComponent<MyPlayFabTransac>().updateUserVC("SC", 4000, null, null, false);
+			Open(game);
+			game.Run("type IdCharacter 03\ntype Level 4\nclick BtnSaveJson\nwait 1");
+			Assert.StartsWith("03,4,", Ixrario.PlayerPrefs.GetStringACT("CharacterFeatures03"));
+			Assert.Contains("\"level03\":\"4\"", PlayFabServer.FindByUsername("runner").Data["CharacterFeatures"].Value);
+			game.Run("click BtnKnuckle\nclick BtnBuy\nclick BtnYes\nwait 1");
+			var account = PlayFabServer.FindByUsername("runner");
+			Assert.Equal("1,1,1,0,0,0,0,0,0,0,0,0", account.Data["CharacterPurchased"].Value);
+			Assert.Equal(3500, account.Currency["SC"]);
+
+			game.Restart();
+			game.Run("wait 8");
+			Assert.StartsWith("03,4,", Ixrario.PlayerPrefs.GetStringACT("CharacterFeatures03"));
+			Assert.Equal("1,1,1,0,0,0,0,0,0,0,0,0", Ixrario.PlayerPrefs.GetStringACT("CharacterPurchased"));
 		}
 	}
 }
