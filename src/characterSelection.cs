@@ -236,8 +236,8 @@ public class characterSelection : MonoBehaviour
 	//----------------------------------------------------------------------------------------- Boton de compra
 	public void OnClickBuy()
 	{
-		// When both prices are non-zero, soft currency is checked last, so currency ends as "SC"
-		// and a soft-currency balance alone is enough to allow the purchase.
+		// When both prices are non-zero, either balance allows the purchase; it is paid in soft
+		// currency when that suffices, otherwise in hard currency.
 		bool canBuy = false;
 		if (price[0].text != "0")
 		{
@@ -250,9 +250,10 @@ public class characterSelection : MonoBehaviour
 		
 		if (price[1].text != "0")
 		{
-			currency = "SC";
+			if (!canBuy) currency = "SC";
 			if (int.Parse((string)GameVariables.softCurrencyKey) >= int.Parse(price[1].text))
 			{
+				currency = "SC";
 				canBuy = true;
 			}
 		}

@@ -1,3 +1,4 @@
+using System.IO;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -55,6 +56,23 @@ namespace Tests
 			Assert.Contains("CharName: SHIZHI", shown);
 			Assert.Contains("PriceGems: 25", shown);
 			Assert.Equal(-1000f, GameObject.Find("Content").GetComponent<RectTransform>().anchoredPosition.x, 0);
+		}
+
+		[Fact]
+		public void AGuestBuysWithTheCurrencyThatPaysAndTooLittleOfBothShowsTheMessage()
+		{
+			using var game = Guest(1000, 40);
+			// KNUCKLE costs 1500 coins or 30 gems
+			PlayFabServer.TitleData["character03"] = PlayFabServer.TitleData["character03"].Replace("\"hardcurrency\":\"0\"", "\"hardcurrency\":\"30\"");
+			Open(game);
+			Assert.Contains("MessageText", game.Run("click BtnPinky\nclick BtnBuy\nshow"));
+			Assert.Equal(1, PlayerPrefs.GetInt("showGemsPanel"));
+			string shown = game.Run("click BtnOk\nclick BtnKnuckle\nclick BtnBuy\nclick BtnYes\nshow");
+			Assert.Contains("BtnSelectText: Select", shown);
+			DBmanager.LoadDB();
+			Assert.Equal("1", DBmanager.savedData.characterPurchased[2]);
+			Assert.Equal(10, DBmanager.savedData.hardCurrency);
+			Assert.Equal(1000, DBmanager.savedData.softCurrency);
 		}
 
 		[Fact]
