@@ -29,13 +29,8 @@ namespace Tests
 			return game;
 		}
 
-		/// <summary>Goes from the main menu to the character screen (the runner is DIGIT until one is chosen).</summary>
-		static string Open(TestGame game)
-		{
-			if (Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter") == null) Ixrario.PlayerPrefs.SetStringACT("multiplayerCharacter", "A01");
-			Engine.LoadScene("Character_Selection");
-			return game.Run("wait 1\nshow");
-		}
+		/// <summary>Goes from the main menu to the character screen.</summary>
+		static string Open(TestGame game) => game.Run("click BtnCharacters\nwait 1\nshow");
 
 		[Fact]
 		public void BrowsingShowsEachCharactersNamePricesSkillsAndOwnership()
@@ -83,6 +78,10 @@ namespace Tests
 			Assert.Contains("BtnSelectedText: Selected", game.Run("click BtnNaily\nclick BtnSelect\nshow"));
 			Assert.Equal("A02", Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter"));
 			Assert.Equal("A02", GameVariables.currentCharacterKey);
+			game.Run("click BtnBack\nwait 1");
+			Assert.True(GameObject.Find("characters3D/naily").activeSelf);
+			Assert.Null(GameObject.Find("characters3D/digit"));
+			Assert.Equal("NAILY", PlayerPrefs.GetString("currentRunnerName"));
 			game.Restart();
 			game.Run("wait 3");
 			string shown = Open(game);

@@ -12,8 +12,6 @@ namespace Play
 	/// </summary>
 	static class CharacterSelection
 	{
-		static readonly string[] Models = { "Digit", "Naily", "Knuckle", "Dedinho", "Cuticle", "Shizhi", "Lunula", "Palets", "Pinky", "Thumby", "Toe", "Yubi" };
-
 		[Scene("Character_Selection")]
 		static void Build()
 		{
@@ -42,14 +40,16 @@ namespace Play
 			var snap = scroll.gameObject.AddComponent<ScrollController>();
 			snap.panel = content;
 			snap.center = Make.Panel("Center", scroll);
-			snap.bttn = new RectTransform[Models.Length];
-			for (int i = 0; i < Models.Length; i++)
+			snap.bttn = new RectTransform[MainMenu.Characters.Length];
+			for (int i = 0; i < MainMenu.Characters.Length; i++)
 			{
-				var model = Make.Object(Models[i].ToLower(), models.transform, typeof(Animator));
-				var face = Make.Object(Models[i].ToLower() + "Mesh", model.transform, typeof(SkinnedMeshRenderer), typeof(storeBlendShapes));
-				face.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = Models[i].ToLower(), blendShapeCount = 10 };
+				string character = MainMenu.Characters[i];
+				var model = Make.Object(character, models.transform, typeof(Animator));
+				var face = Make.Object(character + "Mesh", model.transform, typeof(SkinnedMeshRenderer), typeof(storeBlendShapes));
+				face.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = character, blendShapeCount = 10 };
 				select.characterList.Add(model);
-				snap.bttn[i] = Make.Button("Btn" + Models[i], content, select, "gotoCharacter", i + 1, "").GetComponent<RectTransform>();
+				string button = "Btn" + char.ToUpper(character[0]) + character.Substring(1);
+				snap.bttn[i] = Make.Button(button, content, select, "gotoCharacter", i + 1, "").GetComponent<RectTransform>();
 				snap.bttn[i].anchoredPosition = new Vector2(i * 200, 0);
 			}
 			var trigger = scroll.gameObject.AddComponent<EventTrigger>();
