@@ -1,4 +1,3 @@
-using System.IO;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -7,25 +6,11 @@ namespace Tests
 {
 	public class CharacterTests
 	{
-		/// <summary>Registers a new player through the main menu's account canvas.</summary>
-		static TestGame SignedIn()
+		/// <summary>A new player registered through the account canvas ("sprinter7"), or a guest.</summary>
+		static TestGame Start(string signIn)
 		{
 			var game = new TestGame();
-			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField runner\ntype EmailField a@b.com\ntype PassField secret77\nclick BtnCreate\nwait 8");
-			return game;
-		}
-
-		/// <summary>Plays as a guest whose file holds these balances.</summary>
-		static TestGame Guest(int coins, int gems)
-		{
-			var game = new TestGame();
-			PlayerPrefs.SetInt("guestLogin", 1);
-			PlayerPrefs.SetString("guestName", "Guest4821");
-			DBmanager.LoadDB();
-			DBmanager.savedData.softCurrency = coins;
-			DBmanager.savedData.hardCurrency = gems;
-			DBmanager.SaveDB();
-			game.Run("wait 3");
+			game.Run(signIn);
 			return game;
 		}
 
@@ -35,7 +20,7 @@ namespace Tests
 		[Fact]
 		public void BrowsingShowsEachCharactersNamePricesSkillsAndOwnership()
 		{
-			using var game = SignedIn();
+			using var game = Start(AccountTests.Register);
 			string shown = Open(game);
 			Assert.Contains("CharName: DIGIT", shown);
 			Assert.Contains("BtnSelectedText: Selected", shown);
@@ -56,7 +41,8 @@ namespace Tests
 		[Fact]
 		public void AGuestBuysWithTheCurrencyThatPaysAndTooLittleOfBothShowsTheMessage()
 		{
-			using var game = Guest(1000, 40);
+			using var game = Start(GuestTests.PlayAsGuest);
+			GameObject.Find("Canvas").GetComponent<MyPlayFabTransac>().addGuestVC("HC", 40); // gems won, as a chest gives them
 			// KNUCKLE costs 1500 coins or 30 gems
 			PlayFabServer.TitleData["character03"] = PlayFabServer.TitleData["character03"].Replace("\"hardcurrency\":\"0\"", "\"hardcurrency\":\"30\"");
 			Open(game);
@@ -73,7 +59,7 @@ namespace Tests
 		[Fact]
 		public void SelectingACharacterMakesItTheRunner()
 		{
-			using var game = Guest(1000, 0);
+			using var game = Start(GuestTests.PlayAsGuest);
 			Open(game);
 			Assert.Contains("BtnSelectedText: Selected", game.Run("click BtnNaily\nclick BtnSelect\nshow"));
 			Assert.Equal("A02", Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter"));
@@ -83,7 +69,7 @@ namespace Tests
 			Assert.Null(GameObject.Find("characters3D/digit"));
 			Assert.Equal("NAILY", PlayerPrefs.GetString("currentRunnerName"));
 			game.Restart();
-			game.Run("wait 3");
+			game.Run("wait 6");
 			string shown = Open(game);
 			Assert.Contains("CharName: NAILY", shown);
 			Assert.Contains("BtnSelectedText: Selected", shown);
@@ -92,7 +78,7 @@ namespace Tests
 		[Fact]
 		public void TheCustomPanelChangesTheMaterialAndThePreviewFaceMoves()
 		{
-			using var game = Guest(1000, 0);
+			using var game = Start(GuestTests.PlayAsGuest);
 			Open(game);
 			var face = GameObject.Find("digitMesh").GetComponent<SkinnedMeshRenderer>();
 			Assert.True(face.GetBlendShapeWeight(7) > 90);
@@ -104,14 +90,14 @@ namespace Tests
 		[Fact]
 		public void SavedFeaturesGoToPlayFabAndComeBackAtTheNextLoginAfterAPurchase()
 		{
-			using var game = SignedIn();
-			GameObject.Find("Canvas").GetComponent<MyPlayFabTransac>().updateUserVC("SC", 4000, null, null, false);
+			using var game = Start(AccountTests.Register);
+			GameObject.Find("Canvas").GetComponent<MyPlayFabTransac>().updateUserVC("SC", 4000, null, null, false); // coins won
 			Open(game);
 			game.Run("type IdCharacter 03\ntype Level 4\nclick BtnSaveJson\nwait 1");
 			Assert.StartsWith("03,4,", Ixrario.PlayerPrefs.GetStringACT("CharacterFeatures03"));
-			Assert.Contains("\"level03\":\"4\"", PlayFabServer.FindByUsername("runner").Data["CharacterFeatures"].Value);
+			Assert.Contains("\"level03\":\"4\"", PlayFabServer.FindByUsername("sprinter7").Data["CharacterFeatures"].Value);
 			game.Run("click BtnKnuckle\nclick BtnBuy\nclick BtnYes\nwait 1");
-			var account = PlayFabServer.FindByUsername("runner");
+			var account = PlayFabServer.FindByUsername("sprinter7");
 			Assert.Equal("1,1,1,0,0,0,0,0,0,0,0,0", account.Data["CharacterPurchased"].Value);
 			Assert.Equal(3500, account.Currency["SC"]);
 
