@@ -100,12 +100,11 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BackAsksForTheCharacterScreen()
+		public void BackLoadsTheCharacterScreen()
 		{
 			using var game = Training();
-			string log = game.Run("wait 1\nclick btnBack\nwait 0.1");
-			Assert.Contains("[error] Scene 'Character_Selection' couldn't be loaded", log);
-			Assert.Equal("SceneTraining", Engine.ActiveScene);
+			game.Run("wait 1\nclick btnBack\nwait 0.1");
+			Assert.Equal("Character_Selection", Engine.ActiveScene);
 		}
 	}
 }
