@@ -168,14 +168,14 @@ public class chestManager : MonoBehaviour
 	string formatHourTime(int _time)
 	{
 		timeConv = TimeSpan.FromSeconds (_time);
-		string timer = string.Format ("{00}", timeConv.Hours);
+		string timer = string.Format ("{0:D2}", timeConv.Hours);
 		return timer;
 	}
 
 	string formatMinuteTime(int _time)
 	{
 		timeConv = TimeSpan.FromSeconds (_time);
-		string timer = string.Format ("{00}", timeConv.Minutes);
+		string timer = string.Format ("{0:D2}", timeConv.Minutes);
 		return timer;
 	}
 
@@ -635,14 +635,14 @@ public class chestManager : MonoBehaviour
 						_state.Add (Ixrario.chestStates.inactive);
 					}
 				}
-				if (DBmanager.savedData.chests [i].state == Ixrario.chestStates.empty) {
+				else if (DBmanager.savedData.chests [i].state == Ixrario.chestStates.empty) {
 					if (action == "reset") {
 						_state [i] = Ixrario.chestStates.empty;
 					} else {
 						_state.Add (Ixrario.chestStates.empty);
 					}
 				}
-				if (DBmanager.savedData.chests [i].mode == "automatic") {
+				else if (DBmanager.savedData.chests [i].mode == "automatic") {
 					if (action == "create") {
 						starTime = serverDateTime.ToString ();
 						DBmanager.savedData.chests [i].timeStarted = starTime.ToString ();
@@ -657,7 +657,7 @@ public class chestManager : MonoBehaviour
 						starTime = DBmanager.savedData.chests [i].timeStarted;
 					}
 				}
-				if (DBmanager.savedData.chests [i].mode == "manual") {
+				else if (DBmanager.savedData.chests [i].mode == "manual") {
 					DBmanager.savedData.chests [i].state = Ixrario.chestStates.empty;
 					if (action == "reset") {
 						_state [i] = Ixrario.chestStates.empty;
@@ -758,7 +758,8 @@ public class chestManager : MonoBehaviour
 	{
 		connectionTime = 0;
 		connectionOk = stopCheckConnection = stopGetData = false;
-		StartCoroutine(checkConnection(delay));
+		StopCoroutine("checkConnection");
+		StartCoroutine("checkConnection", delay);
 	}
 
 	IEnumerator checkConnection(float delay)
