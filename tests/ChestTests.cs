@@ -94,7 +94,7 @@ namespace Tests
 		{
 			using var game = Later(TimeSpan.FromHours(4));
 			game.Run("click BtnChest0\nwait 4\nclick BtnTapPrize\nwait 2\nclick BtnTapPrize");
-			while (Find("PrizePanel") != null) game.Run("wait 0.02");
+			for (int f = 0; f < 100 && Find("PrizePanel") != null; f++) game.Run("wait 0.02");
 			// the server gives the time, then no answer to the save
 			Application.internetReachability = NetworkReachability.NotReachable;
 			game.Run("wait 9");
