@@ -108,10 +108,9 @@ public class IAPmanager : MonoBehaviour
         HC_amountIAP1.text = amArrayHC[0];
         HC_amountIAP2.text = amArrayHC[1];
         HC_amountIAP3.text = amArrayHC[2];
-        // Only five gem amounts are shown while six gem prices and discounts are read, so
-        // "priceHC" and "priceOffHC" need six entries and "amountHC" five.
         HC_amountIAP4.text = amArrayHC[3];
         HC_amountIAP5.text = amArrayHC[4];
+        HC_amountIAP6.text = amArrayHC[5];
 
         string[] prArrayHC = Ixrario.PlayerPrefs.GetStringArrayACT("priceHC", ",");
         HC_priceIAP1.text = prArrayHC[0];
@@ -337,9 +336,9 @@ public class IAPmanager : MonoBehaviour
             if (txtCoins != null)
             {
                 int sc = int.Parse(GameVariables.softCurrencyKey);
-                // The "###,###" format groups thousands and the comma is then swapped for a dot,
-                // so 1234567 shows as "1.234.567"; a zero balance formats as an empty string.
-                txtCoins.text = sc.ToString("###,###");
+                // The "#,##0" format groups thousands and the comma is then swapped for a dot,
+                // so 1234567 shows as "1.234.567".
+                txtCoins.text = sc.ToString("#,##0");
                 txtCoins.text = txtCoins.text.Replace(',', '.');
 
             }
@@ -357,7 +356,7 @@ public class IAPmanager : MonoBehaviour
             if (txtGems != null)
             {
                 int hc = int.Parse(GameVariables.hardCurrencyKey);
-                txtGems.text = hc.ToString("###,###");
+                txtGems.text = hc.ToString("#,##0");
                 txtGems.text = txtGems.text.Replace(',', '.');
             }
 

@@ -72,9 +72,8 @@ public class topBarManager : MonoBehaviour {
 
         if(userBarLevel != null) {
             
-            userBarLevel.value      = trophiesLevelAmount;
-            // Value is set before maxValue, so Slider clamps it to the previous maximum first.
             userBarLevel.maxValue   = trophiesLevelBaseAmount;
+            userBarLevel.value      = trophiesLevelAmount;
         }
     }
 
