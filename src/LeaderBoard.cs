@@ -87,7 +87,8 @@ public class leaderBoard : MonoBehaviour {
         for(int i = 0; i < LBTimes.Length; i++) {
 
             // The level shown is the index of the first threshold above the entry's trophies; if
-            // none is above, the previous entry's level is kept.
+            // none is above, it is the top level.
+            playerLevel = tempTrophy.Length.ToString();
             for(int k = 0; k < tempTrophy.Length; k++) {
                 if(int.Parse(LBTrophies[i]) < int.Parse(tempTrophy[k])) {
                     playerLevel = k.ToString();
@@ -113,12 +114,12 @@ public class leaderBoard : MonoBehaviour {
                 }
             } else {
                 // The player's own cached entry is shown once, and only when no row has been added
-                // for them yet.
+                // for them yet; when it is left out, the rows after it keep their own rank.
                 if(LBNames[i] == GameVariables.playerNameKey) {
                     if(!playerOk) {
                         AddPlayer(i);
                         playerOk = true;
-                    }
+                    } else increaseId = 0;
                 } else {AddPlayer(i);
                 }
             }

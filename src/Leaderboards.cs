@@ -288,11 +288,11 @@ public class Leaderboards : MonoBehaviour {
                 LBTrophies.text = LBTrophies.text + trophiesArray[i] + "\n";
 
                 // The level is the index of the first threshold above the trophy count. Thresholds
-                // 0,10,25 with 12 trophies give level 2. A count at or above every threshold adds
-                // no line, which shifts the rows below it in this column.
-                for (int j = 0; j < txlArray.Length; j++) {
+                // 0,10,25 with 12 trophies give level 2; a count at or above every threshold is
+                // the top level, 3.
+                for (int j = 0; j <= txlArray.Length; j++) {
 
-                    if (int.Parse(trophiesArray[i]) < int.Parse(txlArray[j])) {
+                    if (j == txlArray.Length || int.Parse(trophiesArray[i]) < int.Parse(txlArray[j])) {
                         LBLevel.text = LBLevel.text + j.ToString() + "\n";
                         break;
                     }

@@ -33,6 +33,7 @@ namespace Play
 			BuildAccount();
 			BuildMenu();
 			BuildShop();
+			BuildStats();
 		}
 	}
 }
