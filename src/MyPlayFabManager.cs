@@ -1235,8 +1235,8 @@ public class MyPlayFabManager : MonoBehaviour {
             }
 
             if (userBarLevel != null) {
-                userBarLevel.value = trophiesXlevel;
                 userBarLevel.maxValue = barMaxValue;
+                userBarLevel.value = trophiesXlevel;
             }
 
             if (userTrophiesTXT != null) {

@@ -22,7 +22,7 @@ namespace Play
 			Make.Fill(screen.AddComponent<MyPlayFabTransac>());
 			var manager = screen.AddComponent<characterManager>();
 			var select = screen.AddComponent<characterSelection>();
-			select.topBar = TopBar();
+			select.topBar = Play.TopBar.Prefab();
 			select.buySound = Make.Clip("buy");
 			select.selectSound = Make.Clip("select");
 			select.buyParticle = Engine.MakeAsset(Make.Object("BuyParticle", null, typeof(ParticleSystem), typeof(autoDestroy)));
@@ -102,21 +102,6 @@ namespace Play
 			json.idCharacter = Make.Input("IdCharacter", features);
 			json.level = Make.Input("Level", features);
 			Make.Button("BtnSaveJson", features, json, "saveJson", label: "Save features");
-		}
-
-		/// <summary>The top bar prefab: name, level, trophies, gems and coins, and Back to the main menu.</summary>
-		static GameObject TopBar()
-		{
-			var bar = Make.Panel("TopBar", null);
-			var top = bar.gameObject.AddComponent<topBarManager>();
-			top.userNameTXT = Make.Text("TopName", bar);
-			top.userLevelTXT = Make.Text("TopLevel", bar);
-			top.userBarLevel = Make.Slider("TopLevelBar", bar);
-			top.trophCurrLevelTXT = Make.Text("TopTrophies", bar);
-			top.hardCurrencyTXT = Make.Text("TopGems", bar);
-			top.softCurrencyTXT = Make.Text("TopCoins", bar);
-			top.backBtn = Make.Button("BtnBack", bar, label: "Back");
-			return Engine.MakeAsset(bar.gameObject);
 		}
 
 		static EventTrigger.Entry Trigger(EventTriggerType kind, Object target, string method)

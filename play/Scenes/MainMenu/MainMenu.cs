@@ -33,6 +33,8 @@ namespace Play
 			BuildAccount();
 			BuildMenu();
 			BuildChests();
+			BuildShop();
+			BuildStats();
 		}
 	}
 }
