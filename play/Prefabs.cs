@@ -31,8 +31,9 @@ namespace Play
 			var build = Builders.FirstOrDefault(b => path.StartsWith(b.Key, StringComparison.Ordinal)).Value;
 			if (build == null) return null;
 			GameObject prefab = null;
-			Engine.Build(() => prefab = build(path));
-			return prefab == null ? null : Engine.MakeAsset(prefab);
+			// made an asset inside the build, so the end of the build does not wake it as a scene object
+			Engine.Build(() => { prefab = build(path); if (prefab != null) Engine.MakeAsset(prefab); });
+			return prefab;
 		}
 	}
 }

@@ -212,7 +212,7 @@ namespace UnityEngine
 		static void CallAll(string name)
 		{
 			foreach (var b in behaviours.ToArray())
-				if (!b.destroyed && b.started && b.isActiveAndEnabled) Send(b, name);
+				if (!b.destroyed && !b.dying && !b.go.dying && b.started && b.isActiveAndEnabled) Send(b, name);
 		}
 
 		static void RunStarts()
@@ -327,7 +327,12 @@ namespace UnityEngine
 		}
 
 		// ---- destroy ----
-		internal static void ScheduleDestroy(Object obj, float t) => destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+		/// <summary>Destroy at the end of the frame (or after t); a script destroyed now gets no more update messages this frame.</summary>
+		internal static void ScheduleDestroy(Object obj, float t)
+		{
+			if (t <= 0) obj.dying = true;
+			destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+		}
 
 		static void RunDestroys()
 		{

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int nextId;
-		[NonSerialized] internal bool destroyed;
+		[NonSerialized] internal bool destroyed, dying;
 		[NonSerialized] readonly int instanceId = ++nextId;
 		[NonSerialized] string objectName = "";
 
