@@ -272,7 +272,8 @@ public class GUIManagerCampaign : MonoBehaviour
 
 		if (touchesTotalTXT != null) 
 		{
-			touchesTotalTXT.text = touchesTotal.ToString ();
+			GUIPlayerCampaign _gpc = FindObjectOfType<GUIPlayerCampaign> ();
+			touchesTotalTXT.text = (_gpc != null ? _gpc.touchesTotal : touchesTotal).ToString ();
 		}
 	}
 
