@@ -71,6 +71,7 @@ namespace Play
 				case "click": { var p = rest.Split(' ', 2); Click(p[0], p.Length > 1 ? p[1] : null); break; }
 				case "type": { var p = rest.Split(' ', 2); Type(p[0], p.Length > 1 ? p[1] : ""); break; }
 				case "show": output.Write(Show()); break;
+				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
 			}
@@ -100,6 +101,14 @@ namespace Play
 
 		static T Find<T>(string name) where T : Component =>
 			Engine.SceneObjects().Where(g => g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null);
+
+		/// <summary>The app goes to the background for a number of seconds of wall clock: paused, no frames, resumed.</summary>
+		public void Pause(float seconds)
+		{
+			Engine.SendToAll("OnApplicationPause", true);
+			Thread.Sleep((int)(seconds * 1000));
+			Engine.SendToAll("OnApplicationPause", false);
+		}
 
 		/// <summary>The scene's name and every active Text that says something (and IMGUI label) as "name: text".</summary>
 		public string Show()

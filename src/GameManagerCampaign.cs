@@ -760,10 +760,12 @@ public class GameManagerCampaign : MonoBehaviour
 
         if (pauseStatus) {
             // Pausing the app sets the time scale to 0, which stops WaitForSeconds-based
-            // coroutines; the Stopwatch keeps counting real time.
+            // coroutines, and stops the race clock.
             Time.timeScale = 0;
+            timer.Stop();
         } else {
             Time.timeScale = 1;
+            if (PlayerPrefs.GetString("gameState") == "start") timer.Start();
         }
     }
 

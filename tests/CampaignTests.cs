@@ -200,6 +200,30 @@ namespace Tests
 		}
 
 		[Fact]
+		public void SoundTurnsOffAndOnThePauseStopsTheClockRetryRunsAgainAndHomeLeaves()
+		{
+			using var game = SignedIn();
+			Race(game, "thumby", 1);
+			game.Run(ToGo + "click BtnSfx");
+			var sound = GameObject.Find("GameManager").GetComponent<AudioSource>();
+			Assert.Equal(0, PlayerPrefs.GetInt("sfxOn"));
+			Assert.Equal(0f, sound.volume);
+			game.Run("click BtnSfx");
+			Assert.Equal(1, PlayerPrefs.GetInt("sfxOn"));
+			Assert.Equal(1f, sound.volume);
+
+			var timer = GameObject.Find("GameManager").GetComponent<GameManagerCampaign>().timer;
+			long before = timer.ElapsedMilliseconds;
+			game.Run("pause 1\nwait 0.1");
+			Assert.InRange(timer.ElapsedMilliseconds - before, 0, 500);
+			Assert.Equal(1f, Time.timeScale);
+
+			game.Run(Win + "click BtnRetry\nwait 0.1");
+			Assert.Contains("CountdownTXT: 3", game.Run(ToGo.Replace("3.5", "0.5") + "show"));
+			Assert.Contains("scene: SceneMainMenu_07", game.Run("click BtnHome\nwait 0.1\nshow"));
+		}
+
+		[Fact]
 		public void AWinIsSharedOnFacebookAndTimeRunsAgainAfterTheAnswer()
 		{
 			using var game = new TestGame();
