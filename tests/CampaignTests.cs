@@ -134,6 +134,7 @@ namespace Tests
 			Assert.Equal("thumbyImg", GameObject.Find("OpponentPicture").GetComponent<Image>().sprite.name);
 			Assert.True(PlayerPrefs.GetFloat("playerScore") > PlayerPrefs.GetFloat("opponentTime"));
 			Assert.DoesNotContain("BtnNextText", shown);
+			Assert.Null(GameObject.Find("Fireworks"));
 			Assert.Contains("BtnRetryText", shown);
 		}
 	
@@ -146,6 +147,7 @@ namespace Tests
 			string shown = game.Run(ToGo + Win + "show");
 			Assert.Contains("MsgTrophy: +10 Trophies", shown);
 			Assert.Contains("MsgCoins: +100 Coins", shown);
+			Assert.NotNull(GameObject.Find("Fireworks"));
 			var account = PlayFabServer.FindByUsername("runner1");
 			Assert.Equal("10", account.Data["Trophies"].Value);
 			Assert.Equal(1100, account.Currency["SC"]);
@@ -185,6 +187,7 @@ namespace Tests
 			Assert.Equal(2, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
 			Assert.Equal("pinky", Runner("Opponent").name);
 
+			// the last opponent, as the menu's fourth button starts it
 			Race(game, "toe", 4);
 			string shown = game.Run(ToGo + Win + "wait 4\nshow");
 			Assert.Contains("MsgMedal: Gold Medal !!", shown);
