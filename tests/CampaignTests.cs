@@ -20,32 +20,19 @@ namespace Tests
 			return game;
 		}
 
-		/// <summary>A guest: the prefs the guest entry sets; at the next start the menu loads the guest file and signs in as the guest.</summary>
+		/// <summary>A guest, through the menu's guest entry.</summary>
 		static TestGame Guest()
 		{
 			var game = new TestGame();
-			game.Run("wait 2");
-			PlayerPrefs.SetInt("guestLogin", 1);
-			PlayerPrefs.SetString("guestName", "Guest7");
-			game.Restart();
-			game.Run("wait 5");
+			game.Run(GuestTests.PlayAsGuest);
 			return game;
 		}
 
-		/// <summary>
-		/// What the main menu's event button does, PanelManager.callScene("Event1Campaign,opp"), with the character
-		/// the menu's characterMain sets (A01): the mode flags, the opponent and its number, then the scene.
-		/// </summary>
-		static void Race(TestGame game, string opp, int id)
+		/// <summary>The main menu's event 1 button for that opponent (PanelManager.callScene("Event1Campaign,opp")), from the main menu.</summary>
+		static void Race(TestGame game, string opp)
 		{
-			Ixrario.PlayerPrefs.SetStringACT("multiplayerCharacter", "A01");
-			GameVariables.currentCharacterKey = "A01";
-			Ixrario.PlayerPrefs.SetBoolACT("isMultiplayerMode", false);
-			Ixrario.PlayerPrefs.SetBoolACT("isLanMode", false);
-			Ixrario.PlayerPrefs.SetStringACT("currentOpponent", opp);
-			Ixrario.PlayerPrefs.SetIntACT("currOppID", id);
-			SceneManager.LoadScene("SceneEvent1Campaign");
-			game.Run("wait 0.1");
+			int button = System.Array.IndexOf(Play.MainMenu.Opponents[0], opp) + 1;
+			game.Run("click BtnPlay\nclick BtnCampaign\nclick BtnEvent1\nclick BtnPreEvent1\nclick BtnEvent1Opp" + button + "\nwait 0.6");
 		}
 
 		/// <summary>Skips the camera's fly-in and waits for Go!.</summary>
@@ -61,7 +48,7 @@ namespace Tests
 		public void CameraFliesInThenCountsDownThreeTwoOneGoAndSkipCutsTheFlyIn()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			var camera = GameObject.FindGameObjectWithTag("MainCamera").transform;
 			game.Run("wait 0.6");
 			Assert.Equal(60f, camera.position.x, 2);
@@ -73,7 +60,8 @@ namespace Tests
 			Assert.Contains("CountdownTXT: 1", game.Run("wait 1\nshow"));
 			Assert.Contains("CountdownTXT: Go!", game.Run("wait 0.8\nshow"));
 
-			Race(game, "thumby", 1);
+			game.Run("click BtnHome\nwait 0.1");
+			Race(game, "thumby");
 			camera = GameObject.FindGameObjectWithTag("MainCamera").transform;
 			game.Run("wait 1.2\nclick BtnSkip");
 			Assert.Equal(4.33f, camera.position.x, 2);
@@ -84,7 +72,7 @@ namespace Tests
 		public void ATapBeforeGoIsAFaultAndTheCountdownStartsAgain()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run("wait 1.2\nclick BtnSkip\nwait 1.5");
 			Assert.Contains("CountdownTXT: 2", game.Run("show"));
 			Assert.Contains("CountdownTXT: Fault!", game.Run("click BtnRun\nwait 1\nshow"));
@@ -97,7 +85,7 @@ namespace Tests
 		public void TapsSpeedTheRunnerUpToItsCapItSlowsWithoutThemAndBothRunnersCrossTheLine()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run(ToGo + Taps(60, 0.02f));
 			var player = Runner("Player").GetComponent<Rigidbody>();
 			Assert.InRange(player.velocity.x, 8.5f, 9.5f);
@@ -120,7 +108,7 @@ namespace Tests
 		public void TheResultShowsAfterTheReplayWithTimesNamesPictureTapsAndNoNextOnALoss()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			string shown = game.Run(ToGo + Taps(20, 0.98f) + "wait 0.5\nshow");
 			int taps = 20 - shown.Split("no active button BtnRun").Length + 1;
 			Assert.Contains("label: REPLAY >>", shown);
@@ -143,7 +131,7 @@ namespace Tests
 		public void AFirstWinSavesTrophiesCoinsAndRecordOnTheServerAndASecondWinGivesNoPrize()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			string shown = game.Run(ToGo + Win + "show");
 			Assert.Contains("MsgTrophy: +10 Trophies", shown);
 			Assert.Contains("MsgCoins: +100 Coins", shown);
@@ -167,7 +155,7 @@ namespace Tests
 		public void AGuestsFirstWinIsSavedInTheGuestFile()
 		{
 			using var game = Guest();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			string shown = game.Run(ToGo + Win + "show");
 			Assert.Contains("MsgTrophy: +10 Trophies", shown);
 			Assert.Contains("MsgCoins: +100 Coins", shown);
@@ -182,13 +170,15 @@ namespace Tests
 		public void NextBringsTheNextOpponentAndAfterTheLastThePodiumWhoseNextEventIsTheHurdles()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run(ToGo + Win + "click BtnNext\nwait 0.1");
 			Assert.Equal(2, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
 			Assert.Equal("pinky", Runner("Opponent").name);
 
-			// the last opponent, as the menu's fourth button starts it
-			Race(game, "toe", 4);
+			// the last opponent, once yubi is beaten
+			GameVariables.oppDefeated[2] = "1";
+			game.Run("click BtnHome\nwait 0.1");
+			Race(game, "toe");
 			string shown = game.Run(ToGo + Win + "wait 4\nshow");
 			Assert.Contains("MsgMedal: Gold Medal !!", shown);
 			shown = game.Run("click BtnNext\nshow");
@@ -206,7 +196,7 @@ namespace Tests
 		public void SoundTurnsOffAndOnThePauseStopsTheClockRetryRunsAgainAndHomeLeaves()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run(ToGo + "click BtnSfx");
 			var sound = GameObject.Find("GameManager").GetComponent<AudioSource>();
 			Assert.Equal(0, PlayerPrefs.GetInt("sfxOn"));
@@ -231,7 +221,7 @@ namespace Tests
 		{
 			using var game = new TestGame();
 			game.Run("wait 2\nclick BtnLoginFB\nwait 5");
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run(ToGo + Win);
 			string shown = game.Run("click BtnShareFB");
 			Assert.Contains("[FB.FeedShare] I ran 100 Metres Dash in " + PlayerPrefs.GetFloat("playerScore").ToString("##.000") + " seconds!!", shown);
@@ -243,7 +233,7 @@ namespace Tests
 		public void ARaceLeftRunningPast99SecondsGoesBackToTheMainMenu()
 		{
 			using var game = SignedIn();
-			Race(game, "thumby", 1);
+			Race(game, "thumby");
 			game.Run(ToGo);
 			// 99 s of wall clock pass: the race's stopwatch is moved on by that much
 			var timer = GameObject.Find("GameManager").GetComponent<GameManagerCampaign>().timer;

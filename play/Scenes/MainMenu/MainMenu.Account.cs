@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Play
 {
 	/// <summary>The account canvas: the "account" object with MyPlayFabManager and its companions, the sign-in panels and the header they fill.</summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		public const string TitleId = "5A3F";
 

@@ -8,7 +8,7 @@ namespace Play
 	/// (suffixed with the chest's number, which its button's parent ends in), the prize reveal (prizeGui), the
 	/// pay-to-open question and the not-enough message.
 	/// </summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		static void BuildChests()
 		{

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 namespace Play
 {
 	/// <summary>The menu panels PanelManager opens, the buttons that route to every mode, sound, the chosen character and the free-coins ad.</summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		public const string TrainingScene = "SceneTraining";
 		public const string LanLobbyScene = "LobbyLan";

@@ -8,7 +8,7 @@ namespace Play
 	/// item), the gems tab (packs for money), the confirm and message panels, and "_UnityIAPs" with Purchaser.
 	/// The shop's balances are the header's.
 	/// </summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		static void BuildShop()
 		{

@@ -9,7 +9,7 @@ namespace Play
 	/// columns and leaderBoard's playerRecord rows in a ScrollRect. Each event button (btnEvent1..5, the name the
 	/// lists read the event from) shows the event in both.
 	/// </summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		static readonly string[] EventNames = { "100 m", "110 m hurdles", "400 m", "100 m swimming", "400 m hurdles" };
 

@@ -8,7 +8,7 @@ namespace Play
 	/// (MainMenu.Account.cs), and the screens reached from the panels. "Canvas" is the menu's UI root, with
 	/// PanelManager and MyPlayFabTransac on it; each menu panel has an Animator that PanelManager opens and closes.
 	/// </summary>
-	static partial class MainMenu
+	public static partial class MainMenu
 	{
 		static RectTransform canvas, header, accountCanvas;
 		static GameObject account;
