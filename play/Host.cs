@@ -71,6 +71,7 @@ namespace Play
 				case "click": { var p = rest.Split(' ', 2); Click(p[0], p.Length > 1 ? p[1] : null); break; }
 				case "type": { var p = rest.Split(' ', 2); Type(p[0], p.Length > 1 ? p[1] : ""); break; }
 				case "show": output.Write(Show()); break;
+				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
 			}

@@ -32,6 +32,7 @@ namespace Play
 			BuildPanels();
 			BuildAccount();
 			BuildMenu();
+			BuildFriends();
 		}
 	}
 }
