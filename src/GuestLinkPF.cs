@@ -324,7 +324,7 @@ public class GuestLinkPF : MonoBehaviour
         }
         else
         {
-            CustomEvents.AN_FBLinkEvent("USER LINK REGISTRATION - Guest linked to Facebook", GameVariables.playerIdKey, mpfm_script.FBaToken);
+            CustomEvents.AN_FBLinkEvent("USER LINK REGISTRATION - Guest linked to Facebook", mpfm_script.playerID, mpfm_script.FBaToken);
         }
        
     }

@@ -492,7 +492,7 @@ public class PanelManager : MonoBehaviour
         {
 			// Reads the selected button to decide whether to open the Facebook login variant.
 			string parentName = EventSystem.current.currentSelectedGameObject.name;
-			AccountPanels pnls = accountCanvas.GetComponentInChildren<AccountPanels>();
+			AccountPanels pnls = accountCanvas.GetComponentInChildren<AccountPanels>(true);
 			if (pnls != null) {
 				if (parentName.ToLower().Contains("facebook"))
 					pnls.openLoginPanel ("FB");

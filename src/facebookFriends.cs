@@ -155,6 +155,11 @@ public class facebookFriends : MonoBehaviour
                         friendTrophies[arrayIndex] = "-1";
                         arrayIndex++;
                         nextFriend = true;
+                        if (arrayIndex >= friendName.Length)
+                        {
+                            this.StopCoroutine("checkConnection");
+                            sortAndShow();
+                        }
                     }
                     else
                     {
@@ -255,7 +260,7 @@ public class facebookFriends : MonoBehaviour
         {
             if (registerPanel != null)
             {
-                registerPanel regPanel_av = registerPanel.GetComponentInChildren<registerPanel>();
+                registerPanel regPanel_av = registerPanel.GetComponentInChildren<registerPanel>(true);
                 if(regPanel_av != null) regPanel_av.setGUI("facebook");
                 registerPanel.gameObject.SetActive(true);
             }
@@ -445,7 +450,7 @@ public class facebookFriends : MonoBehaviour
     IEnumerator checkConnection()
     {
         // Restarted on every load; connectionOk is only cleared here, so the loop ends by timeout
-        // or when GetUserDataCallBack stops it.
+        // or when the last friend is read.
         connectionTime = 0;
         connectionOk = false;
 

@@ -12,7 +12,7 @@ namespace Tests
 		static string Text(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 
 		// A guest who has played before: the guest file holds some progress.
-		static void GuestWithProgress(TestGame game)
+		internal static void GuestWithProgress(TestGame game)
 		{
 			game.Run(PlayAsGuest);
 			DBmanager.savedData.softCurrency = 2500;
