@@ -73,6 +73,7 @@ namespace Play
 				case "drag": { var p = rest.Split(' '); Drag(p[0], Number(p, 1), Number(p, 2)); break; }
 				case "show": output.Write(Show()); break;
 				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
 			}

@@ -35,6 +35,7 @@ namespace Play
 			BuildChests();
 			BuildShop();
 			BuildStats();
+			BuildFriends();
 		}
 	}
 }
