@@ -34,10 +34,12 @@ namespace Tests
 			string late = game.Run("click BtnEvent1Opp2\nwait 1");
 			Assert.DoesNotContain("SceneEvent1Campaign", late);
 			Assert.Null(Find("LoadingPanel"));
-			string first = game.Run("click BtnEvent1Opp1\nwait 1");
+			game.Run("click BtnEvent1Opp1\nwait 0.4");
 			Assert.Equal("thumby", Ixrario.PlayerPrefs.GetStringACT("currentOpponent"));
 			Assert.Equal(1, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
-			Assert.Contains("SceneEvent1Campaign", first);
+			Assert.Equal("SceneMainMenu_07", UnityEngine.Engine.ActiveScene);
+			game.Run("wait 0.2");
+			Assert.Equal("SceneEvent1Campaign", UnityEngine.Engine.ActiveScene);
 		}
 
 		[Fact]
