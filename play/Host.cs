@@ -41,7 +41,8 @@ namespace Play
 		bool stopped;
 		public bool Stopped => stopped || Engine.QuitRequested;
 
-		public void Start() => Engine.LoadScene("SceneIntro");
+		/// <summary>Starts the game at SceneIntro, or at a scene the game has no way to (the test scenes).</summary>
+		public void Start(string scene = "SceneIntro") => Engine.LoadScene(scene);
 
 		/// <summary>Runs the loop for a number of seconds of game time.</summary>
 		public void Wait(float seconds)
@@ -71,6 +72,7 @@ namespace Play
 				case "click": { var p = rest.Split(' ', 2); Click(p[0], p.Length > 1 ? p[1] : null); break; }
 				case "type": { var p = rest.Split(' ', 2); Type(p[0], p.Length > 1 ? p[1] : ""); break; }
 				case "drag": { var p = rest.Split(' '); Drag(p[0], Number(p, 1), Number(p, 2)); break; }
+				case "key": { var p = rest.Split(' '); Input.axes[p[0]] = Number(p, 1); break; }
 				case "show": output.Write(Show()); break;
 				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
@@ -79,9 +81,11 @@ namespace Play
 			}
 		}
 
-		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given).</summary>
+		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given). A toggle flips.</summary>
 		public bool Click(string name, string arg = null)
 		{
+			var toggle = Find<Toggle>(name);
+			if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; Engine.Frame(FrameTime); return true; }
 			var button = Find<Button>(name);
 			if (button == null) { output.WriteLine("? no active button " + name); return false; }
 			if (!button.interactable) { output.WriteLine("? button " + name + " is not interactable"); return false; }
@@ -105,7 +109,8 @@ namespace Play
 
 		/// <summary>
 		/// Drags across the active object of that name by (dx, dy), a frame apart: its EventTrigger gets BeginDrag,
-		/// Drag and EndDrag, and a ScrollRect on it moves its content along the axes it scrolls.
+		/// Drag and EndDrag, a ScrollRect on it moves its content along the axes it scrolls, and a Slider's handle
+		/// moves by dx over the slider's width.
 		/// </summary>
 		public bool Drag(string name, float dx, float dy)
 		{
@@ -113,10 +118,12 @@ namespace Play
 			if (g == null) { output.WriteLine("? no active object " + name); return false; }
 			var trigger = g.GetComponent<EventTrigger>();
 			var scroll = g.GetComponent<ScrollRect>();
+			var slider = g.GetComponent<Slider>();
 			var data = new PointerEventData(EventSystem.current) { delta = new Vector2(dx, dy) };
 			if (trigger != null) trigger.Raise(EventTriggerType.BeginDrag, data);
 			if (scroll != null && scroll.content != null)
 				scroll.content.anchoredPosition += new Vector2(scroll.horizontal ? dx : 0, scroll.vertical ? dy : 0);
+			if (slider != null && slider.interactable) slider.normalizedValue += dx / ((RectTransform)g.transform).sizeDelta.x;
 			if (trigger != null) trigger.Raise(EventTriggerType.Drag, data);
 			Engine.Frame(FrameTime);
 			if (trigger != null) trigger.Raise(EventTriggerType.EndDrag, data);

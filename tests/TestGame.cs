@@ -8,19 +8,19 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>A run of the game through play/'s host, unpaced, on a fresh data folder.</summary>
+	/// <summary>A run of the game through play/'s host, unpaced, on a fresh data folder, from SceneIntro or a test scene.</summary>
 	public sealed class TestGame : IDisposable
 	{
 		public readonly string DataPath;
 		public readonly StringWriter Output = new StringWriter();
 		public Host Host { get; private set; }
 
-		public TestGame(string dataPath = null)
+		public TestGame(string dataPath = null, string scene = "SceneIntro")
 		{
 			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Host = new Host(DataPath, Output);
-			Host.Start();
+			Host.Start(scene);
 		}
 
 		/// <summary>Runs player commands, one a line, and gives what the game printed meanwhile.</summary>
