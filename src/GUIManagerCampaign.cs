@@ -317,7 +317,7 @@ public class GUIManagerCampaign : MonoBehaviour
 			//--setup the next button
 			if (btnNext != null) 
 			{
-				Text buttonText = btnNext.GetComponentInChildren<Text> () as Text;
+				Text buttonText = btnNext.GetComponentInChildren<Text> (true) as Text;
 				if (buttonText != null) 
 				{
 					//--if the attempt was a success
@@ -353,6 +353,12 @@ public class GUIManagerCampaign : MonoBehaviour
 			if (transitionHeightGUI != null) 
 			{
 				transitionHeightGUI.gameObject.SetActive (true);
+			}
+
+			//--a cleared height opens the next one
+			if (PlayerPrefs.GetBool ("playerWin") && _gm != null) 
+			{
+				_gm.nextHeight ();
 			}
 		} 
 		else 

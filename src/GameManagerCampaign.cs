@@ -327,6 +327,8 @@ public class GameManagerCampaign : MonoBehaviour
 
         //Dos countdown
         if (SceneManager.GetActiveScene().name.Contains("High Jump")) {
+            // The high jump has no countdown, so its controls are shown here.
+            if (gpc_script != null) gpc_script.showControls();
             StartCoroutine(hideCountdown());
         } else {
             StartCoroutine(doCountdown());
@@ -805,10 +807,13 @@ public class GameManagerCampaign : MonoBehaviour
                 return;
             }
 
-            // 9999 means no score yet, so any other value means the player has finished.
-            if (PlayerPrefs.GetFloat("playerScore") != 9999)
+            // 9999 means no score yet, so any other value means the player has landed; the
+            // attempt's result shows once.
+            if (PlayerPrefs.GetFloat("playerScore") != 9999 && playerArrived == false)
             {
+                playerArrived = true;
                 PlayerPrefs.SetString("gameState", "end");
+                if (gmc_script != null) gmc_script.eventTransition(5);
             }
 
         } else {

@@ -9,6 +9,19 @@ public class HeightsManager : MonoBehaviour {
 	private int buttonsTotal = 25;
 
 	void Awake () {
+		// Until heights are stored, the buttons' own labels are the heights: the first one open,
+		// the others locked.
+		if (!Ixrario.PlayerPrefs.HasKey("heights")) {
+			string[] labels = new string[heightButtons.Length];
+			string[] states = new string[heightButtons.Length];
+			for(var i = 0; i < heightButtons.Length; i++) {
+				labels[i] = heightButtons[i].GetComponentInChildren<Text>().text;
+				states[i] = i == 0 ? "r" : "b";
+			}
+			Ixrario.PlayerPrefs.SetStringArray("heights", labels, ",");
+			Ixrario.PlayerPrefs.SetStringArray("heightsState", states, ",");
+		}
+
 		// Button i shows height i; more stored heights than buttons would overrun the array.
 		string[] heights = Ixrario.PlayerPrefs.GetStringArray("heights", ",");
 		for(var i = 0; i < heights.Length; i++) {

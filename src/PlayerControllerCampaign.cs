@@ -574,10 +574,11 @@ public class PlayerControllerCampaign : MonoBehaviour {
 	//JUMP CONTROLLER
 	//
 	IEnumerator makeJump() {
-		// The collider is reshaped half a second after take-off, letting the jump animation lift
-		// the body first.
+		// Half a second after the jump is pressed the collider is reshaped and the body pushed up
+		// (and back), harder the faster the run-up.
 		yield return new WaitForSeconds( 0.5f );
 		changeCollider( 3.6f, true );
+		_rb.AddForce( new Vector3( -0.9f, 1.25f, 0 ) * ( _rb.velocity.magnitude * 0.65f ), ForceMode.Impulse );
 	}
 	IEnumerator makeFall() {
 		CapsuleCollider coll = transform.GetComponent<CapsuleCollider>();
@@ -918,6 +919,22 @@ public class PlayerControllerCampaign : MonoBehaviour {
 			// Disabling the hurdle's collider keeps the same hurdle from being hit again.
 			coll.collider.enabled = false;
 		}   //hurdle
+
+		//High Jump: a knocked bar is a fault, and the landing on the mat ends the attempt
+		if ( SceneManager.GetActiveScene().name.Contains( "High Jump" ) ) {
+			if ( coll.gameObject.name == "horizontalBar" ) {
+				coll.gameObject.GetComponent<HorizontalBar>().releaseBar();
+				Ixrario.PlayerPrefs.SetBool( "fault", true );
+			}
+
+			if ( coll.gameObject.name == "colchoneta" && !_gm.finished ) {
+				_anim.SetBool( "fallHigh", true );
+				_gm.finished = true;
+				heWon = !Ixrario.PlayerPrefs.GetBool( "fault" );
+				Ixrario.PlayerPrefs.SetBool( "playerWin", heWon );
+				PlayerPrefs.SetFloat( "playerScore", 1111 );
+			}
+		}
 
 		if ( coll.gameObject.name.Contains( "piso" ) ) {
 			if ( shadowTRN != null ) {

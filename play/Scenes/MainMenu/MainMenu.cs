@@ -36,6 +36,7 @@ namespace Play
 			BuildShop();
 			BuildStats();
 			BuildFriends();
+			BuildHighJump();
 		}
 	}
 }

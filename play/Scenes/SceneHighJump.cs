@@ -1,0 +1,49 @@
+using UnityEngine;
+
+namespace Play
+{
+	/// <summary>
+	/// SceneEvent-05-(High Jump), reached from the main menu's heights (HeightsManager.callScene): the common race
+	/// scene without its replay, the runway ("piso") with the take-off zone between the "inZone" and "outZone"
+	/// triggers, the bar ("horizontalBar", HorizontalBar, raised by the referee to the chosen height) and the mat
+	/// ("colchoneta") behind it; the height and attempt texts, and the result panel with the three attempt marks.
+	/// </summary>
+	static class SceneHighJump
+	{
+		[Scene("SceneEvent-05-(High Jump)")]
+		static void Build()
+		{
+			var manager = CampaignRace.Build(new Vector3(40, 10, -25), new Vector3(15, 5, -12), new Vector3(4.33f, 1.65f, -5.4f));
+			manager.replay = false;
+			var gui = manager._GUI.GetComponent<GUIManagerCampaign>();
+			var canvas = gui.transform;
+			manager.heightTXT = Make.Text("HeightTXT", canvas);
+			manager.attemptTXT = Make.Text("AttemptTXT", canvas);
+
+			var result = gui.transitionHeightGUI = Make.Panel("TransitionHeightPanel", canvas, false);
+			gui.marks = new[] { Make.Image("Mark1", result), Make.Image("Mark2", result), Make.Image("Mark3", result) };
+			gui.heightTXT = Make.Text("HeightResult", result);
+			gui.btnNext = Make.Button("BtnNextHeight", result, gui, "buttonRetry", label: "Next").GetComponent<RectTransform>();
+			Make.Button("BtnHomeHeight", result, gui, "buttonHome", label: "Home");
+
+			Box("piso", new Vector3(25, -0.5f, 0), new Vector3(80, 1, 20), false);
+			Box("inZone", new Vector3(20.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
+			Box("outZone", new Vector3(25.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
+			var bar = Box("horizontalBar", new Vector3(28, 1, 0), new Vector3(0.05f, 0.05f, 4), false);
+			var body = bar.AddComponent<Rigidbody>();
+			body.useGravity = false;
+			body.constraints = RigidbodyConstraints.FreezeAll;
+			bar.AddComponent<HorizontalBar>();
+			Box("colchoneta", new Vector3(32.3f, 0.3f, 0), new Vector3(8, 0.6f, 6), false);
+		}
+
+		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
+		{
+			var g = Make.Object(name, null, typeof(BoxCollider));
+			g.transform.position = center;
+			g.GetComponent<BoxCollider>().size = size;
+			g.GetComponent<BoxCollider>().isTrigger = trigger;
+			return g;
+		}
+	}
+}
