@@ -7,7 +7,7 @@ public class CameraController : MonoBehaviour
 {
     private GameObject player;
     private GameManagerCampaign _gm;
-    private GUIManager _guiManager;
+    private GUIManager1 _guiManager;
     private float diffPos;
     
     [HideInInspector]
@@ -40,7 +40,7 @@ public class CameraController : MonoBehaviour
         if (targetGUI != null)
         {
             //Campaign
-            _guiManager = targetGUI.GetComponent<GUIManager>();
+            _guiManager = targetGUI.GetComponent<GUIManager1>();
         }        
 
         //Move to the Endless start point

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 /// callbacks.
 /// </summary>
 public class GUIManager1 : MonoBehaviour {
-    PlayerController _pc;
+    PlayerController1 _pc;
     GameManager _gm;
     [HideInInspector]
     public GameObject player;
@@ -48,7 +48,7 @@ public class GUIManager1 : MonoBehaviour {
 
     public void setPlayer() {
         if(player != null) {
-            _pc = (PlayerController) player.GetComponent("PlayerController");
+            _pc = (PlayerController1) player.GetComponent("PlayerController1");
         }
     }
 
@@ -61,7 +61,7 @@ public class GUIManager1 : MonoBehaviour {
             player = GameObject.FindGameObjectWithTag("Player");
         }
         if(player != null) {
-            _pc = (PlayerController) player.GetComponent("PlayerController");
+            _pc = (PlayerController1) player.GetComponent("PlayerController1");
         }
         gm = GameObject.FindGameObjectWithTag("Recorder");
         if(gm != null) {
@@ -259,7 +259,7 @@ public class GUIManager1 : MonoBehaviour {
                 _pc.jumpAnim();
             break;
             case "home":
-                SceneManager.LoadScene("SceneMainMenu");
+                SceneManager.LoadScene(GameVariables.sceneMainMenuKey);
             break;
             case "skipReplay":
                 if(_rc != null) {
@@ -293,7 +293,7 @@ public class GUIManager1 : MonoBehaviour {
     }
 
     public void buttonHome() {
-        SceneManager.LoadScene("SceneMainMenu");
+        SceneManager.LoadScene(GameVariables.sceneMainMenuKey);
     }
     #endregion
 

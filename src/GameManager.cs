@@ -86,7 +86,7 @@ public class GameManager : NetworkBehaviour
 		StartCoroutine(GameLoop());
 		StartCoroutine(showCountdown());
 
-		PlayerPrefs.SetString ("gameState", "start");
+		PlayerPrefs.SetString ("gameState", "init");
 	}
 
 	public static void AddRunner(GameObject runner, GameObject renderers, string name, string localID) {
@@ -407,6 +407,7 @@ public class GameManager : NetworkBehaviour
 			return;
 		} else {			
 			eventTime = eventTime + Time.deltaTime;
+			PlayerPrefs.SetFloat ("eventTime", eventTime);
 
 			if (timerTXT != null) {
 				timerTXT.text = eventTime.ToString("0.000");

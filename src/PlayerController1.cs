@@ -15,7 +15,7 @@ public class PlayerController1 : MonoBehaviour {
 	private AudioSource _as;
     private GameManager _gm;
     private StamineManager stamineMngr;
-    private GUIManager _guiManager;
+    private GUIManager1 _guiManager;
     private Transform shadowTRN;
 
 	private float speed;
@@ -57,7 +57,7 @@ public class PlayerController1 : MonoBehaviour {
         GameObject tmp02 = GameObject.Find("GUI");
         if(tmp02 != null)
         {
-            _guiManager = tmp02.GetComponent<GUIManager>();
+            _guiManager = tmp02.GetComponent<GUIManager1>();
         }
 
         // Stamina is only tracked in scenes whose name contains "400"; elsewhere stamineMngr stays
@@ -363,6 +363,7 @@ public class PlayerController1 : MonoBehaviour {
             if (!_gm.finished)
             {
                 _guiManager.hideControls();
+                _guiManager.eventTransition(5);
                 score = UnityEngine.PlayerPrefs.GetFloat("eventTime");
                 UnityEngine.PlayerPrefs.SetFloat("playerScore", score);
                 // A lower event time wins; an equal time counts as a loss.

@@ -1,6 +1,7 @@
 // Stand-in for the EZ Replay Manager package: records the positions and rotations of the objects given to it
 // while recording, plays them back on those objects (at a slower pace for a negative speed), and puts them back
-// when the replay ends, reporting its mode (LIVE, REPLAY) and action (RECORD, PLAY, STOPPED).
+// when the replay ends, reporting its mode (LIVE, REPLAY) and action (RECORD, PLAY, STOPPED). The package replays
+// clones of the objects, so while replaying their colliders are off: a replayed runner touches nothing.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -18,6 +19,7 @@ public class EZReplayManager : MonoBehaviour
 	ActionMode action = ActionMode.STOPPED;
 	List<Dictionary<GameObject, Pose>> frames = new List<Dictionary<GameObject, Pose>>();
 	Dictionary<GameObject, Pose> live;
+	List<Collider> colliders;
 	float position, pace = 1f;
 	bool exitOnFinish;
 
@@ -49,7 +51,12 @@ public class EZReplayManager : MonoBehaviour
 		exitOnFinish = exitOnFinished;
 		pace = speed < 0 ? 1f / -speed : speed == 0 ? 1f : speed;
 		position = backwards ? frames.Count - 1 : 0;
-		if (mode == ViewMode.LIVE) live = frames[0].Keys.Where(g => g != null).ToDictionary(g => g, g => new Pose { p = g.transform.position, r = g.transform.rotation });
+		if (mode == ViewMode.LIVE)
+		{
+			live = frames[0].Keys.Where(g => g != null).ToDictionary(g => g, g => new Pose { p = g.transform.position, r = g.transform.rotation });
+			colliders = live.Keys.SelectMany(g => g.GetComponentsInChildren<Collider>()).Where(c => c.enabled).ToList();
+			colliders.ForEach(c => c.enabled = false);
+		}
 		mode = ViewMode.REPLAY;
 		action = playImmediately ? ActionMode.PLAY : ActionMode.PAUSE;
 	}
@@ -58,7 +65,10 @@ public class EZReplayManager : MonoBehaviour
 	{
 		if (to == mode) return;
 		if (to == ViewMode.LIVE && live != null)
+		{
 			foreach (var p in live) if (p.Key != null) { p.Key.transform.position = p.Value.p; p.Key.transform.rotation = p.Value.r; }
+			colliders.ForEach(c => c.enabled = true);
+		}
 		mode = to;
 		if (to == ViewMode.LIVE) action = ActionMode.STOPPED;
 	}

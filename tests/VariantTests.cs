@@ -1,0 +1,65 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>The single-player runner variant (PlayerController1 with GUIManager1 and the networked GameManager), in its scenes.</summary>
+	public class VariantTests
+	{
+		/// <summary>Taps Run every frame up to x, pressing Jump 2.5 before each hurdle in the list.</summary>
+		static void Run(TestGame game, float to, params int[] jumps)
+		{
+			var runner = GameObject.FindGameObjectWithTag("Player").transform;
+			int next = 0;
+			for (int i = 0; i < 3000 && runner.position.x < to; i++)
+			{
+				bool jump = next < jumps.Length && runner.position.x > 13.72f + 9.14f * (jumps[next] - 1) - 2.5f;
+				game.Run(jump ? "click BtnJump" : "click BtnRun\nwait 0.02");
+				if (jump) next++;
+			}
+		}
+
+		static bool Knocked(int hurdle) => GameObject.Find("hurdle" + hurdle).GetComponent<Animator>().GetBool("doAnim");
+
+		[Fact]
+		public void AFalseStartIsAFaultTheRunnerJumpsTheHurdlesFinishesAndSeesTheTimesThenGoesHome()
+		{
+			using var game = new TestGame(scene: "SceneRunner110");
+			var opponent = GameObject.FindGameObjectWithTag("Opponent").transform;
+			Assert.Contains("CountdownTXT: 3", game.Run("wait 6.2\nshow"));
+			Assert.Contains("CountdownTXT: Fault!", game.Run("click BtnRun\nwait 1\nshow"));
+			Assert.Equal(0f, opponent.position.x);
+			Assert.Contains("CountdownTXT: Go!", game.Run("wait 4.1\nshow"));
+
+			Run(game, 112f, 1, 2, 3, 5, 6, 7, 8, 9, 10);
+			Assert.InRange(opponent.position.x, 90f, 110f);
+			Assert.True(Knocked(4));
+			Assert.False(Knocked(1) || Knocked(5) || Knocked(10));
+			Assert.Contains("BtnSkipReplayText", game.Run("wait 4\nshow"));
+			string shown = game.Run("click BtnSkipReplay\nwait 2\nshow");
+			Assert.DoesNotContain("REPLAY >>", shown);
+			float player = PlayerPrefs.GetFloat("playerScore"), opp = PlayerPrefs.GetFloat("opponentTime");
+			Assert.InRange(player, 10f, 20f);
+			Assert.Contains("PlayerTime: " + player.ToString("##.000"), shown);
+			Assert.Contains("OpponentName: THUMBY TIME:", shown);
+			Assert.True(opp > player);
+			Assert.Contains("BtnNextText", shown);
+			Assert.Contains("scene: SceneMainMenu_07", game.Run("click BtnHomeResult\nwait 0.1\nshow"));
+		}
+
+		[Fact]
+		public void FastRunningOver400DrainsTheStaminaAndItBlinksBelowAThird()
+		{
+			using var game = new TestGame(scene: "SceneRunner400");
+			game.Run("wait 9.6");
+			var bar = GameObject.Find("StamineBar").GetComponent<Image>();
+			Run(game, 150f);
+			Assert.InRange(bar.fillAmount, 0.3f, 0.8f);
+			Assert.False(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
+			Run(game, 250f);
+			Assert.InRange(bar.fillAmount, 0f, 0.3f);
+			Assert.True(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
+		}
+	}
+}
