@@ -104,8 +104,9 @@ namespace Play
 		static float Number(string[] words, int i) => words.Length > i ? float.Parse(words[i], CultureInfo.InvariantCulture) : 0f;
 
 		/// <summary>
-		/// Drags across the active object of that name by (dx, dy), a frame apart: its EventTrigger gets BeginDrag,
-		/// Drag and EndDrag, and a ScrollRect on it moves its content along the axes it scrolls.
+		/// Drags across the active object of that name by (dx, dy), a frame apart: the pointer (Input.mousePosition)
+		/// goes down on the object and moves by (dx, dy), its EventTrigger gets BeginDrag, Drag and EndDrag, and a
+		/// ScrollRect on it moves its content along the axes it scrolls.
 		/// </summary>
 		public bool Drag(string name, float dx, float dy)
 		{
@@ -113,8 +114,11 @@ namespace Play
 			if (g == null) { output.WriteLine("? no active object " + name); return false; }
 			var trigger = g.GetComponent<EventTrigger>();
 			var scroll = g.GetComponent<ScrollRect>();
-			var data = new PointerEventData(EventSystem.current) { delta = new Vector2(dx, dy) };
+			Vector2 from = g.transform.position;
+			var data = new PointerEventData(EventSystem.current) { pressPosition = from, position = from, delta = new Vector2(dx, dy) };
+			Input.mousePosition = from;
 			if (trigger != null) trigger.Raise(EventTriggerType.BeginDrag, data);
+			Input.mousePosition = data.position = from + data.delta;
 			if (scroll != null && scroll.content != null)
 				scroll.content.anchoredPosition += new Vector2(scroll.horizontal ? dx : 0, scroll.vertical ? dy : 0);
 			if (trigger != null) trigger.Raise(EventTriggerType.Drag, data);
