@@ -209,10 +209,14 @@ public class BlendshapesManager : MonoBehaviour {
 			_pinkyBS.tiredFaceBS = true;
 		}
 
-		// This block repeats the pinky check, so yubi and toe are never set to tired here.
-		if(_pinkyBS != null && !_pinkyBS.tiredFaceBS) {
-			_pinkyBS.cleanFaces();
-			_pinkyBS.tiredFaceBS = true;
+		if(_yubiBS != null && !_yubiBS.tiredFaceBS) {
+			_yubiBS.cleanFaces();
+			_yubiBS.tiredFaceBS = true;
+		}
+
+		if(_toeBS != null && !_toeBS.tiredFaceBS) {
+			_toeBS.cleanFaces();
+			_toeBS.tiredFaceBS = true;
 		}
 
 		if(_nailyBS != null && !_nailyBS.tiredFaceBS) {

@@ -859,7 +859,7 @@ public class GameManagerCampaign : MonoBehaviour
                     }
                 }
 
-                if (player_Ctrl != null && player_Ctrl.heWon && fireworksGO != null) fireworksGO.SetActive(true);
+                if ((player_Ctrl != null && player_Ctrl.heWon || player_CtrlSW != null && player_CtrlSW.heWon) && fireworksGO != null) fireworksGO.SetActive(true);
 
                 string eventResult = string.Empty;
                 if (playerWon) {
