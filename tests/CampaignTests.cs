@@ -13,7 +13,7 @@ namespace Tests
 	public class CampaignTests
 	{
 		/// <summary>A player signed up through the main menu's account canvas.</summary>
-		static TestGame SignedIn()
+		internal static TestGame SignedIn()
 		{
 			var game = new TestGame();
 			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField runner1\ntype EmailField runner1@example.com\ntype PassField secret123\nclick BtnCreate\nwait 5");

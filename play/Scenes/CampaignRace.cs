@@ -114,7 +114,7 @@ namespace Play
 			zone.AddComponent<Recorder>();
 		}
 
-		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
+		public static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
 		{
 			var g = Make.Object(name, null, typeof(BoxCollider));
 			g.transform.position = center;
