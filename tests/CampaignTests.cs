@@ -213,7 +213,10 @@ namespace Tests
 
 			game.Run(Win + "click BtnRetry\nwait 0.1");
 			Assert.Contains("CountdownTXT: 3", game.Run(ToGo.Replace("3.5", "0.5") + "show"));
-			Assert.Contains("scene: SceneMainMenu_07", game.Run("click BtnHome\nwait 0.1\nshow"));
+			string menu = game.Run("click BtnHome\nwait 2\nshow");
+			Assert.Contains("scene: SceneMainMenu_07", menu);
+			Assert.Contains("UserName: runner1", menu);
+			Assert.Contains("timerhour0: 03", menu);
 		}
 
 		[Fact]

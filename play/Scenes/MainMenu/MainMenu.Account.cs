@@ -127,7 +127,8 @@ namespace Play
 				}
 				typeof(MyPlayFabManager).GetField("candadosEvent" + e).SetValue(manager, locks);
 			}
-			Make.Fill(manager, "chestManagerGO");
+			manager.chestManagerGO = chestStrip.gameObject;
+			Make.Fill(manager);
 			Make.Fill(accountPanels);
 			Make.Fill(guestLink);
 		}

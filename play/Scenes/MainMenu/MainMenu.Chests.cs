@@ -10,11 +10,13 @@ namespace Play
 	/// </summary>
 	public static partial class MainMenu
 	{
+		static RectTransform chestStrip;
+
+		// Built before the account, so the chests' Start has found their parts when the sign-in starts them.
 		static void BuildChests()
 		{
-			var strip = Make.Panel("Chests", canvas);
+			var strip = chestStrip = Make.Panel("Chests", canvas);
 			var manager = strip.gameObject.AddComponent<chestManager>();
-			account.GetComponent<MyPlayFabManager>().chestManagerGO = strip.gameObject;
 			manager.blockPanel = Make.Panel("ChestBlock", strip);
 			manager.currencyIcon = new[] { Make.Sprite("coin"), Make.Sprite("gem") };
 			manager.chests = new RectTransform[3];

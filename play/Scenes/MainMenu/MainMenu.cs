@@ -30,9 +30,9 @@ namespace Play
 			panelManager = canvas.gameObject.AddComponent<PanelManager>();
 			header = Make.Panel("Header", canvas);
 			BuildPanels();
+			BuildChests();
 			BuildAccount();
 			BuildMenu();
-			BuildChests();
 			BuildShop();
 			BuildStats();
 			BuildFriends();
