@@ -43,17 +43,25 @@ namespace Play
 
 		public void Start() => Engine.LoadScene("SceneIntro");
 
-		/// <summary>Runs the loop for a number of seconds of game time.</summary>
+		readonly Stopwatch clock = Stopwatch.StartNew();
+		/// <summary>The wall-clock milliseconds the paced loop has run up to.</summary>
+		double played;
+
+		/// <summary>
+		/// Runs the loop for a number of seconds of game time. Paced, game time keeps up with the wall clock from
+		/// command to command; a pause longer than a few frames between commands (a player typing) is not made up.
+		/// </summary>
 		public void Wait(float seconds)
 		{
-			var clock = Stopwatch.StartNew();
+			if (clock.ElapsedMilliseconds - played > 5 * FrameTime * 1000) played = clock.ElapsedMilliseconds;
 			int frames = (int)Math.Round(seconds / FrameTime);
 			for (int i = 0; i < frames && !Stopped; i++)
 			{
 				Engine.Frame(FrameTime);
+				played += FrameTime * 1000;
 				if (paced)
 				{
-					int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+					int ahead = (int)(played - clock.ElapsedMilliseconds);
 					if (ahead > 0) Thread.Sleep(ahead);
 				}
 			}
@@ -79,7 +87,7 @@ namespace Play
 			}
 		}
 
-		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given).</summary>
+		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given) and a frame.</summary>
 		public bool Click(string name, string arg = null)
 		{
 			var button = Find<Button>(name);
@@ -87,7 +95,7 @@ namespace Play
 			if (!button.interactable) { output.WriteLine("? button " + name + " is not interactable"); return false; }
 			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(button.gameObject);
 			if (arg == null) button.onClick.Invoke(); else button.onClick.InvokeWith(arg);
-			Engine.Frame(FrameTime);
+			Wait(FrameTime);
 			return true;
 		}
 
