@@ -7,7 +7,9 @@ namespace Play
 {
 	/// <summary>
 	/// The runners' prefabs: the player's character (characters/Principal/name) with its HUD, the campaign
-	/// opponents (characters/campaign/name) and the shop models on the podium (characters/store/name-store).
+	/// opponents (characters/campaign/name), the online rivals (characters/Opponent/name_opp, digit_opp_blue), the
+	/// shadow under the player when both run the same character (charShadow) and the shop models on the podium
+	/// (characters/store/name-store).
 	/// Body gives what every runner has, so the other events' prefabs (hurdles, swimming) can build on it.
 	/// </summary>
 	static class Runners
@@ -46,6 +48,22 @@ namespace Play
 			Make.Fill(controller);
 			return runner;
 		}
+
+		/// <summary>An online rival: any character, moved by its recorded time; digit_opp_blue is the digit in blue.</summary>
+		[Prefab("characters/Opponent/")]
+		static GameObject Rival(string path)
+		{
+			string name = Name(path);
+			string character = name == "digit_opp_blue" ? "digit" : name.EndsWith("_opp") ? name.Substring(0, name.Length - 4) : null;
+			if (!Characters.Contains(character) || path != "characters/Opponent/" + name) return null;
+			var runner = Body(character, "Opponent");
+			runner.name = name;
+			Make.Fill(runner.AddComponent<OpponentController>());
+			return runner;
+		}
+
+		[Prefab("charShadow")]
+		static GameObject Shadow(string path) => path == "charShadow" ? new GameObject(path, typeof(MeshRenderer)) : null;
 
 		[Prefab("characters/store/")]
 		static GameObject StoreModel(string path)

@@ -363,7 +363,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 	/// <summary>
 	/// Trophies change by ±"trophiesXMultip", floored at 0. The level is the one before the first
 	/// threshold above the new count; e.g. thresholds 0,10,20 with 15 trophies give levels[1]. If
-	/// no threshold is higher, levRes stays "1", and a first threshold above the count makes i-1
+	/// no threshold is higher, it is the last level; a first threshold above the count makes i-1
 	/// equal -1 and throws.
 	/// </summary>
 	void giveOrRemovePrize(bool heWon) {
@@ -387,7 +387,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		string[] levels = IxrarioPrefs.GetStringArrayACT("Levels", ",");
 		string[] trphsXlvls = IxrarioPrefs.GetStringArrayACT("trophiesXLevel", ",");
 		
-		string levRes = "1";
+		string levRes = levels[levels.Length - 1];
 		for (int i = 0; i < trphsXlvls.Length; i++) {
 			if (int.Parse(trphsXlvls[i]) > currentTrophies) {
 				print("trof: " + trphsXlvls[i-1] + " - level: " + levels[i-1]);

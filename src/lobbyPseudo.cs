@@ -7,6 +7,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using Ixrario;
 using CodeStage.AntiCheat.ObscuredTypes;
+using Facebook.MiniJSON;
 using PlayerPrefs = Ixrario.PlayerPrefs;
 
 public class lobbyPseudo : MonoBehaviour {
@@ -313,10 +314,8 @@ public class lobbyPseudo : MonoBehaviour {
                                         bestOpp_list.Add (g [0]);
                                 }
                             }
-                            // record_Array only grows for entries with a record, so its indexes
-                            // line up with idPF_Array only while every entry has one.
-                            record_Array.Add (g[2]);
                         }
+                        record_Array.Add (g.Length > 2 ? g[2] : "0");
 						count++;
 					}
 				}
@@ -424,16 +423,17 @@ public class lobbyPseudo : MonoBehaviour {
 		}
 
 		//record 1
-        if (result.Data.ContainsKey("RecordEvent"+eventId))
+        var records = result.Data.ContainsKey("RecordEvent") ? (Dictionary<string, object>)Json.Deserialize(result.Data["RecordEvent"].Value) : new Dictionary<string, object>();
+        if (records.ContainsKey("recordEvent"+eventId))
         {
             // Both "0" and "9999" mean no record, and the rival then gets 20.5 seconds.
-            if(result.Data["RecordEvent"+eventId].Value == "0" || result.Data["RecordEvent"+eventId].Value == "9999")
+            if(records["recordEvent"+eventId].ToString() == "0" || records["recordEvent"+eventId].ToString() == "9999")
             {
                 PlayerPrefs.SetFloat("recordTimeOpp", 20.5f);
             }
             else
             {
-                PlayerPrefs.SetFloat("recordTimeOpp", float.Parse(result.Data["RecordEvent"+eventId].Value));
+                PlayerPrefs.SetFloat("recordTimeOpp", float.Parse(records["recordEvent"+eventId].ToString()));
             }
 
         }
@@ -446,10 +446,10 @@ public class lobbyPseudo : MonoBehaviour {
 
 
 		//record 2
-        if (result.Data.ContainsKey("RecordEvent"+eventId+"Char"))
+        if (records.ContainsKey("recordEvent"+eventId+"char"))
         {
-            Debug.Log("recordChar: " + result.Data["RecordEvent"+eventId+"Char"].Value);
-            int idOpp = int.Parse ( result.Data ["RecordEvent" + eventId + "Char"].Value);
+            Debug.Log("recordChar: " + records["recordEvent"+eventId+"char"]);
+            int idOpp = int.Parse ( records ["recordEvent" + eventId + "char"].ToString());
             // Ids below 9 are swapped for a weighted random id from percArray.
             if (idOpp < 9) {
                 idOpp = rndOpp.Next (0, percArray.Length);

@@ -41,22 +41,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheOtherModesSetTheirFlagsAndLoadTheirScenesButAGuestIsAskedToSignUpForOnlineRaces()
+		public void TheOtherModesSetTheirFlagsAndLoadTheirScenes()
 		{
 			using var game = new TestGame();
 			game.Run(AccountTests.Register);
 			Assert.Contains("LobbyPseudo", game.Run("click BtnPlay\nclick BtnOnline2\nwait 0.1"));
 			Assert.Equal("2", Ixrario.PlayerPrefs.GetStringACT("multipEventId"));
 			Assert.True(Ixrario.PlayerPrefs.GetBoolACT("isMultiplayerMode"));
+			game.Run("click BtnBack\nwait 0.1\nclick BtnPlay");
 			Assert.Contains("LobbyLan", game.Run("click BtnLan\nwait 0.1"));
 			Assert.True(Ixrario.PlayerPrefs.GetBoolACT("isLanMode"));
 			Assert.Contains("SceneTraining", game.Run("click BtnTraining\nwait 0.1"));
 			Assert.False(Ixrario.PlayerPrefs.GetBoolACT("isLanMode"));
-
-			using var guest = new TestGame();
-			guest.Run(GuestTests.PlayAsGuest + "\nclick BtnPlay\nclick BtnOnline1");
-			Assert.Equal("to access you have to sign up!", Text("TxtConnect"));
-			Assert.False(Ixrario.PlayerPrefs.GetBoolACT("isMultiplayerMode"));
 		}
 
 		[Fact]

@@ -25,7 +25,7 @@ namespace Play
 			var gm = Make.Object("GameManager", null, typeof(AudioSource), typeof(MyPlayFabTransac));
 			var manager = gm.AddComponent<GameManagerCampaign>();
 			var online = gm.AddComponent<GameManagerMultiplayer>();
-			manager.replay = true;
+			manager.replay = online.replay = true;
 
 			// the race's texts
 			manager._GUI = online._GUI = canvas.gameObject;
