@@ -136,7 +136,8 @@ namespace PlayFab
 
 		static Account Create()
 		{
-			var a = new Account { PlayFabId = (0x5A3F000000000000L + Data.NextId++).ToString("X16"), Created = Now };
+			// spread over all sixteen digits, as PlayFab's ids are (the game tells players apart by the first ten)
+			var a = new Account { PlayFabId = ((ulong)Data.NextId++ * 0x9E3779B97F4A7C15UL).ToString("X16"), Created = Now };
 			foreach (var c in SeedData.InitialVirtualCurrency) a.Currency[c.Key] = c.Value;
 			Data.Accounts.Add(a);
 			return a;
