@@ -74,6 +74,7 @@ namespace Play
 				case "show": output.Write(Show()); break;
 				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
+				case "peer": Peer(rest.Split(' ')); break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
 			}
@@ -99,6 +100,13 @@ namespace Play
 			field.text = text;
 			field.onEndEdit.Invoke(text);
 			return true;
+		}
+
+		/// <summary>The LAN's other device: "join USER SECONDS" listens for a game and runs it in SECONDS, "host USER" broadcasts one.</summary>
+		static void Peer(string[] words)
+		{
+			if (words[0] == "host") Prototype.NetworkLobby.LanPeer.Host(words[1]);
+			else Prototype.NetworkLobby.LanPeer.Join(words[1], Number(words, 2));
 		}
 
 		static float Number(string[] words, int i) => words.Length > i ? float.Parse(words[i], CultureInfo.InvariantCulture) : 0f;

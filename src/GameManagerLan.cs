@@ -396,8 +396,9 @@ public class GameManagerLan : NetworkBehaviour {
   [ClientRpc]
   void RpcEndRace(float timePlayer1, float timePlayer2, bool player1win, bool player2win) {
 
-    PlayerPrefs.SetFloat("playerScore", timePlayer2);
-    PlayerPrefs.SetFloat("opponentTime", timePlayer1);
+    bool firstIsMine = m_Runners[0].m_controller.isLocalPlayer;
+    PlayerPrefs.SetFloat("playerScore", firstIsMine ? timePlayer1 : timePlayer2);
+    PlayerPrefs.SetFloat("opponentTime", firstIsMine ? timePlayer2 : timePlayer1);
 
     m_Runners[0].m_PlayerTime = timePlayer2;
     m_Runners[0].m_IsWinner = player2win;
@@ -575,7 +576,7 @@ public class GameManagerLan : NetworkBehaviour {
 
   void giveOrRemovePrize(string idWinner, float playerTime) {
 
-    float timeR = playerTime;
+    float timeR = PlayerPrefs.GetFloat("playerScore");
     bool heWon = false;
 
     idWinner = idWinner.Substring(4, (idWinner.Length) - 4);

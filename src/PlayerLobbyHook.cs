@@ -15,8 +15,9 @@ public class PlayerLobbyHook : LobbyHook
 
 		if(lobby != null)
 		{
-			// The game object is passed as both of the first two arguments; the character id comes
-			// from the lobby player.
+			// The runner is named after its lobby player's id, the id its Commands send back (its
+			// name); the game object is passed as both of the first two arguments.
+			gamePlayer.name = lobby.IdCharacter;
 			GameManagerLan.AddRunner(gamePlayer, gamePlayer, gamePlayer.name, lobby.IdCharacter);
 
 		}

@@ -48,9 +48,9 @@ namespace Tests
 			Assert.Contains("LobbyPseudo", game.Run("click BtnPlay\nclick BtnOnline2\nwait 0.1"));
 			Assert.Equal("2", Ixrario.PlayerPrefs.GetStringACT("multipEventId"));
 			Assert.True(Ixrario.PlayerPrefs.GetBoolACT("isMultiplayerMode"));
-			Assert.Contains("LobbyLan", game.Run("click BtnLan\nwait 0.1"));
+			Assert.Contains("[scene] LobbyLan", game.Run("click BtnLan\nwait 0.1"));
 			Assert.True(Ixrario.PlayerPrefs.GetBoolACT("isLanMode"));
-			Assert.Contains("SceneTraining", game.Run("click BtnTraining\nwait 0.1"));
+			Assert.Contains("SceneTraining", game.Run("click BtnBack\nwait 1\nclick BtnPlay\nclick BtnTraining\nwait 0.1"));
 			Assert.False(Ixrario.PlayerPrefs.GetBoolACT("isLanMode"));
 
 			using var guest = new TestGame();

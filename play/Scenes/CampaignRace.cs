@@ -125,7 +125,7 @@ namespace Play
 		}
 
 		/// <summary>A prize message: a text with its animation and sound, hidden until shown.</summary>
-		static Text Message(string name, Transform parent)
+		public static Text Message(string name, Transform parent)
 		{
 			var t = Make.Text(name, parent);
 			t.gameObject.AddComponent<Animation>();

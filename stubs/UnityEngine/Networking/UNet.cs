@@ -1,9 +1,11 @@
 // Stand-in for Unity's UNet high-level API (UnityEngine.Networking) and the legacy Network class. One process is
 // one device: Commands and ClientRpcs are plain calls, as on a host, and the roles (server, client, local player)
-// come from each object's NetworkIdentity.
+// come from each object's NetworkIdentity; another device's Command reaches this device's copy by name. The lobby
+// manager keeps over scenes; discovery hears the LAN's other devices.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 namespace UnityEngine.Networking
 {
@@ -48,6 +50,20 @@ namespace UnityEngine.Networking
 				if (client) b.OnStartClient();
 				if (localPlayer) b.OnStartLocalPlayer();
 			}
+		}
+
+		/// <summary>A remote client's Command reaching the server: the [Command] method of that name, called on this (the server's) copy.</summary>
+		internal void HandleCommand(string name, params object[] args)
+		{
+			foreach (var b in GetComponents<NetworkBehaviour>())
+			{
+				var m = b.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (m == null || m.GetCustomAttribute<CommandAttribute>() == null) continue;
+				try { m.Invoke(b, args); }
+				catch (TargetInvocationException e) { Engine.LogException(e.InnerException); }
+				return;
+			}
+			Debug.LogError("Found no Command " + name + " on " + gameObject.name);
 		}
 	}
 
@@ -107,29 +123,32 @@ namespace UnityEngine.Networking
 		public static bool active { get; internal set; }
 		public static void Reset() { active = false; }
 		public static void Shutdown() { active = false; }
-		public static void Spawn(GameObject obj) { }
 	}
 
-	public class NetworkConnection { public int connectionId; public string address; }
-	public class NetworkClient { public NetworkConnection connection; public bool isConnected; }
+	public class NetworkClient { public bool isConnected; }
+
+	/// <summary>Where the manager places the players it spawns, in the scene's order.</summary>
+	public class NetworkStartPosition : MonoBehaviour { }
 
 	public class NetworkManager : MonoBehaviour
 	{
 		public static NetworkManager singleton;
+		public bool dontDestroyOnLoad = true;
 		public string networkAddress = "localhost";
-		public int networkPort = 7777;
-		public GameObject playerPrefab;
-		public string onlineScene = "", offlineScene = "";
 		public NetworkClient client;
-		public bool isNetworkActive;
 
-		protected virtual void Awake() { singleton = this; }
-		public virtual NetworkClient StartHost() { NetworkServer.active = true; isNetworkActive = true; return client = new NetworkClient { isConnected = true }; }
-		public virtual bool StartServer() { NetworkServer.active = true; isNetworkActive = true; return true; }
-		public virtual NetworkClient StartClient() { isNetworkActive = true; return client = new NetworkClient { isConnected = true }; }
+		/// <summary>As UNet: the first manager is the singleton and outlives its scene; a copy made when that scene loads again is destroyed.</summary>
+		protected virtual void Awake()
+		{
+			if (dontDestroyOnLoad && singleton != null && singleton != this) { Destroy(gameObject); return; }
+			singleton = this;
+			if (dontDestroyOnLoad) DontDestroyOnLoad(gameObject);
+		}
+		public virtual NetworkClient StartHost() { NetworkServer.active = true; return client = new NetworkClient { isConnected = true }; }
+		public virtual NetworkClient StartClient() => client = new NetworkClient();
 		public virtual void StopHost() { StopServer(); StopClient(); }
-		public virtual void StopServer() { NetworkServer.active = false; isNetworkActive = false; }
-		public virtual void StopClient() { client = null; isNetworkActive = NetworkServer.active; }
+		public virtual void StopServer() { NetworkServer.active = false; }
+		public virtual void StopClient() { client = null; }
 		public virtual void StopMatchMaker() { }
 		public virtual void ServerChangeScene(string newSceneName) => SceneManagement.SceneManager.LoadScene(newSceneName);
 	}
@@ -137,47 +156,64 @@ namespace UnityEngine.Networking
 	public class NetworkLobbyManager : NetworkManager
 	{
 		public string lobbyScene = "", playScene = "";
-		public int minPlayers = 2, maxPlayers = 2;
+		public int maxPlayers = 2;
+		public NetworkLobbyPlayer lobbyPlayerPrefab;
+		public GameObject gamePlayerPrefab;
 	}
 
 	public class NetworkLobbyPlayer : NetworkBehaviour
 	{
 		public bool readyToBegin;
 		public byte slot;
-		public void SendReadyToBeginMessage() { readyToBegin = true; }
-		public void SendNotReadyToBeginMessage() { readyToBegin = false; }
 	}
 
-	/// <summary>Finds games on the local network: a host broadcasts, a client hears the broadcasts of the devices on the LAN.</summary>
+	public struct NetworkBroadcastResult { public string serverAddress; public byte[] broadcastData; }
+
+	/// <summary>
+	/// Finds games on the local network: a host broadcasts every broadcastInterval ms to the devices listening on
+	/// the LAN (Listeners); a client hears, as long as it is enabled, the devices that broadcast (Broadcasters).
+	/// </summary>
 	public class NetworkDiscovery : MonoBehaviour
 	{
-		public int broadcastPort = 47777, broadcastKey = 2222, broadcastVersion = 1, broadcastSubVersion = 1;
+		/// <summary>This device's address on the LAN.</summary>
+		public const string Address = "192.168.1.10";
+		public int broadcastInterval = 1000;
 		public string broadcastData = "HELLO";
-		public bool showGUI = true;
 		public bool isServer { get; private set; }
-		public bool isClient { get; private set; }
-		public bool running { get; private set; }
+		public Dictionary<string, NetworkBroadcastResult> broadcastsReceived = new Dictionary<string, NetworkBroadcastResult>();
 
-		/// <summary>Host: the devices on this LAN that broadcast a game (address, data).</summary>
+		/// <summary>The other devices on this LAN that broadcast a game (address, data).</summary>
 		public static List<KeyValuePair<string, string>> Broadcasters = new List<KeyValuePair<string, string>>();
-		/// <summary>Host: the devices on this LAN that listen for a game; they hear this device's broadcast.</summary>
+		/// <summary>The other devices on this LAN that listen for a game: they hear this device's broadcast (address, data).</summary>
 		public static List<Action<string, string>> Listeners = new List<Action<string, string>>();
 
 		public bool Initialize() => true;
 		public bool StartAsServer()
 		{
-			isServer = running = true;
-			foreach (var hear in Listeners.ToArray()) Engine.Later(() => hear("stand-in-host.local", broadcastData));
+			isServer = true;
+			InvokeRepeating(nameof(Broadcast), 0f, broadcastInterval / 1000f);
 			return true;
 		}
 		public bool StartAsClient()
 		{
-			isClient = running = true;
-			foreach (var b in Broadcasters.ToArray())
-				Engine.Later(() => { if (running && enabled) OnReceivedBroadcast(b.Key, b.Value); });
+			InvokeRepeating(nameof(Listen), 0f, broadcastInterval / 1000f);
 			return true;
 		}
-		public void StopBroadcast() { running = isServer = isClient = false; }
+		void Broadcast()
+		{
+			foreach (var hear in Listeners.ToArray()) hear(Address, broadcastData);
+		}
+
+		void Listen()
+		{
+			foreach (var b in Broadcasters.ToArray())
+			{
+				if (!enabled) return;
+				broadcastsReceived[b.Key] = new NetworkBroadcastResult { serverAddress = b.Key, broadcastData = System.Text.Encoding.Unicode.GetBytes(b.Value) };
+				OnReceivedBroadcast(b.Key, b.Value);
+			}
+		}
+
 		public virtual void OnReceivedBroadcast(string fromAddress, string data) { }
 	}
 }
