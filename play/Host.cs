@@ -44,17 +44,25 @@ namespace Play
 		/// <summary>Starts the game at SceneIntro, or at a scene the game has no way to (the test scenes).</summary>
 		public void Start(string scene = "SceneIntro") => Engine.LoadScene(scene);
 
-		/// <summary>Runs the loop for a number of seconds of game time.</summary>
+		readonly Stopwatch clock = Stopwatch.StartNew();
+		/// <summary>The wall-clock milliseconds the paced loop has run up to.</summary>
+		double played;
+
+		/// <summary>
+		/// Runs the loop for a number of seconds of game time. Paced, game time keeps up with the wall clock from
+		/// command to command; a pause longer than a few frames between commands (a player typing) is not made up.
+		/// </summary>
 		public void Wait(float seconds)
 		{
-			var clock = Stopwatch.StartNew();
+			if (clock.ElapsedMilliseconds - played > 5 * FrameTime * 1000) played = clock.ElapsedMilliseconds;
 			int frames = (int)Math.Round(seconds / FrameTime);
 			for (int i = 0; i < frames && !Stopped; i++)
 			{
 				Engine.Frame(FrameTime);
+				played += FrameTime * 1000;
 				if (paced)
 				{
-					int ahead = (int)((i + 1) * FrameTime * 1000 - clock.ElapsedMilliseconds);
+					int ahead = (int)(played - clock.ElapsedMilliseconds);
 					if (ahead > 0) Thread.Sleep(ahead);
 				}
 			}
@@ -76,12 +84,13 @@ namespace Play
 				case "show": output.Write(Show()); break;
 				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
+				case "peer": Peer(rest.Split(' ')); break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
 			}
 		}
 
-		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given). A toggle flips.</summary>
+		/// <summary>Presses the active button of that name: selects it, then runs its onClick (with arg in place of the scene's argument, if given) and a frame. A toggle flips.</summary>
 		public bool Click(string name, string arg = null)
 		{
 			var toggle = Find<Toggle>(name);
@@ -91,7 +100,7 @@ namespace Play
 			if (!button.interactable) { output.WriteLine("? button " + name + " is not interactable"); return false; }
 			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(button.gameObject);
 			if (arg == null) button.onClick.Invoke(); else button.onClick.InvokeWith(arg);
-			Engine.Frame(FrameTime);
+			Wait(FrameTime);
 			return true;
 		}
 
@@ -105,12 +114,20 @@ namespace Play
 			return true;
 		}
 
+		/// <summary>The LAN's other device: "join USER SECONDS" listens for a game and runs it in SECONDS, "host USER" broadcasts one.</summary>
+		static void Peer(string[] words)
+		{
+			if (words[0] == "host") Prototype.NetworkLobby.LanPeer.Host(words[1]);
+			else Prototype.NetworkLobby.LanPeer.Join(words[1], Number(words, 2));
+		}
+
 		static float Number(string[] words, int i) => words.Length > i ? float.Parse(words[i], CultureInfo.InvariantCulture) : 0f;
 
 		/// <summary>
-		/// Drags across the active object of that name by (dx, dy), a frame apart: its EventTrigger gets BeginDrag,
-		/// Drag and EndDrag, a ScrollRect on it moves its content along the axes it scrolls, and a Slider's handle
-		/// moves by dx over the slider's width.
+		/// Drags across the active object of that name by (dx, dy), a frame apart: the pointer (Input.mousePosition)
+		/// goes down on the object and moves by (dx, dy), its EventTrigger gets BeginDrag, Drag and EndDrag, a
+		/// ScrollRect on it moves its content along the axes it scrolls, and a Slider's handle moves by dx over the
+		/// slider's width.
 		/// </summary>
 		public bool Drag(string name, float dx, float dy)
 		{
@@ -119,8 +136,11 @@ namespace Play
 			var trigger = g.GetComponent<EventTrigger>();
 			var scroll = g.GetComponent<ScrollRect>();
 			var slider = g.GetComponent<Slider>();
-			var data = new PointerEventData(EventSystem.current) { delta = new Vector2(dx, dy) };
+			Vector2 from = g.transform.position;
+			var data = new PointerEventData(EventSystem.current) { pressPosition = from, position = from, delta = new Vector2(dx, dy) };
+			Input.mousePosition = from;
 			if (trigger != null) trigger.Raise(EventTriggerType.BeginDrag, data);
+			Input.mousePosition = data.position = from + data.delta;
 			if (scroll != null && scroll.content != null)
 				scroll.content.anchoredPosition += new Vector2(scroll.horizontal ? dx : 0, scroll.vertical ? dy : 0);
 			if (slider != null && slider.interactable) slider.normalizedValue += dx / ((RectTransform)g.transform).sizeDelta.x;

@@ -25,7 +25,7 @@ namespace Play
 			var gm = Make.Object("GameManager", null, typeof(AudioSource), typeof(MyPlayFabTransac));
 			var manager = gm.AddComponent<GameManagerCampaign>();
 			var online = gm.AddComponent<GameManagerMultiplayer>();
-			manager.replay = true;
+			manager.replay = online.replay = true;
 
 			// the race's texts
 			manager._GUI = online._GUI = canvas.gameObject;
@@ -114,7 +114,7 @@ namespace Play
 			zone.AddComponent<Recorder>();
 		}
 
-		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
+		public static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
 		{
 			var g = Make.Object(name, null, typeof(BoxCollider));
 			g.transform.position = center;
@@ -125,7 +125,7 @@ namespace Play
 		}
 
 		/// <summary>A prize message: a text with its animation and sound, hidden until shown.</summary>
-		static Text Message(string name, Transform parent)
+		public static Text Message(string name, Transform parent)
 		{
 			var t = Make.Text(name, parent);
 			t.gameObject.AddComponent<Animation>();
