@@ -1,5 +1,5 @@
-// Stand-in for Unity's physics: rigidbodies integrated each fixed step, colliders as boxes, push-out from solid
-// colliders, OnTrigger/OnCollision Enter/Stay/Exit for touching pairs, and raycasts against the boxes.
+// Stand-in for Unity's physics: rigidbodies integrated each fixed step, colliders as boxes (turned with their object),
+// push-out from solid colliders, OnTrigger/OnCollision Enter/Stay/Exit for touching pairs, and raycasts against the boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -205,6 +205,10 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var all = Colliders();
+			// each collider's body (null for none or a destroyed one) and box, found once a step: the boxes of the
+			// colliders without a body do not move in it
+			var bodies = all.Select(c => c.attachedRigidbody).Select(r => r == null ? null : r).ToArray();
+			var fixedBoxes = all.Select(c => c.bounds).ToArray();
 			foreach (var rb in Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).Where(r => !r.destroyed).ToArray())
 			{
 				Vector3 v = rb.velocity + rb.pendingVelocity + rb.pendingAcceleration * dt;
@@ -215,9 +219,9 @@ namespace UnityEngine
 				v = Frozen(rb, v);
 				rb.velocity = v;
 				rb.transform.position += v * dt;
-				PushOut(rb, all);
+				PushOut(rb, all, bodies, fixedBoxes);
 			}
-			RaiseContacts(all);
+			RaiseContacts(all, bodies);
 		}
 
 		static Vector3 Frozen(Rigidbody rb, Vector3 v)
@@ -228,48 +232,67 @@ namespace UnityEngine
 			return v;
 		}
 
-		static void PushOut(Rigidbody rb, Collider[] all)
+		static void PushOut(Rigidbody rb, Collider[] all, Rigidbody[] bodies, Bounds[] fixedBoxes)
 		{
-			var own = all.Where(c => !c.isTrigger && c.attachedRigidbody == rb).ToArray();
-			foreach (var mine in own)
-				foreach (var other in all)
+			for (int m = 0; m < all.Length; m++)
+			{
+				if (!ReferenceEquals(bodies[m], rb) || all[m].isTrigger) continue;
+				Bounds a = all[m].bounds;
+				for (int o = 0; o < all.Length; o++)
 				{
-					if (other.isTrigger || other.attachedRigidbody == rb) continue;
-					Bounds a = mine.bounds, b = other.bounds;
-					if (!a.Intersects(b)) continue;
-					Vector3 d = a.center - b.center, pen = a.extents + b.extents - new Vector3(Math.Abs(d.x), Math.Abs(d.y), Math.Abs(d.z));
-					int axis = -1;
-					for (int i = 0; i < 3; i++)
-						if (((int)rb.constraints & (2 << i)) == 0 && pen[i] > 0 && (axis < 0 || pen[i] < pen[axis])) axis = i;
-					if (axis < 0) continue;
-					float sign = d[axis] >= 0 ? 1 : -1;
-					Vector3 move = Vector3.zero;
-					move[axis] = sign * pen[axis];
+					if (all[o].isTrigger || ReferenceEquals(bodies[o], rb)) continue;
+					if (!a.Intersects(bodies[o] is null ? fixedBoxes[o] : all[o].bounds) || !Overlap(a, all[o], 0, out Vector3 move)) continue;
+					// not along a frozen axis
+					move = Frozen(rb, move);
+					if (move.sqrMagnitude < 1e-12f) continue;
 					rb.transform.position += move;
-					Vector3 v = rb.velocity;
-					if (v[axis] * sign < 0) { v[axis] = 0; rb.velocity = v; }
+					a = all[m].bounds;
+					Vector3 n = move.normalized, v = rb.velocity;
+					float into = Vector3.Dot(v, n);
+					if (into < 0) rb.velocity = v - n * into;
 				}
+			}
 		}
 
-		static bool Touching(Collider a, Collider b)
+		/// <summary>
+		/// Whether box a (world-aligned) overlaps collider c by more than -slack along each of c's own axes, so that a
+		/// turned box collides as the box it is; push is the shortest way out, along the normal of c's nearest face.
+		/// </summary>
+		static bool Overlap(Bounds a, Collider c, float slack, out Vector3 push)
 		{
-			Bounds x = a.bounds, y = b.bounds;
-			x.extents += Vector3.one * Touch;
-			return x.Intersects(y);
+			push = Vector3.zero;
+			Quaternion q = c.transform.rotation, back = Quaternion.Inverse(q);
+			Vector3 half = Vector3.Scale(c.LocalSize, c.transform.lossyScale) / 2;
+			Vector3 d = back * (a.center - c.transform.TransformPoint(c.LocalCenter));
+			Vector3 ex = back * new Vector3(a.extents.x, 0, 0), ey = back * new Vector3(0, a.extents.y, 0), ez = back * new Vector3(0, 0, a.extents.z);
+			int axis = -1;
+			float depth = 0;
+			for (int i = 0; i < 3; i++)
+			{
+				float pen = Math.Abs(half[i]) + Math.Abs(ex[i]) + Math.Abs(ey[i]) + Math.Abs(ez[i]) - Math.Abs(d[i]);
+				if (pen + slack <= 0) return false;
+				if (axis < 0 || pen < depth) { axis = i; depth = pen; }
+			}
+			if (depth > 0) push[axis] = d[axis] >= 0 ? depth : -depth;
+			push = q * push;
+			return true;
 		}
 
-		static void RaiseContacts(Collider[] all)
+		static void RaiseContacts(Collider[] all, Rigidbody[] bodies)
 		{
 			var now = new Dictionary<(Collider, Collider), bool>();
+			var boxes = all.Select(c => c.bounds).ToArray();
 			for (int i = 0; i < all.Length; i++)
 				for (int j = i + 1; j < all.Length; j++)
 				{
 					Collider a = all[i], b = all[j];
-					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-					if (ra == null && rb == null || ra != null && ra == rb) continue;
+					Rigidbody ra = bodies[i], rb = bodies[j];
+					if (ra is null && rb is null || ReferenceEquals(ra, rb)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && !(ra != null && !ra.isKinematic || rb != null && !rb.isKinematic)) continue;
-					if (Touching(a, b)) now[(a, b)] = trigger;
+					Bounds touch = boxes[i];
+					touch.extents += Vector3.one * Touch;
+					if (touch.Intersects(boxes[j]) && Overlap(boxes[i], b, Touch, out _) && Overlap(boxes[j], a, Touch, out _)) now[(a, b)] = trigger;
 				}
 			foreach (var pair in now.Keys.ToArray())
 			{
@@ -323,14 +346,18 @@ namespace UnityEngine
 			foreach (var c in Colliders())
 			{
 				if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !queriesHitTriggers) continue;
-				Bounds b = c.bounds;
-				if (b.Contains(origin)) continue;
+				// in the collider's own frame, so that a turned box is hit as the box it is
+				Quaternion turn = c.transform.rotation, back = Quaternion.Inverse(turn);
+				Vector3 size = Vector3.Scale(c.LocalSize, c.transform.lossyScale);
+				var b = new Bounds(Vector3.zero, new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)));
+				Vector3 from = back * (origin - c.transform.TransformPoint(c.LocalCenter)), along = back * direction;
+				if (b.Contains(from)) continue;
 				float tmin = 0, tmax = best;
 				int axis = -1;
 				bool miss = false;
 				for (int i = 0; i < 3 && !miss; i++)
 				{
-					float o = origin[i], d = direction[i], lo = b.min[i], hi = b.max[i];
+					float o = from[i], d = along[i], lo = b.min[i], hi = b.max[i];
 					if (Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) miss = true; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
@@ -340,8 +367,8 @@ namespace UnityEngine
 				}
 				if (miss || tmin > best) continue;
 				Vector3 normal = Vector3.zero;
-				if (axis >= 0) normal[axis] = direction[axis] > 0 ? -1 : 1;
-				hit = new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin, normal = normal };
+				if (axis >= 0) normal[axis] = along[axis] > 0 ? -1 : 1;
+				hit = new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin, normal = turn * normal };
 				best = tmin;
 				any = true;
 			}
