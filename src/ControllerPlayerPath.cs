@@ -189,6 +189,7 @@ public class ControllerPlayerPath : MonoBehaviour {
                 }
             }
             yield return new WaitForSeconds(0.5f);
+            if(PlayerPrefs.GetString("gameState") == "init") continue;
             speedLimit = oppSpeed * deltaSpeed;
             if(speedLimit < speed) {
                 desaceleration();

@@ -358,7 +358,7 @@ public class OpponentController : MonoBehaviour
 		}
 
 
-		if (!sceneName.Contains ("event3"))
+		if (!sceneName.Contains ("event3") && !sceneName.Contains ("event5"))
 		{
 			if (transform.position.x > 80f)
 			{
