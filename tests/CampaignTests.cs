@@ -13,7 +13,7 @@ namespace Tests
 	public class CampaignTests
 	{
 		/// <summary>A player signed up through the main menu's account canvas.</summary>
-		static TestGame SignedIn()
+		internal static TestGame SignedIn()
 		{
 			var game = new TestGame();
 			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField runner1\ntype EmailField runner1@example.com\ntype PassField secret123\nclick BtnCreate\nwait 5");
@@ -186,8 +186,7 @@ namespace Tests
 			Assert.DoesNotContain("PlayerTime", shown);
 			Assert.Null(GameObject.FindGameObjectWithTag("MainCamera"));
 			Assert.Equal("digit-store(Clone)", GameObject.Find("Podium").transform.GetChild(0).name);
-			shown = game.Run("click BtnNextEvent\nwait 0.1");
-			Assert.Contains("Scene 'SceneEvent2Campaign'", shown);
+			Assert.Contains("scene: SceneEvent2Campaign", game.Run("click BtnNextEvent\nwait 0.1\nshow"));
 			Assert.Equal("thumby", Ixrario.PlayerPrefs.GetStringACT("currentOpponent"));
 			Assert.Equal(1, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
 		}

@@ -114,7 +114,23 @@ namespace Play
 			zone.AddComponent<Recorder>();
 		}
 
-		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
+		/// <summary>
+		/// A hurdle standing at position, turned by yaw, across a 1.2 wide lane: HurdleController with what it
+		/// takes (a held rigidbody, its Animator and knock sound) and the knock-over Animation the runners play.
+		/// The player's hurdles are solid (it collides with them), the opponent's are triggers (it jumps them).
+		/// </summary>
+		public static void Hurdle(Vector3 position, float yaw, float height, bool trigger)
+		{
+			var hurdle = Box("hurdle", position + Vector3.up * height / 2, new Vector3(0.1f, height, 1.2f), trigger);
+			hurdle.transform.rotation = Quaternion.Euler(0, yaw, 0);
+			hurdle.AddComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezeAll;
+			hurdle.AddComponent<Animator>();
+			hurdle.AddComponent<AudioSource>().clip = Make.Clip("hurdleKnock");
+			hurdle.AddComponent<Animation>().clip = new AnimationClip { name = "hurdleFall", length = 0.5f };
+			Make.Fill(hurdle.AddComponent<HurdleController>());
+		}
+
+		public static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger = false)
 		{
 			var g = Make.Object(name, null, typeof(BoxCollider));
 			g.transform.position = center;
