@@ -186,8 +186,7 @@ namespace Tests
 			Assert.DoesNotContain("PlayerTime", shown);
 			Assert.Null(GameObject.FindGameObjectWithTag("MainCamera"));
 			Assert.Equal("digit-store(Clone)", GameObject.Find("Podium").transform.GetChild(0).name);
-			shown = game.Run("click BtnNextEvent\nwait 0.1");
-			Assert.Contains("Scene 'SceneEvent2Campaign'", shown);
+			Assert.Contains("scene: SceneEvent2Campaign", game.Run("click BtnNextEvent\nwait 0.1\nshow"));
 			Assert.Equal("thumby", Ixrario.PlayerPrefs.GetStringACT("currentOpponent"));
 			Assert.Equal(1, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
 		}
