@@ -40,10 +40,10 @@ namespace Play
 			var snap = scroll.gameObject.AddComponent<ScrollController>();
 			snap.panel = content;
 			snap.center = Make.Panel("Center", scroll);
-			snap.bttn = new RectTransform[MainMenu.Characters.Length];
-			for (int i = 0; i < MainMenu.Characters.Length; i++)
+			snap.bttn = new RectTransform[Runners.Characters.Length];
+			for (int i = 0; i < Runners.Characters.Length; i++)
 			{
-				string character = MainMenu.Characters[i];
+				string character = Runners.Characters[i];
 				var model = Make.Object(character, models.transform, typeof(Animator));
 				var face = Make.Object(character + "Mesh", model.transform, typeof(SkinnedMeshRenderer), typeof(storeBlendShapes));
 				face.GetComponent<SkinnedMeshRenderer>().sharedMesh = new Mesh { name = character, blendShapeCount = 10 };

@@ -107,15 +107,12 @@ namespace Play
 			var show = models.AddComponent<characterMain>();
 			for (int i = 1; i <= 12; i++)
 			{
-				var model = Make.Object(Characters[i - 1], models.transform, typeof(Animator));
+				var model = Make.Object(Runners.Characters[i - 1], models.transform, typeof(Animator));
 				show.characterList.Add(model);
 			}
 			pm.characters3D = models;
 			Make.Fill(pm);
 		}
-
-		/// <summary>The characters, as title data's multiplayerSequence orders them (A01 first).</summary>
-		public static readonly string[] Characters = { "digit", "naily", "knuckle", "dedinho", "cuticle", "shizhi", "lunula", "palets", "pinky", "thumby", "toe", "yubi" };
 
 		static RectTransform SignInButton(string name, Transform parent, string provider)
 		{
