@@ -47,26 +47,7 @@ namespace Play
 			gui.help110 = Make.Panel("Help110", canvas, false).gameObject;
 			Make.Text("Help110Text", gui.help110.transform, "Tap RUN to run and JUMP over the hurdles!");
 			// the first-win messages
-			gui.topBar = Make.Panel("TopBar", canvas, false);
-			gui.msgTrophy = Message("MsgTrophy", gui.topBar);
-			gui.msgSoft = Message("MsgCoins", gui.topBar);
-			gui.msgHard = Message("MsgGems", gui.topBar);
-			gui.msgLevel = Message("MsgLevel", gui.topBar);
-			gui.msgAchiev = Message("MsgMedal", gui.topBar);
-
-			// the result panel
-			var result = gui.transitionGUI = Make.Panel("TransitionPanel", canvas, false);
-			gui.panelBack = Make.Panel("PanelBack", result);
-			gui.timeDigitTXT = Make.Text("PlayerTime", result);
-			gui.namePlayerTXT = Make.Text("PlayerName", result);
-			gui.timeOppTXT = Make.Text("OpponentTime", result);
-			gui.nameOppTXT = Make.Text("OpponentName", result);
-			gui.oppImage = Make.Image("OpponentPicture", result);
-			gui.touchesTotalTXT = Make.Text("TouchesTotal", result);
-			gui.btnNextCommon = Make.Button("BtnNext", result, gui, "buttonNext", label: "Next").GetComponent<RectTransform>();
-			gui.btnRetryCommon = Make.Button("BtnRetry", result, gui, "buttonRetry", label: "Retry").GetComponent<RectTransform>();
-			gui.btnHomeCommon = Make.Button("BtnHomeResult", result, gui, "buttonHome", label: "Home").GetComponent<RectTransform>();
-			gui.btnFacebookShare = Make.Button("BtnShareFB", result, gui, "ShareToFacebook", label: "Share").gameObject;
+			Result(gui, canvas, true);
 
 			// the podium after the event's last opponent
 			gui.podium = Make.Object("Podium", null);
@@ -138,6 +119,31 @@ namespace Play
 			box.size = size;
 			box.isTrigger = trigger;
 			return g;
+		}
+
+		/// <summary>The prize messages and the result panel of a race's GUI (the tap total only where the HUD counts taps).</summary>
+		public static void Result(GUIManagerCampaign gui, RectTransform canvas, bool tapTotal)
+		{
+			gui.topBar = Make.Panel("TopBar", canvas, false);
+			gui.msgTrophy = Message("MsgTrophy", gui.topBar);
+			gui.msgSoft = Message("MsgCoins", gui.topBar);
+			gui.msgHard = Message("MsgGems", gui.topBar);
+			gui.msgLevel = Message("MsgLevel", gui.topBar);
+			gui.msgAchiev = Message("MsgMedal", gui.topBar);
+
+			// the result panel
+			var result = gui.transitionGUI = Make.Panel("TransitionPanel", canvas, false);
+			gui.panelBack = Make.Panel("PanelBack", result);
+			gui.timeDigitTXT = Make.Text("PlayerTime", result);
+			gui.namePlayerTXT = Make.Text("PlayerName", result);
+			gui.timeOppTXT = Make.Text("OpponentTime", result);
+			gui.nameOppTXT = Make.Text("OpponentName", result);
+			gui.oppImage = Make.Image("OpponentPicture", result);
+			if (tapTotal) gui.touchesTotalTXT = Make.Text("TouchesTotal", result);
+			gui.btnNextCommon = Make.Button("BtnNext", result, gui, "buttonNext", label: "Next").GetComponent<RectTransform>();
+			gui.btnRetryCommon = Make.Button("BtnRetry", result, gui, "buttonRetry", label: "Retry").GetComponent<RectTransform>();
+			gui.btnHomeCommon = Make.Button("BtnHomeResult", result, gui, "buttonHome", label: "Home").GetComponent<RectTransform>();
+			gui.btnFacebookShare = Make.Button("BtnShareFB", result, gui, "ShareToFacebook", label: "Share").gameObject;
 		}
 
 		/// <summary>A prize message: a text with its animation and sound, hidden until shown.</summary>

@@ -28,20 +28,7 @@ namespace Play
 			gui.btnHome = Make.Button("BtnHome", canvas, gui, "getTouches", "home", "Home").GetComponent<RectTransform>();
 			gui.iconSfx = Make.Button("BtnSfx", canvas, gui, "setSfxState", label: "Sound").GetComponent<Image>();
 
-			gui.topBar = Make.Panel("TopBar", canvas, false);
-			gui.msgTrophy = CampaignRace.Message("MsgTrophy", gui.topBar);
-			gui.msgSoft = CampaignRace.Message("MsgCoins", gui.topBar);
-			gui.msgLevel = CampaignRace.Message("MsgLevel", gui.topBar);
-			var result = gui.transitionGUI = Make.Panel("TransitionPanel", canvas, false);
-			gui.panelBack = Make.Panel("PanelBack", result);
-			gui.timeDigitTXT = Make.Text("PlayerTime", result);
-			gui.namePlayerTXT = Make.Text("PlayerName", result);
-			gui.timeOppTXT = Make.Text("OpponentTime", result);
-			gui.nameOppTXT = Make.Text("OpponentName", result);
-			gui.btnNextCommon = Make.Button("BtnNext", result, gui, "buttonNext", label: "Next").GetComponent<RectTransform>();
-			gui.btnRetryCommon = Make.Button("BtnRetry", result, gui, "buttonRetry", label: "Retry").GetComponent<RectTransform>();
-			gui.btnHomeCommon = Make.Button("BtnHomeResult", result, gui, "buttonHome", label: "Home").GetComponent<RectTransform>();
-			gui.btnFacebookShare = Make.Button("BtnShareFB", result, gui, "ShareToFacebook", label: "Share").gameObject;
+			CampaignRace.Result(gui, canvas, false);
 			Make.Fill(gui, "touchesTotalTXT");
 
 			var path = new[] { new Vector3(60, 12, -30), new Vector3(25, 6, -15), new Vector3(4.33f, 1.65f, -5.4f) };

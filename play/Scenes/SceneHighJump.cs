@@ -26,24 +26,15 @@ namespace Play
 			gui.btnNext = Make.Button("BtnNextHeight", result, gui, "buttonRetry", label: "Next").GetComponent<RectTransform>();
 			Make.Button("BtnHomeHeight", result, gui, "buttonHome", label: "Home");
 
-			Box("piso", new Vector3(25, -0.5f, 0), new Vector3(80, 1, 20), false);
-			Box("inZone", new Vector3(20.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
-			Box("outZone", new Vector3(25.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
-			var bar = Box("horizontalBar", new Vector3(28, 1, 0), new Vector3(0.05f, 0.05f, 4), false);
+			CampaignRace.Box("piso", new Vector3(25, -0.5f, 0), new Vector3(80, 1, 20), false);
+			CampaignRace.Box("inZone", new Vector3(20.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
+			CampaignRace.Box("outZone", new Vector3(25.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
+			var bar = CampaignRace.Box("horizontalBar", new Vector3(28, 1, 0), new Vector3(0.05f, 0.05f, 4), false);
 			var body = bar.AddComponent<Rigidbody>();
 			body.useGravity = false;
 			body.constraints = RigidbodyConstraints.FreezeAll;
 			bar.AddComponent<HorizontalBar>();
-			Box("colchoneta", new Vector3(32.3f, 0.3f, 0), new Vector3(8, 0.6f, 6), false);
-		}
-
-		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
-		{
-			var g = Make.Object(name, null, typeof(BoxCollider));
-			g.transform.position = center;
-			g.GetComponent<BoxCollider>().size = size;
-			g.GetComponent<BoxCollider>().isTrigger = trigger;
-			return g;
+			CampaignRace.Box("colchoneta", new Vector3(32.3f, 0.3f, 0), new Vector3(8, 0.6f, 6), false);
 		}
 	}
 }

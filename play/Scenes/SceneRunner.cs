@@ -81,29 +81,20 @@ namespace Play
 			ai.overSpeed = 0.1f;
 			Make.Fill(ai);
 
-			Box("TERRENO", new Vector3(length / 2, -0.5f, 0), new Vector3(length + 60, 1, 20), false);
-			Box("Finish", new Vector3(length, 2, 0), new Vector3(0.2f, 4, 10), true).tag = "Finish";
-			var zone = Box("ReplayZone", new Vector3(length - 6.25f, 2, 0), new Vector3(17.5f, 4, 10), true);
+			CampaignRace.Box("TERRENO", new Vector3(length / 2, -0.5f, 0), new Vector3(length + 60, 1, 20), false);
+			CampaignRace.Box("Finish", new Vector3(length, 2, 0), new Vector3(0.2f, 4, 10), true).tag = "Finish";
+			var zone = CampaignRace.Box("ReplayZone", new Vector3(length - 6.25f, 2, 0), new Vector3(17.5f, 4, 10), true);
 			zone.tag = "Recorder";
 			zone.AddComponent<Recorder>();
 			Make.Object("EZReplayManager", null, typeof(EZReplayManager));
 			for (int h = 0; h < hurdles; h++)
 			{
-				var hurdle = Box("hurdle" + (h + 1), new Vector3(13.72f + 9.14f * h, 0.3f, 0), new Vector3(0.1f, 0.6f, 1), false);
+				var hurdle = CampaignRace.Box("hurdle" + (h + 1), new Vector3(13.72f + 9.14f * h, 0.3f, 0), new Vector3(0.1f, 0.6f, 1), false);
 				hurdle.AddComponent<Rigidbody>().isKinematic = true;
 				hurdle.AddComponent<Animator>();
 				hurdle.AddComponent<AudioSource>();
 				Make.Fill(hurdle.AddComponent<HurdleController>());
 			}
-		}
-
-		static GameObject Box(string name, Vector3 center, Vector3 size, bool trigger)
-		{
-			var g = Make.Object(name, null, typeof(BoxCollider));
-			g.transform.position = center;
-			g.GetComponent<BoxCollider>().size = size;
-			g.GetComponent<BoxCollider>().isTrigger = trigger;
-			return g;
 		}
 	}
 }
