@@ -5,11 +5,10 @@ using Xunit;
 
 namespace Tests
 {
-	public class AccountTests
+	public class AccountTests : GameTests
 	{
 		public const string Register = "wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField sprinter7\ntype EmailField sprinter7@example.com\ntype PassField secret77\nclick BtnCreate\nwait 8";
 
-		static string Text(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 
 		[Fact]
 		public void RegisterChecksTheFormThenCreatesTheAccountAndSignsIn()

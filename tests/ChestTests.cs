@@ -7,10 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-	public class ChestTests
+	public class ChestTests : GameTests
 	{
-		static GameObject Find(string name) => GameObject.Find(name);
-		static string Text(string name) => Find(name)?.GetComponent<Text>()?.text;
 		static string SavedChests() => PlayFabServer.FindByUsername("sprinter7").Data["chests"].Value;
 
 		// A player whose chests were made, signing in again once the server's clock has moved on.

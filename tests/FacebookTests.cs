@@ -7,13 +7,12 @@ using Xunit;
 
 namespace Tests
 {
-	public class FacebookTests
+	public class FacebookTests : GameTests
 	{
 		const string SignIn = "wait 2\nclick BtnLoginFB\nwait 8";
 		// A signed-in player opens the Facebook sign-in from the settings.
 		const string SignInFromSettings = "click BtnSettings\nclick BtnLoginFacebookSettings\nclick BtnLoginFB\nwait 10";
 
-		static string Text(string name) => GameObject.Find(name)?.GetComponent<Text>()?.text;
 		static PlayFabServer.Account FacebookAccount() => PlayFabServer.Data.Accounts.SingleOrDefault(a => a.FacebookId == Graph.UserId);
 
 		[Fact]

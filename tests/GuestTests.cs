@@ -4,12 +4,11 @@ using Xunit;
 
 namespace Tests
 {
-	public class GuestTests
+	public class GuestTests : GameTests
 	{
 		public const string PlayAsGuest = "wait 2\nclick BtnGuest\nwait 6";
 		const string SignUp = "click BtnStats\nclick BtnConnect\ntype UserField guestrunner\ntype PassField secret77\n";
 
-		static string Text(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 
 		// A guest who has played before: the guest file holds some progress.
 		internal static void GuestWithProgress(TestGame game)

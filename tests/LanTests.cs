@@ -7,11 +7,10 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>LAN races from the main menu's LAN entry, against the stand-in peer (the LAN's other device).</summary>
-	public class LanTests
+	public class LanTests : GameTests
 	{
 		const string ToLobby = "click BtnPlay\nclick BtnLan\nwait 1\n";
 
-		static string Text(string name) => GameObject.Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 
 		static string Taps(int count, float gap) => string.Concat(Enumerable.Repeat("click BtnRun\nwait " + gap + "\n", count));
 

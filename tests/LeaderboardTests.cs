@@ -5,12 +5,11 @@ using Xunit;
 
 namespace Tests
 {
-	public class LeaderboardTests
+	public class LeaderboardTests : GameTests
 	{
 		// oldrunner has records in events 1 and 2 only; in event 2 his 14.500 beats the last of the list.
 		const string OldRunnerStats = "wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 12\nclick BtnStats\nwait 1";
 
-		static string Text(string name) => GameObject.Find(name)?.GetComponent<Text>()?.text;
 
 		[Fact]
 		public void ThePlayersRecordsShowAndDashesWhereThereIsNone()

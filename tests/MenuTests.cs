@@ -4,11 +4,8 @@ using Xunit;
 
 namespace Tests
 {
-	public class MenuTests
+	public class MenuTests : GameTests
 	{
-		static GameObject Find(string name) => GameObject.Find(name);
-		static string Text(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
-
 		[Fact]
 		public void PanelsOpenAndCloseHidingTheCharactersAndTheLoginButtonsTellTheState()
 		{

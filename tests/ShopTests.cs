@@ -6,12 +6,10 @@ using Xunit;
 
 namespace Tests
 {
-	public class ShopTests
+	public class ShopTests : GameTests
 	{
 		const string SignInOldRunner = "click BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 12";
 
-		static GameObject Find(string name) => GameObject.Find(name);
-		static string Text(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 		static bool Interactable(string name) => Find(name).GetComponent<UnityEngine.UI.Button>().interactable;
 
 		[Fact]

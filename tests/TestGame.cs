@@ -8,6 +8,13 @@ using Xunit;
 
 namespace Tests
 {
+	/// <summary>What the tests read of the scene: an active object, the text an active Text shows.</summary>
+	public abstract class GameTests
+	{
+		protected static UnityEngine.GameObject Find(string name) => UnityEngine.GameObject.Find(name);
+		protected static string Text(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
+	}
+
 	/// <summary>A run of the game through play/'s host, unpaced, on a fresh data folder, from SceneIntro or a test scene.</summary>
 	public sealed class TestGame : IDisposable
 	{
