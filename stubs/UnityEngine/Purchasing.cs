@@ -1,12 +1,10 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing) and the app stores behind it. The store answers unpaid: every
 // purchase fails as declined, unless a test's own call approves the next one (StoreStandIn.ApproveNextPurchase).
-// Approved non-consumables are kept in the data folder, and a restore gives them back.
+// Approved non-consumables are kept in the process only, and a restore gives them back.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine.Purchasing.Extension;
 
 namespace UnityEngine.Purchasing.Extension
@@ -132,6 +130,7 @@ namespace UnityEngine.Purchasing
 	public class StoreStandIn : IExtensionProvider, IAppleExtensions, IGooglePlayStoreExtensions
 	{
 		static int approvals;
+		static readonly List<string> owned = new List<string>();
 
 		/// <summary>Tests only: the next purchase is paid.</summary>
 		public static void ApproveNextPurchase() { approvals++; }
@@ -146,9 +145,6 @@ namespace UnityEngine.Purchasing
 			foreach (var d in definitions)
 				controller.products.list.Add(new Product { definition = d, metadata = new ProductMetadata { localizedTitle = d.id } });
 		}
-
-		static string ReceiptsPath => Path.Combine(Application.persistentDataPath, "StoreReceipts.json");
-		static List<string> Owned() => File.Exists(ReceiptsPath) ? JsonSerializer.Deserialize<List<string>>(File.ReadAllText(ReceiptsPath)) : new List<string>();
 
 		internal class Controller : IStoreController
 		{
@@ -171,13 +167,7 @@ namespace UnityEngine.Purchasing
 				if (!paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
 				product.transactionID = Guid.NewGuid().ToString("N");
 				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
-				if (product.definition.type == ProductType.NonConsumable)
-				{
-					var owned = Owned();
-					owned.Add(product.definition.id);
-					Directory.CreateDirectory(Application.persistentDataPath);
-					File.WriteAllText(ReceiptsPath, JsonSerializer.Serialize(owned));
-				}
+				if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
 				listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
 			});
 		}
@@ -188,7 +178,7 @@ namespace UnityEngine.Purchasing
 		{
 			Engine.Later(() =>
 			{
-				foreach (string id in Owned().Distinct())
+				foreach (string id in owned.Distinct())
 				{
 					var p = controller.products.WithID(id);
 					if (p == null) continue;
