@@ -63,12 +63,12 @@ namespace Tests
 		{
 			using var game = new TestGame();
 			game.Run("wait 2\nclick BtnLoginFW\ntype PassFieldLogin secret77");
-			var field = GameObject.Find("PassFieldLogin").GetComponent<UnityEngine.UI.InputField>();
-			Assert.Equal(UnityEngine.UI.InputField.ContentType.Password, field.contentType);
+			var shown = GameObject.Find("PassFieldLogin").GetComponent<UnityEngine.UI.InputField>().textComponent;
+			Assert.Equal("********", shown.text);
 			game.Run("click BtnShowPassword");
-			Assert.Equal(UnityEngine.UI.InputField.ContentType.Alphanumeric, field.contentType);
+			Assert.Equal("secret77", shown.text);
 			game.Run("click BtnShowPassword");
-			Assert.Equal(UnityEngine.UI.InputField.ContentType.Password, field.contentType);
+			Assert.Equal("********", shown.text);
 		}
 
 		[Fact]
@@ -94,14 +94,11 @@ namespace Tests
 		public void ALostConnectionShowsTheReconnectMessageAndRestartsTheApp()
 		{
 			using var game = new TestGame();
-			game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 0.02");
-			Application.internetReachability = NetworkReachability.NotReachable;
-			game.Run("wait 49");
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin oldrunner\ntype PassFieldLogin oldrunner-pass\nclick BtnLogging\nwait 0.02\nnetwork off\nwait 49");
 			Assert.NotEqual("check your connection and try again...", Text("ErrorTXT"));
 			game.Run("wait 2");
 			Assert.Equal("check your connection and try again...", Text("ErrorTXT"));
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-			game.Run("click BtnReconnect");
+			game.Run("network on\nclick BtnReconnect");
 			Assert.Equal("SceneIntro", Engine.ActiveScene);
 		}
 

@@ -150,10 +150,12 @@ namespace UnityEngine.UI
 				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 				if (v == this.value) return;
 				this.value = v;
-				if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', v.Length) : v;
+				Redraw();
 				onValueChanged.Invoke(v);
 			}
 		}
+		void OnEnable() => Redraw();
+		void Redraw() { if (textComponent != null) textComponent.text = contentType == ContentType.Password ? new string('*', value.Length) : value; }
 		public void ActivateInputField() { isFocused = true; }
 		public void DeactivateInputField() { isFocused = false; }
 	}
