@@ -84,6 +84,7 @@ namespace Play
 				case "show": output.Write(Show()); break;
 				case "pause": Pause(float.Parse(rest, CultureInfo.InvariantCulture)); break;
 				case "facebook": Facebook.Unity.Graph.CancelSignIn = rest == "cancel"; break;
+				case "network": Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
 				case "peer": Peer(rest.Split(' ')); break;
 				case "quit": stopped = true; break;
 				default: output.WriteLine("? unknown command: " + words[0]); break;
