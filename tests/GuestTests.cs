@@ -47,7 +47,7 @@ namespace Tests
 			Assert.Null(GameObject.Find("StatsMenu"));
 			game.Run("click BtnConnect");
 			Assert.NotNull(GameObject.Find("CreatePanel"));
-			Assert.Equal("", Text("forgotNote"));
+			Assert.Equal("* can create a new user or use an existing one", Text("forgotTextNote"));
 			Assert.NotNull(GameObject.Find("forgotLink"));
 		}
 

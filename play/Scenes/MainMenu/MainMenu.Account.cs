@@ -54,7 +54,7 @@ namespace Play
 			manager.btnCreate = Make.Button("BtnCreate", create, manager, "createFWuser", label: "Create");
 			manager.btnCloseCreate = Make.Button("BtnCloseCreate", create, create.gameObject, "SetActive", false, "Close");
 			var forgotLink = Make.Panel("forgotLink", create);
-			Make.Text("forgotNote", forgotLink);
+			Make.Text("forgotTextNote", forgotLink);
 			// the forgotten password form
 			var forgot = Make.Panel("ForgotPanel", account.transform, false);
 			accountPanels.forgotPanel = forgot.gameObject;
