@@ -122,18 +122,16 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheDataResetClearsBothPrefsAndTheDataFolderOnly()
+		public void TheDataResetClearsBothPrefsAndTheAppsFolderAndLeavesTheServersAlone()
 		{
 			using var game = new TestGame();
-			game.Run(AccountTests.Register);
-			string outside = game.DataPath + "-outside.txt";
-			File.WriteAllText(outside, "keep");
-			game.Run("click BtnSettings\nclick BtnResetData");
+			game.Run(AccountTests.Register + "\nclick BtnSettings\nclick BtnResetData");
 			Assert.False(PlayerPrefs.HasKey("ixrarioLogin"));
 			Assert.Null(Ixrario.PlayerPrefs.GetStringACT("multiplayerCharacter"));
-			Assert.False(Directory.Exists(game.DataPath));
-			Assert.True(File.Exists(outside));
-			File.Delete(outside);
+			Assert.False(Directory.Exists(Application.persistentDataPath));
+			game.Restart();
+			game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin sprinter7\ntype PassFieldLogin secret77\nclick BtnLogging\nwait 6");
+			Assert.Equal("sprinter7", Text("UserName"));
 		}
 	}
 }

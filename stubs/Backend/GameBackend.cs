@@ -14,7 +14,7 @@ namespace Backend
 
 		public static bool Serves(Uri uri) => Hosts.Contains(uri.Host) && uri.AbsolutePath == "/game/api.php";
 
-		static string StorePath => Path.Combine(UnityEngine.Application.persistentDataPath, "GameBackend.json");
+		static string StorePath => Path.Combine(UnityEngine.Engine.DataPath, "GameBackend.json");
 
 		/// <summary>Everything posted so far, by action, oldest first.</summary>
 		public static Dictionary<string, List<Dictionary<string, string>>> Posts() =>

@@ -77,7 +77,7 @@ namespace PlayFab
 		{
 			get
 			{
-				string path = Path.Combine(UnityEngine.Application.persistentDataPath, "PlayFabServer.json");
+				string path = Path.Combine(UnityEngine.Engine.DataPath, "PlayFabServer.json");
 				if (state != null && path == statePath) return state;
 				statePath = path;
 				if (File.Exists(path)) state = JsonSerializer.Deserialize<State>(File.ReadAllText(path));

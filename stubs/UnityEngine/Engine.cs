@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static bool QuitRequested { get; internal set; }
 		public static int ExceptionCount { get; private set; }
 		public static string ActiveScene { get; private set; } = "";
-		/// <summary>Host: the data folder (Application.persistentDataPath), the app's version and platform.</summary>
+		/// <summary>Host: the data folder (the device and the stand-in servers; the app's own folder, Application.persistentDataPath, is its "app" subfolder), the app's version and platform.</summary>
 		public static string DataPath = "data";
 		public static string Version = "1.0";
 		public static RuntimePlatform Platform = RuntimePlatform.Android;

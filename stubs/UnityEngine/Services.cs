@@ -54,7 +54,7 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static string persistentDataPath => Path.GetFullPath(Engine.DataPath);
+		public static string persistentDataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "app"));
 		public static string dataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "Data"));
 		public static string temporaryCachePath => persistentDataPath;
 		public static string version => Engine.Version;
