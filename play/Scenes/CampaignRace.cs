@@ -33,6 +33,9 @@ namespace Play
 			manager.timerTXT = online.timerTXT = Make.Text("TimerTXT", manager.timerPanel.transform);
 			manager.countdownTXT = online.countdownTXT = Make.Text("CountdownTXT", canvas);
 			manager.fireworksGO = online.fireworksGO = Make.Object("Fireworks", null, typeof(ParticleSystem));
+			manager.fireworksGO.AddComponent<AudioSource>().clip = Make.Clip("fireworks", 4f);
+			manager.fireworksGO.AddComponent<AudioSource>().clip = Make.Clip("frrrr", 2f);
+			manager.fireworksGO.AddComponent<soundActivator>();
 			manager.player1Banner = Make.Object("Player1Banner", null);
 			manager.player2Banner = Make.Object("Player2Banner", null);
 			gui.btnSkip = Make.Button("BtnSkip", canvas, gui, "skipButton", label: "Skip").GetComponent<RectTransform>();

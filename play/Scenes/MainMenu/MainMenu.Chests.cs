@@ -47,7 +47,7 @@ namespace Play
 			var prizes = reveal.gameObject.AddComponent<prizeGui>();
 			Make.Button("BtnTapPrize", reveal, prizes, "onTouchScreen", label: "Tap");
 			prizes.chestGO = Make.Object("PrizeChest", reveal, typeof(Animator), typeof(AudioSource));
-			Make.Object("PrizeLight", prizes.chestGO.transform, typeof(Light));
+			Make.Object("PrizeLight", prizes.chestGO.transform, typeof(Light), typeof(AudioSource), typeof(playSound)).GetComponent<AudioSource>().clip = Make.Clip("shine");
 			prizes.fxparticleGO = Make.Object("PrizeFX", reveal, typeof(ParticleSystem));
 			prizes.prizePanel = Make.Panel("PrizeShow", reveal);
 			prizes.prizePanel.gameObject.AddComponent<Animator>();
