@@ -580,12 +580,12 @@ public class GameManagerCampaign : MonoBehaviour
             //Levels
             string[] allLevels = Ixrario.PlayerPrefs.GetStringArrayACT("Levels", ",");
             string[] allTrophLev = Ixrario.PlayerPrefs.GetStringArrayACT("trophiesXLevel", ",");
-            string isLevel = "1";
+            string isLevel = allLevels[allLevels.Length - 1];
 
             // Finds the first threshold above the new trophy total and takes the level before it;
             // with thresholds 0,10,30 and 15 trophies this gives allLevels[1]. If the first
             // threshold is already above the total, h - 1 is -1 and this throws; if none is above
-            // it, the level stays "1".
+            // it, the level is the top one.
             for (int h = 0; h < allTrophLev.Length; h++) {
                 if (int.Parse(allTrophLev[h]) > trophies) {
                     isLevel = allLevels[h - 1];

@@ -607,7 +607,7 @@ public class GameManagerLan : NetworkBehaviour {
 
     string[] levelByTrophy = Ixrario.PlayerPrefs.GetStringArrayACT("Levels", ",");
     string[] trophyByLevel = Ixrario.PlayerPrefs.GetStringArrayACT("trophiesXLevel", ",");
-    string newLevel = "1";
+    string newLevel = levelByTrophy[levelByTrophy.Length - 1];
 
     for (int index = 0; index < trophyByLevel.Length; index++) {
       if (int.Parse(trophyByLevel[index]) > valueTrophies) {

@@ -1217,8 +1217,8 @@ public class MyPlayFabManager : MonoBehaviour {
                 userTrophiesTXT.text = DBmanager.savedData.trophies.ToString();
             }
         } else {
-            for (int i = 0; i < levelTrophLimits.Length; i++) {
-                if (int.Parse(GameVariables.trophiesKey) < int.Parse(levelTrophLimits[i])) {
+            for (int i = 0; i <= levelTrophLimits.Length; i++) {
+                if (i == levelTrophLimits.Length || int.Parse(GameVariables.trophiesKey) < int.Parse(levelTrophLimits[i])) {
                     currLevel = i;
                     break;
                 }
@@ -1229,7 +1229,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 trophCurrLevelTXT.text = trophiesXlevel.ToString();
             }
 
-            int barMaxValue = int.Parse(levelTrophLimits[currLevel]) - int.Parse(levelTrophLimits[currLevel - 1]);
+            int barMaxValue = currLevel < levelTrophLimits.Length ? int.Parse(levelTrophLimits[currLevel]) - int.Parse(levelTrophLimits[currLevel - 1]) : trophiesXlevel;
             if (trophCurrLevelTXT != null) {
                 trophCurrLevelTXT.text += "/" + barMaxValue.ToString();
             }

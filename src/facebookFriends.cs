@@ -195,7 +195,8 @@ public class facebookFriends : MonoBehaviour
 
             // txlArray holds ascending trophy thresholds; the level is the index of the first
             // threshold above the trophy count. With thresholds 10,50,100 and 60 trophies, the
-            // level is 2.
+            // level is 2; if no threshold is above the count, it is the top level.
+            playerLevel = txlArray.Length.ToString();
             for (int i = 0; i < txlArray.Length; i++)
             {
                 if (int.Parse(friendTrophies[arrayIndex]) < int.Parse(txlArray[i]))
@@ -205,8 +206,6 @@ public class facebookFriends : MonoBehaviour
                 }
             }
 
-            // If no threshold is above the count, playerLevel keeps its value from the previous
-            // friend.
             friendLevel[arrayIndex] = playerLevel;
         }
         else

@@ -152,6 +152,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APlayerPastTheLastTrophyThresholdHasTheTopLevelInTheHeaderAndKeepsItAfterAWin()
+		{
+			using var game = new TestGame();
+			string shown = game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin tomturbo\ntype PassFieldLogin rival-6-pass\nclick BtnLogging\nwait 12\nshow");
+			Assert.Contains("UserLevel: 30", shown);
+			Assert.Contains("TrophiesLevel: 5/5", shown);
+			Race(game, "thumby");
+			game.Run(ToGo + Win);
+			var account = PlayFabServer.FindByUsername("tomturbo");
+			Assert.Equal("4800", account.Data["Trophies"].Value);
+			Assert.Equal("30", account.Data["Level"].Value);
+		}
+
+		[Fact]
 		public void AGuestsFirstWinIsSavedInTheGuestFile()
 		{
 			using var game = Guest();

@@ -29,7 +29,8 @@ namespace UnityEngine.UI
 
 	public class Text : MaskableGraphic
 	{
-		public string text = "";
+		string shown = "";
+		public string text { get { return shown; } set { shown = value ?? ""; } }
 		public Font font;
 		public int fontSize = 14;
 		public FontStyle fontStyle;
