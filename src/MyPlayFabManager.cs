@@ -489,6 +489,8 @@ public class MyPlayFabManager : MonoBehaviour {
     public void PFLogout() {
         playerID = string.Empty;
         playerDisplayName = string.Empty;
+        isNewUser = false;
+        GameVariables.resetGlobalVariables();
 
         for (int i = 0; i < userNameTXT.Count; i++) {
             userNameTXT[i].text = string.Empty;
@@ -516,6 +518,14 @@ public class MyPlayFabManager : MonoBehaviour {
 
         if (btnLoginFW != null) {
             btnLoginFW.gameObject.SetActive(true);
+        }
+
+        if (btnLoggingFW != null) {
+            btnLoggingFW.interactable = true;
+        }
+
+        if (btnCreate != null) {
+            btnCreate.interactable = true;
         }
 
         PlayerPrefs.SetInt("ixrarioLogin", 0);
@@ -1123,9 +1133,7 @@ public class MyPlayFabManager : MonoBehaviour {
             }
         }
 
-        if (result.InfoResultPayload.UserData.ContainsKey("chests")) {
-            GameVariables.playerChestData = result.InfoResultPayload.UserData["chests"].Value;
-        }
+        GameVariables.playerChestData = result.InfoResultPayload.UserData.ContainsKey("chests") ? result.InfoResultPayload.UserData["chests"].Value : string.Empty;
 
         Ixrario.PlayerPrefs.saveACT();
 

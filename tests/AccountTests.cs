@@ -91,6 +91,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AfterTheFormsLogoutAnotherAccountSignsInOrRegistersWithItsOwnData()
+		{
+			using var game = new TestGame();
+			const string FormLogout = "\nclick BtnSettings\nclick BtnLogoutFW\nclick BtnLoginFacebookSettings\nclick BtnLoginFW\n";
+			string shown = game.Run(Register + FormLogout + "click BtnNickname\ntype UserFieldLogin tomturbo\ntype PassFieldLogin rival-6-pass\nclick BtnLogging\nwait 12\nshow");
+			Assert.Contains("UserTrophies: 4790", shown);
+			Assert.Contains("UserLevel: 30", shown);
+			Assert.Equal(PlayFabServer.FindByUsername("tomturbo").Data["chests"].Value, GameVariables.playerChestData);
+
+			game.Run(FormLogout);
+			Assert.True(Find("BtnLogging").GetComponent<UnityEngine.UI.Button>().interactable);
+			game.Run("click BtnToCreate\ntype UserField runner22\ntype EmailField runner22@example.com\ntype PassField secret22\nclick BtnCreate\nwait 8");
+			var data = PlayFabServer.FindByUsername("runner22").Data;
+			Assert.Equal("1", data["Level"].Value);
+			Assert.Equal("0", data["Trophies"].Value);
+		}
+
+		[Fact]
 		public void ALostConnectionShowsTheReconnectMessageAndRestartsTheApp()
 		{
 			using var game = new TestGame();

@@ -35,6 +35,14 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AfterALogoutTheNextAccountGetsChestsOfItsOwn()
+		{
+			using var game = new TestGame();
+			game.Run(AccountTests.Register + "\nclick BtnSettings\nclick BtnLogout\nwait 3\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin tomturbo\ntype PassFieldLogin rival-6-pass\nclick BtnLogging\nwait 12");
+			Assert.Equal(PlayFabServer.FindByUsername("tomturbo").Data["chests"].Value, GameVariables.playerChestData);
+		}
+
+		[Fact]
 		public void TheCountdownsAndPricesFollowTheServersClock()
 		{
 			using var game = Later(TimeSpan.FromHours(2.5));
