@@ -489,6 +489,8 @@ public class MyPlayFabManager : MonoBehaviour {
     public void PFLogout() {
         playerID = string.Empty;
         playerDisplayName = string.Empty;
+        isNewUser = false;
+        GameVariables.resetGlobalVariables();
 
         for (int i = 0; i < userNameTXT.Count; i++) {
             userNameTXT[i].text = string.Empty;
@@ -516,6 +518,14 @@ public class MyPlayFabManager : MonoBehaviour {
 
         if (btnLoginFW != null) {
             btnLoginFW.gameObject.SetActive(true);
+        }
+
+        if (btnLoggingFW != null) {
+            btnLoggingFW.interactable = true;
+        }
+
+        if (btnCreate != null) {
+            btnCreate.interactable = true;
         }
 
         PlayerPrefs.SetInt("ixrarioLogin", 0);
@@ -1123,9 +1133,7 @@ public class MyPlayFabManager : MonoBehaviour {
             }
         }
 
-        if (result.InfoResultPayload.UserData.ContainsKey("chests")) {
-            GameVariables.playerChestData = result.InfoResultPayload.UserData["chests"].Value;
-        }
+        GameVariables.playerChestData = result.InfoResultPayload.UserData.ContainsKey("chests") ? result.InfoResultPayload.UserData["chests"].Value : string.Empty;
 
         Ixrario.PlayerPrefs.saveACT();
 
@@ -1217,8 +1225,8 @@ public class MyPlayFabManager : MonoBehaviour {
                 userTrophiesTXT.text = DBmanager.savedData.trophies.ToString();
             }
         } else {
-            for (int i = 0; i < levelTrophLimits.Length; i++) {
-                if (int.Parse(GameVariables.trophiesKey) < int.Parse(levelTrophLimits[i])) {
+            for (int i = 0; i <= levelTrophLimits.Length; i++) {
+                if (i == levelTrophLimits.Length || int.Parse(GameVariables.trophiesKey) < int.Parse(levelTrophLimits[i])) {
                     currLevel = i;
                     break;
                 }
@@ -1229,7 +1237,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 trophCurrLevelTXT.text = trophiesXlevel.ToString();
             }
 
-            int barMaxValue = int.Parse(levelTrophLimits[currLevel]) - int.Parse(levelTrophLimits[currLevel - 1]);
+            int barMaxValue = currLevel < levelTrophLimits.Length ? int.Parse(levelTrophLimits[currLevel]) - int.Parse(levelTrophLimits[currLevel - 1]) : trophiesXlevel;
             if (trophCurrLevelTXT != null) {
                 trophCurrLevelTXT.text += "/" + barMaxValue.ToString();
             }
