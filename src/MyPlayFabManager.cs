@@ -1019,8 +1019,6 @@ public class MyPlayFabManager : MonoBehaviour {
         if (result.InfoResultPayload.UserData.ContainsKey("RecordEvent")) {
             var recEvent = (Dictionary<string, object>)Json.Deserialize(result.InfoResultPayload.UserData["RecordEvent"].Value);
             if (recEvent != null) {
-                GameVariables.recordEvent.Clear();
-                GameVariables.recordEventChar.Clear();
                 for (int i = 1; i <= GameVariables.totalEventsKey; i++) {
                     if (recEvent.ContainsKey("recordEvent" + i)) {
                         GameVariables.recordEvent.Add(recEvent["recordEvent" + i].ToString());
