@@ -114,10 +114,10 @@ namespace Play
 			return true;
 		}
 
-		/// <summary>The LAN's other device: "join USER SECONDS" listens for a game and runs it in SECONDS, "host USER" broadcasts one.</summary>
+		/// <summary>The LAN's other device: "join USER SECONDS" listens for a game, "host USER SECONDS" broadcasts one; it runs the race in SECONDS.</summary>
 		static void Peer(string[] words)
 		{
-			if (words[0] == "host") Prototype.NetworkLobby.LanPeer.Host(words[1]);
+			if (words[0] == "host") Prototype.NetworkLobby.LanPeer.Host(words[1], Number(words, 2));
 			else Prototype.NetworkLobby.LanPeer.Join(words[1], Number(words, 2));
 		}
 

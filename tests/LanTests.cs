@@ -99,5 +99,39 @@ namespace Tests
 			Assert.Equal("0", account.Data["Trophies"].Value);
 			Assert.Contains("\"recordEvent1\":\"" + System.Math.Min(won, lost) + "\"", account.Data["RecordEvent"].Value);
 		}
+
+		[Fact]
+		public void TwoSeedAccountsAreToldApart()
+		{
+			using var game = new TestGame();
+			string shown = game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin ritarocket\ntype PassFieldLogin rival-1-pass\nclick BtnLogging\nwait 8\npeer join speedysam 20\n" + ToLobby + "click BtnHost\nwait 16\nshow");
+			Assert.DoesNotContain("MISMO CORREDOR", shown);
+			Assert.Contains("CountdownTXT: ", shown);
+		}
+
+		[Fact]
+		public void JoiningTheOtherDevicesGameRacesAsItsClientAndSavesForThisAccount()
+		{
+			using var game = new TestGame();
+			string shown = game.Run(AccountTests.Register + "\npeer host ritarocket 20\n" + ToLobby + "click BtnFind\nwait 21\n" + Taps(200, 0.04f) + "wait 16\nshow");
+			var mine = GameManagerLan.m_Runners.Single(r => r.m_Instance.CompareTag("Player")).m_controller;
+			Assert.True(mine.isLocalPlayer && !mine.isServer);
+			Assert.Contains("WIN!", shown);
+			Assert.Contains("PlayerTime: " + PlayerPrefs.GetFloat("playerScore").ToString("##.000"), shown);
+			var account = PlayFabServer.FindByUsername("sprinter7");
+			Assert.Equal("2", account.Data["Trophies"].Value);
+			Assert.Equal(1005, account.Currency["SC"]);
+		}
+
+		[Fact]
+		public void RetryReadiesBothLobbyPlayersAgainOnANewHost()
+		{
+			using var game = SignedIn("ritarocket", 10);
+			game.Run(ToLobby + "click BtnHost\nwait 21\n" + Taps(200, 0.04f) + "wait 16\nclick BtnRetry\nwait 2");
+			Assert.Equal("LobbyLan", Engine.ActiveScene);
+			string shown = game.Run("click BtnHost\nwait 16\nshow");
+			Assert.Contains("[scene] SceneEvent1Lan", shown);
+			Assert.Contains("CountdownTXT: ", shown);
+		}
 	}
 }

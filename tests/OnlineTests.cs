@@ -10,7 +10,7 @@ namespace Tests
 	public class OnlineTests
 	{
 		/// <summary>Rivals of the seed, as the title data's lists give them (level 22 running yubi; level 4).</summary>
-		const string Blaze = "5A3F0000F0000003,Blaze Bo,10.960", Lina = "5A3F0000F0000005,Lina Lap,13.200";
+		const string Blaze = "03ED3511D7EC202A,Blaze Bo,10.960", Lina = "4E0433B7DF28434D,Lina Lap,13.200";
 
 		/// <summary>A player signed up, whose event 1 list holds those rivals ("me" is the player's own entry).</summary>
 		static TestGame SignedIn(string rivals)
@@ -93,7 +93,7 @@ namespace Tests
 		[Fact]
 		public void ALossCostsTrophiesDownToZeroAWinPaysTrophiesCoinsAndTheLevelTheBestTimeIsKeptAndTheLobbyComesBack()
 		{
-			using var game = SignedIn("5A3F0000F0000001,Rita Rocket;" + Lina);
+			using var game = SignedIn("C4BB895C608099F6,Rita Rocket;" + Lina);
 			ToRace(game);
 			string shown = game.Run(ToGo + Lose + "show");
 			Assert.Contains("MsgTrophy: -2 Trophies", shown);

@@ -1,7 +1,7 @@
 // Stand-in for the Prototype.NetworkLobby package (Unity's network lobby sample, with the game's additions): the
 // lobby manager that hosts or joins a LAN game, takes in the players and starts the race scene once the lobby is
-// full, spawning each player's runner and calling the lobby hook for it; the lobby player with its character id;
-// the main menu and the server list.
+// full and ready, spawning each player's runner (the host calls the lobby hook for it); the lobby player with its
+// character id; the main menu and the server list.
 using System.Collections;
 using System.Collections.Generic;
 using PlayFab;
@@ -45,31 +45,39 @@ namespace Prototype.NetworkLobby
 			return hosting;
 		}
 
-		/// <summary>Joins the game of the device at networkAddress, if one there hosts a game.</summary>
+		/// <summary>Joins the game of the device at networkAddress, if one there hosts a game: its host takes this device into its lobby.</summary>
 		public override NetworkClient StartClient()
 		{
 			var joining = base.StartClient();
 			joining.isConnected = LanPeer.HostingAt(networkAddress);
 			Debug.Log(joining.isConnected ? "[lobby] joined the game at " + networkAddress : "[lobby] no game at " + networkAddress);
+			if (joining.isConnected) LanPeer.TakeIn(this);
 			return joining;
 		}
 
 		public override void StopServer()
 		{
 			base.StopServer();
-			foreach (var p in players)
-			{
-				p.peer?.Left();
-				if (p) Destroy(p.gameObject);
-			}
 			if (players.Count > 0) Debug.Log("[lobby] the lobby is closed");
-			players.Clear();
+			Leave();
 		}
 
 		public override void StopClient()
 		{
 			if (client != null && client.isConnected && LanPeer.HostingAt(networkAddress)) Debug.Log("[lobby] left the game at " + networkAddress);
 			base.StopClient();
+			Leave();
+		}
+
+		/// <summary>This device is out of the lobby: its players go.</summary>
+		void Leave()
+		{
+			foreach (var p in players)
+			{
+				p.peer?.Left();
+				if (p) Destroy(p.gameObject);
+			}
+			players.Clear();
 		}
 
 		void OnDestroy()
@@ -77,26 +85,38 @@ namespace Prototype.NetworkLobby
 			if (singleton == this) StopHost();
 		}
 
-		/// <summary>Back to the lobby scene with every player, none of them ready any more.</summary>
+		/// <summary>Back to the lobby scene with every player, none of them ready until it joins again.</summary>
 		public void ServerReturnToLobby()
 		{
 			if (!NetworkServer.active) { Debug.Log("ServerReturnToLobby called on client"); return; }
+			ReturnToLobby();
+		}
+
+		/// <summary>The lobby's return, as the host sends it (LanPeer hosting calls it on this device, its client).</summary>
+		internal void ReturnToLobby()
+		{
 			foreach (var p in players) p.readyToBegin = false;
 			ServerChangeScene(lobbyScene);
 		}
 
-		/// <summary>A player joins the hosted lobby, ready (peer: the device it plays on, null for this one).</summary>
-		internal void Join(string account, LanPeer peer)
+		/// <summary>A player joins the lobby, ready, or readies again back from a race (peer: the device it plays on, null for this one).</summary>
+		internal LobbyPlayer Join(string account, LanPeer peer)
 		{
-			var player = (LobbyPlayer)Instantiate(lobbyPlayerPrefab);
-			DontDestroyOnLoad(player.gameObject);
-			player.IdCharacter += "_" + account.Substring(0, 10);
-			player.slot = (byte)players.Count;
-			player.peer = peer;
+			var player = players.Find(p => p.peer == peer);
+			if (player == null)
+			{
+				player = (LobbyPlayer)Instantiate(lobbyPlayerPrefab);
+				DontDestroyOnLoad(player.gameObject);
+				player.IdCharacter += "_" + account.Substring(0, 10);
+				player.slot = (byte)players.Count;
+				player.peer = peer;
+				players.Add(player);
+				Debug.Log("[lobby] " + player.IdCharacter + " joined the lobby");
+			}
+			else if (player.readyToBegin) return player;
 			player.readyToBegin = true;
-			players.Add(player);
-			Debug.Log("[lobby] " + player.IdCharacter + " joined the lobby");
-			if (players.Count == maxPlayers) StartCoroutine(StartRace());
+			if (players.Count == maxPlayers && players.TrueForAll(p => p.readyToBegin)) StartCoroutine(StartRace());
+			return player;
 		}
 
 		IEnumerator StartRace()
@@ -110,8 +130,8 @@ namespace Prototype.NetworkLobby
 			{
 				var start = starts[p.slot % starts.Length].transform;
 				var gamePlayer = (GameObject)Instantiate(gamePlayerPrefab, start.position, start.rotation);
-				GetComponent<LobbyHook>()?.OnLobbyServerSceneLoadedForPlayer(this, p.gameObject, gamePlayer);
-				gamePlayer.GetComponent<NetworkIdentity>().Spawn(true, true, p.peer == null);
+				if (NetworkServer.active) GetComponent<LobbyHook>()?.OnLobbyServerSceneLoadedForPlayer(this, p.gameObject, gamePlayer);
+				gamePlayer.GetComponent<NetworkIdentity>().Spawn(NetworkServer.active, true, p.peer == null);
 				p.peer?.Spawned(gamePlayer);
 			}
 		}

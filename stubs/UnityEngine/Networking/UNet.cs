@@ -1,7 +1,7 @@
 // Stand-in for Unity's UNet high-level API (UnityEngine.Networking) and the legacy Network class. One process is
 // one device: Commands and ClientRpcs are plain calls, as on a host, and the roles (server, client, local player)
-// come from each object's NetworkIdentity; another device's Command reaches this device's copy by name. The lobby
-// manager keeps over scenes; discovery hears the LAN's other devices.
+// come from each object's NetworkIdentity; another device's Command or ClientRpc reaches this device's copy by name.
+// The lobby manager keeps over scenes; discovery hears the LAN's other devices.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,15 +55,21 @@ namespace UnityEngine.Networking
 		/// <summary>A remote client's Command reaching the server: the [Command] method of that name, called on this (the server's) copy.</summary>
 		internal void HandleCommand(string name, params object[] args)
 		{
-			foreach (var b in GetComponents<NetworkBehaviour>())
+			if (!Deliver<CommandAttribute>(GetComponents<NetworkBehaviour>(), name, args)) Debug.LogError("Found no Command " + name + " on " + gameObject.name);
+		}
+
+		/// <summary>A message from the other device: the method of that name marked T (Command, ClientRpc) on the first of these behaviours that has one, called on this device's copy.</summary>
+		internal static bool Deliver<T>(NetworkBehaviour[] behaviours, string name, params object[] args) where T : Attribute
+		{
+			foreach (var b in behaviours)
 			{
 				var m = b.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (m == null || m.GetCustomAttribute<CommandAttribute>() == null) continue;
+				if (m == null || m.GetCustomAttribute<T>() == null) continue;
 				try { m.Invoke(b, args); }
 				catch (TargetInvocationException e) { Engine.LogException(e.InnerException); }
-				return;
+				return true;
 			}
-			Debug.LogError("Found no Command " + name + " on " + gameObject.name);
+			return false;
 		}
 	}
 
