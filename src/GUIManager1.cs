@@ -191,6 +191,8 @@ public class GUIManager1 : MonoBehaviour {
             }
         }
         else { // SCENE "Long Jump" and "Pole Vault"
+            // The times are shown once the opponent has one too.
+            while(UnityEngine.PlayerPrefs.GetFloat("opponentTime") == 9999) yield return null;
             if(btnNextCommon != null) {
                 if(Ixrario.PlayerPrefs.GetBool("playerWin"))
                     btnNextCommon.gameObject.SetActive(true);
@@ -280,12 +282,12 @@ public class GUIManager1 : MonoBehaviour {
     }
 
     public void buttonNext() {
-        // Advances to the next opponent in the stored "opponentsOrder" list and reloads the scene.
+        // Advances to the next opponent in the stored "opponentSequence" list and reloads the scene.
         // The new id must be below the list length.
         int id = Ixrario.PlayerPrefs.GetIntACT("currOppID");
         id += 1;
         string[] opps;
-        opps = Ixrario.PlayerPrefs.GetStringArrayACT("opponentsOrder", ",");
+        opps = Ixrario.PlayerPrefs.GetStringArrayACT("opponentSequence", ",");
         Ixrario.PlayerPrefs.SetIntACT("currOppID", id);
         string currOpp = opps[id];
         Ixrario.PlayerPrefs.SetString("currentOpponent", currOpp);

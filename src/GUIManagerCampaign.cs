@@ -203,7 +203,7 @@ public class GUIManagerCampaign : MonoBehaviour
 		{
 			string opp = PlayerPrefs.GetStringACT ("currentOpponent");
 			// Help overlays are shown only against thumby and only in single player.
-			if (opp.ToLower ().Contains ("thumby")) 
+			if (opp != null && opp.ToLower ().Contains ("thumby")) 
 			{
 				StartCoroutine (showHelp ());
 			}

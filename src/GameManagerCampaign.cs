@@ -482,14 +482,14 @@ public class GameManagerCampaign : MonoBehaviour
 
             string[] heights = Ixrario.PlayerPrefs.GetStringArray("heightsState", ",");
             // Every height up to the current one that is marked "r" becomes "g", and the next
-            // height turns from "b" to "r"; there must be an entry at index cur_height or this
-            // throws.
+            // height, if there is one, turns from "b" to "r" and becomes the current one.
             for (int j = 0; j <= (cur_height - 1); j++) {
                 if (heights[j] == "r") heights[j] = "g";
             }
-            if (heights[cur_height] == "b") heights[cur_height] = "r";
-
-            Ixrario.PlayerPrefs.SetString("currentHeight", (cur_height + 1).ToString());
+            if (cur_height < heights.Length) {
+                if (heights[cur_height] == "b") heights[cur_height] = "r";
+                Ixrario.PlayerPrefs.SetString("currentHeight", (cur_height + 1).ToString());
+            }
             Ixrario.PlayerPrefs.SetStringArray("heightsState", heights, ",");
         }
     }

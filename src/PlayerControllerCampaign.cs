@@ -920,7 +920,7 @@ public class PlayerControllerCampaign : MonoBehaviour {
 			coll.collider.enabled = false;
 		}   //hurdle
 
-		//High Jump: a knocked bar is a fault, and the landing on the mat ends the attempt
+		//High Jump: a knocked bar is a fault, the landing on the mat ends the attempt, and one on the track's edge ends it as a loss
 		if ( SceneManager.GetActiveScene().name.Contains( "High Jump" ) ) {
 			if ( coll.gameObject.name == "horizontalBar" ) {
 				coll.gameObject.GetComponent<HorizontalBar>().releaseBar();
@@ -933,6 +933,14 @@ public class PlayerControllerCampaign : MonoBehaviour {
 				heWon = !Ixrario.PlayerPrefs.GetBool( "fault" );
 				Ixrario.PlayerPrefs.SetBool( "playerWin", heWon );
 				PlayerPrefs.SetFloat( "playerScore", 1111 );
+			}
+
+			if ( coll.gameObject.name == "TrackEdge" && !_gm.finished ) {
+				_guiPlayer.hideControls();
+				heWon = false;
+				Ixrario.PlayerPrefs.SetBool( "playerWin", false );
+				PlayerPrefs.SetFloat( "playerScore", 1111 );
+				finishing();
 			}
 		}
 

@@ -46,5 +46,30 @@ namespace Tests
 			Assert.Contains("HeightTXT: 1.10", game.Run("show"));
 			Assert.Equal("g,r,b,b,b", PlayerPrefs.GetString("heightsState"));
 		}
+
+		[Fact]
+		public void ClearingTheTopHeightSavesTheClearAndStaysAtTheTop()
+		{
+			using var game = CampaignTests.SignedIn();
+			game.Run("click BtnPlay\nclick BtnHighJump\nclick BtnHeight1");
+			for (int h = 0; h < 5; h++)
+			{
+				Assert.Contains("BtnNextHeightText: Next Height", Jump(game, 21.75f));
+				game.Run("click BtnNextHeight");
+			}
+			Assert.DoesNotContain("[error]", game.Output.ToString());
+			Assert.Equal("g,g,g,g,g", PlayerPrefs.GetString("heightsState"));
+			Assert.Contains("HeightTXT: 1.40", game.Run("wait 0.1\nshow"));
+		}
+
+		[Fact]
+		public void ATakeOffAtTheStartOfTheZoneLandsShortOnTheRunwayAndEndsTheAttemptAsALoss()
+		{
+			using var game = CampaignTests.SignedIn();
+			game.Run("click BtnPlay\nclick BtnHighJump\nclick BtnHeight1");
+			Assert.Contains("BtnNextHeightText: Next Attempt", Jump(game, 20.3f));
+			Assert.True(GameObject.FindGameObjectWithTag("Player").transform.position.x < 28f);
+			Assert.True(Shown(1) && Mark(1) == Color.red);
+		}
 	}
 }

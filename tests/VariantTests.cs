@@ -61,5 +61,35 @@ namespace Tests
 			Assert.InRange(bar.fillAmount, 0f, 0.3f);
 			Assert.True(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
 		}
+
+		[Fact]
+		public void Over400TheResultWaitsForTheOpponentsTime()
+		{
+			using var game = new TestGame(scene: "SceneRunner400");
+			game.Run("wait 9.6");
+			Run(game, 401f);
+			Assert.DoesNotContain("OpponentTime", game.Run("wait 6\nshow"));
+			string shown = game.Run("wait 8\nshow");
+			float opp = PlayerPrefs.GetFloat("opponentTime");
+			Assert.InRange(opp, PlayerPrefs.GetFloat("playerScore"), 90f);
+			Assert.Contains("OpponentTime: " + opp.ToString("##.000"), shown);
+		}
+
+		[Fact]
+		public void AfterTheWholeReplayTheOpponentStandsWhereItWasAndNextTakesTheNextOpponentOfTheSequence()
+		{
+			using var game = CampaignTests.SignedIn();
+			game.Host.Start("SceneRunner110");
+			var opponent = GameObject.FindGameObjectWithTag("Opponent").transform;
+			game.Run("wait 9.6");
+			Run(game, 112f, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10);
+			game.Run("wait 20");
+			Assert.DoesNotContain("REPLAY >>", game.Run("wait 0.1"));
+			Assert.InRange(opponent.position.x, 110f, 120f);
+			Assert.Equal(0f, opponent.position.y, 1);
+			Assert.Contains("scene: SceneRunner110", game.Run("click BtnNext\nwait 0.1\nshow"));
+			Assert.DoesNotContain("[error]", game.Output.ToString());
+			Assert.Equal(1, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
+		}
 	}
 }

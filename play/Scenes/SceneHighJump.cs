@@ -6,7 +6,9 @@ namespace Play
 	/// SceneEvent-05-(High Jump), reached from the main menu's heights (HeightsManager.callScene): the common race
 	/// scene without its replay, the runway ("piso") with the take-off zone between the "inZone" and "outZone"
 	/// triggers, the bar ("horizontalBar", HorizontalBar, raised by the referee to the chosen height) and the mat
-	/// ("colchoneta") behind it; the height and attempt texts, and the result panel with the three attempt marks.
+	/// ("colchoneta") behind it, the track's edge beside the runway's lane ("TrackEdge": a runner lying on the runway,
+	/// short of the mat, touches it; one running does not); the height and attempt texts, and the result panel with
+	/// the three attempt marks.
 	/// </summary>
 	static class SceneHighJump
 	{
@@ -27,6 +29,7 @@ namespace Play
 			Make.Button("BtnHomeHeight", result, gui, "buttonHome", label: "Home");
 
 			CampaignRace.Box("piso", new Vector3(25, -0.5f, 0), new Vector3(80, 1, 20), false);
+			CampaignRace.Box("TrackEdge", new Vector3(25, -0.5f, 5.3f), new Vector3(80, 1, 9.4f), false);
 			CampaignRace.Box("inZone", new Vector3(20.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
 			CampaignRace.Box("outZone", new Vector3(25.5f, 2, 0), new Vector3(0.2f, 4, 4), true);
 			var bar = CampaignRace.Box("horizontalBar", new Vector3(28, 1, 0), new Vector3(0.05f, 0.05f, 4), false);

@@ -1,7 +1,8 @@
 // Stand-in for the EZ Replay Manager package: records the positions and rotations of the objects given to it
 // while recording, plays them back on those objects (at a slower pace for a negative speed), and puts them back
 // when the replay ends, reporting its mode (LIVE, REPLAY) and action (RECORD, PLAY, STOPPED). The package replays
-// clones of the objects, so while replaying their colliders are off: a replayed runner touches nothing.
+// clones of the objects, so while replaying their colliders are off and their bodies held: a replayed runner touches
+// nothing and comes back to live where and as it was.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -20,6 +21,7 @@ public class EZReplayManager : MonoBehaviour
 	List<Dictionary<GameObject, Pose>> frames = new List<Dictionary<GameObject, Pose>>();
 	Dictionary<GameObject, Pose> live;
 	List<Collider> colliders;
+	Dictionary<Rigidbody, Vector3> bodies;
 	float position, pace = 1f;
 	bool exitOnFinish;
 
@@ -56,6 +58,8 @@ public class EZReplayManager : MonoBehaviour
 			live = frames[0].Keys.Where(g => g != null).ToDictionary(g => g, g => new Pose { p = g.transform.position, r = g.transform.rotation });
 			colliders = live.Keys.SelectMany(g => g.GetComponentsInChildren<Collider>()).Where(c => c.enabled).ToList();
 			colliders.ForEach(c => c.enabled = false);
+			bodies = live.Keys.SelectMany(g => g.GetComponentsInChildren<Rigidbody>()).Where(r => !r.isKinematic).ToDictionary(r => r, r => r.velocity);
+			foreach (var r in bodies.Keys) r.isKinematic = true;
 		}
 		mode = ViewMode.REPLAY;
 		action = playImmediately ? ActionMode.PLAY : ActionMode.PAUSE;
@@ -68,6 +72,7 @@ public class EZReplayManager : MonoBehaviour
 		{
 			foreach (var p in live) if (p.Key != null) { p.Key.transform.position = p.Value.p; p.Key.transform.rotation = p.Value.r; }
 			colliders.ForEach(c => c.enabled = true);
+			foreach (var r in bodies) { r.Key.isKinematic = false; r.Key.velocity = r.Value; }
 		}
 		mode = to;
 		if (to == ViewMode.LIVE) action = ActionMode.STOPPED;
