@@ -94,7 +94,7 @@ namespace Play
 		public bool Click(string name, string arg = null)
 		{
 			var toggle = Find<Toggle>(name);
-			if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; Engine.Frame(FrameTime); return true; }
+			if (toggle != null && toggle.interactable) { toggle.isOn = !toggle.isOn; Wait(FrameTime); return true; }
 			var button = Find<Button>(name);
 			if (button == null) { output.WriteLine("? no active button " + name); return false; }
 			if (!button.interactable) { output.WriteLine("? button " + name + " is not interactable"); return false; }
@@ -145,9 +145,9 @@ namespace Play
 				scroll.content.anchoredPosition += new Vector2(scroll.horizontal ? dx : 0, scroll.vertical ? dy : 0);
 			if (slider != null && slider.interactable) slider.normalizedValue += dx / ((RectTransform)g.transform).sizeDelta.x;
 			if (trigger != null) trigger.Raise(EventTriggerType.Drag, data);
-			Engine.Frame(FrameTime);
+			Wait(FrameTime);
 			if (trigger != null) trigger.Raise(EventTriggerType.EndDrag, data);
-			Engine.Frame(FrameTime);
+			Wait(FrameTime);
 			return true;
 		}
 

@@ -169,8 +169,8 @@ public class ControllerPlayerPath : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Runs every 0.5 s. It eases the opponent toward a fixed pace chosen from its name, scaled up
-    /// in bends.
+    /// Runs every 0.5 s. It eases the opponent toward a fixed pace chosen from its name (an online
+    /// rival's from its record), scaled up in bends.
     /// </summary>
     IEnumerator speedCalcOpponent() {
         while(true) {
@@ -186,6 +186,9 @@ public class ControllerPlayerPath : MonoBehaviour {
                     if(character.transform.name.ToLower().Contains("pinky")) oppSpeed = 0.0169f;
                     if(character.transform.name.ToLower().Contains("yubi")) oppSpeed = 0.015f;
                     if(character.transform.name.ToLower().Contains("toe")) oppSpeed = 0.016f;
+                    // An online rival keeps to its record: from rest, and 1.5 times as fast in the
+                    // bends, a pace p takes it round in about 0.88 / p seconds.
+                    if(Ixrario.PlayerPrefs.GetBoolACT("isMultiplayerMode")) oppSpeed = 0.88f / PlayerPrefs.GetFloat("recordTimeOpp");
                 }
             }
             yield return new WaitForSeconds(0.5f);

@@ -400,10 +400,10 @@ public class OpponentController : MonoBehaviour
 		_anim.SetBool ("running", true);
 
 		recordTime = PlayerPrefsM.GetFloat ("recordTimeOpp");
-		// Final speed for a run from rest that covers 100 units in recordTime seconds. A stored
-		// record of zero gives infinity, and the position becomes NaN as soon as raceTime starts
-		// counting.
-		velocFinal = 100.0f / recordTime * 2.0f;
+		// Final speed for a run from rest that covers the race (100 units, the hurdles' 110) in
+		// recordTime seconds. A stored record of zero gives infinity, and the position becomes NaN
+		// as soon as raceTime starts counting.
+		velocFinal = (sceneName.Contains ("event2") ? 110.0f : 100.0f) / recordTime * 2.0f;
 
 		setFaceInitBS ();
 	}

@@ -13,9 +13,9 @@ namespace Tests
 	public class CampaignTests
 	{
 		/// <summary>A player signed up through the main menu's account canvas.</summary>
-		internal static TestGame SignedIn()
+		internal static TestGame SignedIn(bool paced = false)
 		{
-			var game = new TestGame();
+			var game = new TestGame(paced: paced);
 			game.Run("wait 2\nclick BtnLoginFW\nclick BtnToCreate\ntype UserField runner1\ntype EmailField runner1@example.com\ntype PassField secret123\nclick BtnCreate\nwait 5");
 			return game;
 		}

@@ -12,20 +12,20 @@ namespace Tests
 		/// <summary>Rivals of the seed, as the title data's lists give them (level 22 running yubi; level 4).</summary>
 		const string Blaze = "5A3F0000F0000003,Blaze Bo,10.960", Lina = "5A3F0000F0000005,Lina Lap,13.200";
 
-		/// <summary>A player signed up, whose event 1 list holds those rivals ("me" is the player's own entry).</summary>
-		static TestGame SignedIn(string rivals)
+		/// <summary>A player signed up, whose event e list holds those rivals ("me" is the player's own entry).</summary>
+		static TestGame SignedIn(string rivals, int e = 1)
 		{
 			var game = new TestGame();
 			game.Run(AccountTests.Register);
-			PlayFabServer.TitleData["mp_event1_list1"] = rivals.Replace("me,", GameVariables.playerIdKey + ",");
+			PlayFabServer.TitleData["mp_event" + e + "_list1"] = rivals.Replace("me,", GameVariables.playerIdKey + ",");
 			return game;
 		}
 
-		/// <summary>The main menu's online button for the 100 m, then the lobby until it loads the race (bounded).</summary>
+		/// <summary>The main menu's online button for the 100 m (or another event), then the lobby until it loads the race (bounded).</summary>
 		static void ToRace(TestGame game, string from = "click BtnPlay\nclick BtnOnline1")
 		{
 			game.Run(from);
-			for (int i = 0; i < 150 && Engine.ActiveScene != "SceneEvent1Campaign"; i++) game.Run("wait 0.1");
+			for (int i = 0; i < 150 && !Engine.ActiveScene.StartsWith("SceneEvent"); i++) game.Run("wait 0.1");
 		}
 
 		/// <summary>Skips the camera's fly-in and waits for Go!.</summary>
@@ -88,6 +88,22 @@ namespace Tests
 			Assert.Contains("PlayerTime: " + PlayerPrefs.GetFloat("playerScore").ToString("##.000"), shown);
 			Assert.Contains("OpponentTime: " + PlayerPrefs.GetFloat("opponentTime").ToString("##.000"), shown);
 			Assert.True(Runner("Player").position.x > 100 && Runner("Opponent").position.x > 100);
+		}
+
+		[Fact]
+		public void InTheHurdlesAndThe400mTheRivalFinishesNearItsRecord()
+		{
+			foreach (var (e, rival, record) in new[] { (2, "5A3F0000F0000001,Rita Rocket", 14.52f), (3, "5A3F0000F0000003,Blaze Bo", 51.9f) })
+			{
+				using var game = SignedIn(rival, e);
+				ToRace(game, "click BtnPlay\nclick BtnOnline" + e);
+				Assert.Equal(record, Ixrario.PlayerPrefs.GetFloat("recordTimeOpp"));
+				game.Run("wait 1.2\nclick BtnSkip");
+				for (int i = 0; i < 50 && PlayerPrefs.GetString("gameState") == "init"; i++) game.Run("wait 0.1");
+				float go = Time.time;
+				for (int i = 0; i < 700 && PlayerPrefs.GetFloat("opponentTime") == 9999f; i++) game.Run("wait 0.1");
+				Assert.InRange(Time.time - go, record - 1, record + 1);
+			}
 		}
 
 		[Fact]

@@ -31,9 +31,9 @@ namespace Tests
 		static Transform Swimmer(string tag) => GameObject.FindGameObjectWithTag(tag).transform;
 
 		/// <summary>Swims on, breathing every twelve strokes, until done.</summary>
-		static void SwimUntil(TestGame game, System.Func<bool> done)
+		static void SwimUntil(TestGame game, System.Func<bool> done, float gap = 0.1f)
 		{
-			for (int i = 1; i < 120 && !done(); i++) game.Run(Strokes(2, 0.1f) + (i % 6 == 0 ? "click BtnBreath" : ""));
+			for (int i = 1; i < 120 && !done(); i++) game.Run(Strokes(2, gap) + (i % 6 == 0 ? "click BtnBreath" : ""));
 			Assert.True(done());
 		}
 
@@ -64,6 +64,16 @@ namespace Tests
 			Assert.DoesNotContain("BtnDiveText", shown);
 			Assert.Contains("BtnBreathText", shown);
 			Assert.NotNull(GameObject.Find("BtnStroke1"));
+		}
+
+		[Fact]
+		public void WhileThePlayerStrokesTheRaceClockKeepsToTheGame()
+		{
+			using var game = CampaignTests.SignedIn(paced: true);
+			game.Run(ToRace + ToGo + Dive);
+			float from = Time.time, raced = PlayerPrefs.GetFloat("eventTime");
+			game.Run(Strokes(20, 0.1f));
+			Assert.True(PlayerPrefs.GetFloat("eventTime") - raced > Time.time - from - 0.1f);
 		}
 
 		[Fact]
@@ -152,6 +162,22 @@ namespace Tests
 			Assert.NotNull(GameObject.Find("Fireworks"));
 			Assert.True(Swimmer("Player").GetComponentInChildren<digitBlendShapes>().happyFaceBS);
 			Assert.True(oppFace.sadFaceBS);
+		}
+
+		[Fact]
+		public void ASwimmerWellBeatenByYubiStillReachesTheLineAndTheResultShows()
+		{
+			using var game = CampaignTests.SignedIn();
+			GameVariables.oppDefeated[13] = "1";
+			game.Run(ToRace.Replace("Opp1", "Opp3") + ToGo + Dive);
+			SwimToTheWall(game);
+			WaitForTheCircle(game, 10);
+			game.Run("click BtnSpin");
+			SwimUntil(game, () => PlayerPrefs.GetFloat("playerScore") != 9999f, 0.3f);
+			Assert.True(PlayerPrefs.GetFloat("opponentTime") < PlayerPrefs.GetFloat("playerScore"));
+			string shown = game.Run("wait 6\nshow");
+			Assert.Contains("OpponentName: YUBI", shown);
+			Assert.Contains("PlayerTime: ", shown);
 		}
 	}
 }

@@ -15,18 +15,18 @@ namespace Tests
 		protected static string Text(string name) => Find(name)?.GetComponent<UnityEngine.UI.Text>()?.text;
 	}
 
-	/// <summary>A run of the game through play/'s host, unpaced, on a fresh data folder, from SceneIntro or a test scene.</summary>
+	/// <summary>A run of the game through play/'s host, unpaced (or paced to the clock), on a fresh data folder, from SceneIntro or a test scene.</summary>
 	public sealed class TestGame : IDisposable
 	{
 		public readonly string DataPath;
 		public readonly StringWriter Output = new StringWriter();
 		public Host Host { get; private set; }
 
-		public TestGame(string dataPath = null, string scene = "SceneIntro")
+		public TestGame(string dataPath = null, string scene = "SceneIntro", bool paced = false)
 		{
 			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-			Host = new Host(DataPath, Output);
+			Host = new Host(DataPath, Output, paced);
 			Host.Start(scene);
 		}
 

@@ -10,7 +10,7 @@ namespace Play
 	/// SceneEvent4Campaign, the 100 m freestyle against a campaign opponent: the common race scene with the
 	/// swimming camera (CameraController) and no replay, the pool, the swimmers' prefabs
 	/// (characters/Principal/swimming/nameSwim, characters/campaign/swimming/oppSwim) and the swimming HUD.
-	/// The swimmers stand on the blocks at x 0, 2 above the water (player lane z 0, opponent z 1.5, yubi z -1.5),
+	/// The swimmers stand on the blocks at x 0, 2 above the water (player lane z 0, opponent z 1.5, yubi z -3),
 	/// dive toward +x, the player onto "floorCollider" (its top at y 0.5, where the player swims), turn at the
 	/// far wall and finish back under the blocks.
 	/// </summary>
@@ -36,7 +36,7 @@ namespace Play
 			Object.DestroyImmediate(flyIn);
 			GameObject.Find("playerPosition").transform.position = new Vector3(0, 2, 0);
 			GameObject.Find("Spawn Position 2").transform.position = new Vector3(0, 2, 1.5f);
-			Make.Object("Spawn Position 3", null).transform.position = new Vector3(0, 2, -1.5f);
+			Make.Object("Spawn Position 3", null).transform.position = new Vector3(0, 2, -3);
 			Make.Object("TouchTrail", null);
 
 			CampaignRace.Box("floorCollider", new Vector3(14, 0, 0), new Vector3(40, 1, 12), false);
