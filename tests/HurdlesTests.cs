@@ -170,7 +170,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void OnTheHurdlesLapJumpsClearTheBendsHurdlesAHitStopsTheRunnerAndRefillsItsStaminaAndTheOpponentJumpsOnItsPath()
+		public void OnTheHurdlesLapJumpsClearTheBendsHurdlesAHitStopsTheRunnerAndRefillsItsStaminaTheOpponentJumpsOnItsPathAndWithoutAJumpEachHurdleIsMet()
 		{
 			using var game = CampaignTests.SignedIn();
 			Race(game, 5, "thumby");
@@ -205,6 +205,13 @@ namespace Tests
 			string shown = game.Run("wait 1\nclick REPLAY\nwait 6.5\nshow");
 			Assert.Contains("PlayerTime: " + PlayerPrefs.GetFloat("playerScore").ToString("##.000"), shown);
 			Assert.Contains("OpponentTime: " + PlayerPrefs.GetFloat("opponentTime").ToString("##.000"), shown);
+
+			// the race again without a jump: each of the ten hurdles stands on the runner's line and is met
+			game.Run("click BtnHome\nwait 0.1");
+			Race(game, 5, "thumby");
+			hurdles = Hurdles(false);
+			Play(game, Paced(GameObject.Find("StamineBar").GetComponent<Image>()), Never, () => Finished);
+			Assert.True(hurdles.All(h => !h.GetComponent<Collider>().enabled));
 		}
 
 		[Fact]

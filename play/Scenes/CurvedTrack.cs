@@ -85,9 +85,10 @@ namespace Play
 				}
 			path.controlPath = points.ToArray();
 
+			// the player's hurdles across the line it runs, steered by the walls' rays 0.7 to 1.1 outside its lane's centre
 			foreach (float d in hurdles)
 			{
-				CampaignRace.Hurdle(At(d, 0), Heading(d) - 90, 0.77f, false);
+				CampaignRace.Hurdle(At(d, -0.9f), Heading(d) - 90, 0.77f, false);
 				CampaignRace.Hurdle(At(d, Lane), Heading(d) - 90, 0.77f, true);
 			}
 		}
