@@ -93,7 +93,7 @@ namespace Tests
 		[Fact]
 		public void InTheHurdlesAndThe400mTheRivalFinishesNearItsRecord()
 		{
-			foreach (var (e, rival, record) in new[] { (2, "5A3F0000F0000001,Rita Rocket", 14.52f), (3, "5A3F0000F0000003,Blaze Bo", 51.9f) })
+			foreach (var (e, rival, record) in new[] { (2, "C4BB895C608099F6,Rita Rocket", 14.52f), (3, "03ED3511D7EC202A,Blaze Bo", 51.9f) })
 			{
 				using var game = SignedIn(rival, e);
 				ToRace(game, "click BtnPlay\nclick BtnOnline" + e);
