@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.Json;
 using Facebook.Unity;
 using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;

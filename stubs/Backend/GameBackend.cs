@@ -1,5 +1,5 @@
 // Replacement for the game's own web backend (the api.php the game posts players, referrals and survey answers
-// to): it keeps what is posted in the data folder and answers as a JSON result.
+// to): it keeps what is posted in the data folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,20 +21,19 @@ namespace Backend
 			File.Exists(StorePath) ? JsonSerializer.Deserialize<Dictionary<string, List<Dictionary<string, string>>>>(File.ReadAllText(StorePath))
 				: new Dictionary<string, List<Dictionary<string, string>>>();
 
-		public static string Post(Uri uri, Dictionary<string, string> fields)
+		public static void Post(Uri uri, Dictionary<string, string> fields)
 		{
 			if (!fields.TryGetValue("action", out string action) || action == "")
-				return "{\"result\":\"error\",\"message\":\"no action\"}";
+				return;
 			var posts = Posts();
 			if (!posts.ContainsKey(action)) posts[action] = new List<Dictionary<string, string>>();
 			var rows = posts[action];
 			string key = fields.TryGetValue("playfab_id", out string id) ? id : null;
 			if (action == "insert_player" && rows.Any(r => r.TryGetValue("playfab_id", out var v) && v == key))
-				return "{\"result\":\"ok\",\"message\":\"player exists\"}";
+				return;
 			rows.Add(new Dictionary<string, string>(fields));
 			Directory.CreateDirectory(Path.GetDirectoryName(StorePath));
 			File.WriteAllText(StorePath, JsonSerializer.Serialize(posts));
-			return "{\"result\":\"ok\"}";
 		}
 	}
 }

@@ -18,7 +18,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public override bool Equals(object obj) => obj is ObscuredString o ? Equals(o) : obj is string s && s == value;
 		public override int GetHashCode() => value.GetHashCode();
 		public override string ToString() => value;
-		public int Length => value.Length;
 	}
 
 	[Serializable]
@@ -29,8 +28,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
 		public static implicit operator int(ObscuredInt value) => value.value;
-		public static ObscuredInt operator ++(ObscuredInt a) => new ObscuredInt(a.value + 1);
-		public static ObscuredInt operator --(ObscuredInt a) => new ObscuredInt(a.value - 1);
 		public bool Equals(ObscuredInt other) => other.value == value;
 		public override bool Equals(object obj) => obj is ObscuredInt o && o.value == value;
 		public override int GetHashCode() => value;

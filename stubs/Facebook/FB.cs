@@ -13,8 +13,8 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
-	public enum ShareDialogMode { DEFAULT, NATIVE, WEB, FEED }
+	public enum HttpMethod { GET }
+	public enum ShareDialogMode { WEB }
 
 	public interface IResult
 	{
@@ -23,8 +23,8 @@ namespace Facebook.Unity
 		string RawResult { get; }
 		bool Cancelled { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
-	public interface IGraphResult : IResult { IList<object> ResultList { get; } }
+	public interface ILoginResult : IResult { }
+	public interface IGraphResult : IResult { }
 	public interface IShareResult : IResult { string PostId { get; } }
 	public interface IAccessTokenRefreshResult : IResult { AccessToken AccessToken { get; } }
 
@@ -35,14 +35,11 @@ namespace Facebook.Unity
 		public string RawResult { get; set; }
 		public bool Cancelled { get; set; }
 		public AccessToken AccessToken { get; set; }
-		public IList<object> ResultList { get; set; }
 		public string PostId { get; set; }
 
 		public static Result Of(string raw)
 		{
-			var r = new Result { RawResult = raw, ResultDictionary = Json.Deserialize(raw) as Dictionary<string, object> };
-			if (r.ResultDictionary != null && r.ResultDictionary.TryGetValue("data", out object data)) r.ResultList = data as IList<object>;
-			return r;
+			return new Result { RawResult = raw, ResultDictionary = Json.Deserialize(raw) as Dictionary<string, object> };
 		}
 		public static Result Failed(string error) => new Result { Error = error, RawResult = "{\"error\":{\"message\":" + JsonSerializer.Serialize(error) + "}}", ResultDictionary = new Dictionary<string, object>() };
 	}
@@ -52,17 +49,13 @@ namespace Facebook.Unity
 		public string TokenString { get; private set; }
 		public string UserId { get; private set; }
 		public DateTime ExpirationTime { get; private set; }
-		public DateTime? LastRefresh { get; private set; }
-		public IEnumerable<string> Permissions { get; private set; }
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
-		internal static AccessToken Issue(string userId, IEnumerable<string> permissions) => new AccessToken
+		internal static AccessToken Issue(string userId) => new AccessToken
 		{
 			TokenString = "EAAStandIn" + userId + Guid.NewGuid().ToString("N"),
 			UserId = userId,
-			ExpirationTime = DateTime.UtcNow.AddDays(60),
-			LastRefresh = DateTime.UtcNow,
-			Permissions = permissions.ToList()
+			ExpirationTime = DateTime.UtcNow.AddDays(60)
 		};
 
 		/// <summary>The Facebook user a token was issued to, as Facebook answers a server that checks it.</summary>
@@ -74,7 +67,7 @@ namespace Facebook.Unity
 
 		internal class Saved { public string Token { get; set; } public string UserId { get; set; } public DateTime Expires { get; set; } }
 		internal Saved ToSaved() => new Saved { Token = TokenString, UserId = UserId, Expires = ExpirationTime };
-		internal static AccessToken FromSaved(Saved s) => new AccessToken { TokenString = s.Token, UserId = s.UserId, ExpirationTime = s.Expires, Permissions = new List<string>() };
+		internal static AccessToken FromSaved(Saved s) => new AccessToken { TokenString = s.Token, UserId = s.UserId, ExpirationTime = s.Expires };
 	}
 
 	/// <summary>The stand-in's graph: the signed-in user, the friends who play, and the host's setting for the sign-in dialog.</summary>
@@ -165,7 +158,7 @@ namespace Facebook.Unity
 				if (Graph.CancelSignIn) r = new Result { Cancelled = true, RawResult = "{\"cancelled\":true}", ResultDictionary = new Dictionary<string, object> { ["cancelled"] = true } };
 				else
 				{
-					AccessToken.CurrentAccessToken = AccessToken.Issue(Graph.UserId, permissions ?? new string[0]);
+					AccessToken.CurrentAccessToken = AccessToken.Issue(Graph.UserId);
 					Graph.Save(AccessToken.CurrentAccessToken);
 					r = Result.Of(Json.Serialize(new Dictionary<string, object> {
 						["access_token"] = AccessToken.CurrentAccessToken.TokenString, ["user_id"] = Graph.UserId }));

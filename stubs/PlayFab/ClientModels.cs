@@ -8,17 +8,7 @@ namespace PlayFab.SharedModels
 	public class PlayFabRequestCommon { }
 	public class PlayFabResultCommon
 	{
-		public PlayFabRequestCommon Request;
 		public object CustomData;
-	}
-}
-
-namespace PlayFab.Json
-{
-	/// <summary>PlayFab's JSON helper, serialising with System.Text.Json.</summary>
-	public static class PlayFabSimpleJson
-	{
-		public static string SerializeObject(object o) => System.Text.Json.JsonSerializer.Serialize(o);
 	}
 }
 
@@ -26,21 +16,17 @@ namespace PlayFab.ClientModels
 {
 	using PlayFab.SharedModels;
 
-	public enum UserDataPermission { Private, Public }
+	public enum UserDataPermission { Public }
 
 	public class UserDataRecord
 	{
 		public string Value;
-		public DateTime LastUpdated;
-		public UserDataPermission? Permission;
 	}
 
 	public class LoginResult : PlayFabResultCommon
 	{
 		public string PlayFabId;
-		public string SessionTicket;
 		public bool NewlyCreated;
-		public DateTime? LastLoginTime;
 	}
 
 	public class LoginWithPlayFabRequest : PlayFabRequestCommon { public string TitleId, Username, Password; }
@@ -52,31 +38,22 @@ namespace PlayFab.ClientModels
 	public class RegisterPlayFabUserRequest : PlayFabRequestCommon
 	{
 		public string TitleId, Username, Email, Password, DisplayName;
-		public bool? RequireBothUsernameAndEmail;
 	}
-	public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId, SessionTicket, Username; }
+	public class RegisterPlayFabUserResult : PlayFabResultCommon { public string PlayFabId; }
 
 	public class UpdateUserTitleDisplayNameRequest : PlayFabRequestCommon { public string DisplayName; }
 	public class UpdateUserTitleDisplayNameResult : PlayFabResultCommon { public string DisplayName; }
 
 	public class GetAccountInfoRequest : PlayFabRequestCommon { public string PlayFabId, Username, Email, TitleDisplayName; }
-	public class UserPrivateAccountInfo { public string Email; }
-	public class UserTitleInfo { public string DisplayName; public DateTime Created; }
-	public class UserFacebookInfo { public string FacebookId, FullName; }
 	public class UserAccountInfo
 	{
 		public string PlayFabId, Username;
-		public DateTime Created;
-		public UserPrivateAccountInfo PrivateInfo;
-		public UserTitleInfo TitleInfo;
-		public UserFacebookInfo FacebookInfo;
 	}
 	public class GetAccountInfoResult : PlayFabResultCommon { public UserAccountInfo AccountInfo; }
 
 	public class GetPlayerCombinedInfoRequestParams
 	{
-		public bool GetUserAccountInfo, GetUserData, GetUserReadOnlyData, GetUserVirtualCurrency, GetUserInventory, GetTitleData;
-		public List<string> UserDataKeys;
+		public bool GetUserData, GetUserVirtualCurrency;
 	}
 	public class GetPlayerCombinedInfoRequest : PlayFabRequestCommon
 	{
@@ -85,11 +62,8 @@ namespace PlayFab.ClientModels
 	}
 	public class GetPlayerCombinedInfoResultPayload
 	{
-		public UserAccountInfo AccountInfo;
 		public Dictionary<string, UserDataRecord> UserData;
 		public Dictionary<string, int> UserVirtualCurrency;
-		public List<ItemInstance> UserInventory;
-		public Dictionary<string, string> TitleData;
 	}
 	public class GetPlayerCombinedInfoResult : PlayFabResultCommon
 	{
@@ -103,25 +77,23 @@ namespace PlayFab.ClientModels
 		public List<string> KeysToRemove;
 		public UserDataPermission? Permission;
 	}
-	public class UpdateUserDataResult : PlayFabResultCommon { public uint DataVersion; }
+	public class UpdateUserDataResult : PlayFabResultCommon { }
 
 	public class GetUserDataRequest : PlayFabRequestCommon
 	{
 		public string PlayFabId;
 		public List<string> Keys;
-		public uint? IfChangedFromDataVersion;
 	}
 	public class GetUserDataResult : PlayFabResultCommon
 	{
 		public Dictionary<string, UserDataRecord> Data;
-		public uint DataVersion;
 	}
 
 	public class GetTitleDataRequest : PlayFabRequestCommon { public List<string> Keys; }
 	public class GetTitleDataResult : PlayFabResultCommon { public Dictionary<string, string> Data; }
 
 	public class GetTitleNewsRequest : PlayFabRequestCommon { public int? Count; }
-	public class TitleNewsItem { public string NewsId, Title, Body; public DateTime Timestamp; }
+	public class TitleNewsItem { public string Title, Body; public DateTime Timestamp; }
 	public class GetTitleNewsResult : PlayFabResultCommon { public List<TitleNewsItem> News; }
 
 	public class SendAccountRecoveryEmailRequest : PlayFabRequestCommon { public string Email, TitleId; }
@@ -131,8 +103,6 @@ namespace PlayFab.ClientModels
 	public class SubtractUserVirtualCurrencyRequest : PlayFabRequestCommon { public string VirtualCurrency; public int Amount; }
 	public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon
 	{
-		public string PlayFabId, VirtualCurrency;
-		public int BalanceChange, Balance;
 	}
 
 	public class GetTimeRequest : PlayFabRequestCommon { }
@@ -147,27 +117,25 @@ namespace PlayFab.ClientModels
 	public class GetStoreItemsResult : PlayFabResultCommon
 	{
 		public List<StoreItem> Store;
-		public string StoreId, CatalogVersion;
 	}
 
 	public class GetCatalogItemsRequest : PlayFabRequestCommon { public string CatalogVersion; }
 	public class CatalogItem
 	{
-		public string ItemId, ItemClass, CatalogVersion, DisplayName, Description;
+		public string ItemId, DisplayName;
 		public Dictionary<string, uint> VirtualCurrencyPrices;
 	}
 	public class GetCatalogItemsResult : PlayFabResultCommon { public List<CatalogItem> Catalog; }
 
 	public class PurchaseItemRequest : PlayFabRequestCommon
 	{
-		public string CatalogVersion, StoreId, ItemId, VirtualCurrency, CharacterId;
+		public string CatalogVersion, StoreId, ItemId, VirtualCurrency;
 		public int Price;
 	}
 	public class ItemInstance
 	{
-		public string ItemId, ItemInstanceId, CatalogVersion, DisplayName, UnitCurrency;
+		public string DisplayName;
 		public DateTime? PurchaseDate;
-		public uint UnitPrice;
 	}
 	public class PurchaseItemResult : PlayFabResultCommon { public List<ItemInstance> Items; }
 

@@ -17,16 +17,14 @@ namespace PlayFab
 			TResult result = null;
 			PlayFabError error = null;
 			try { result = serve(request); }
-			catch (PlayFabServer.Failure f) { error = f.Error; error.CustomData = customData; }
-			if (result != null) { result.Request = request; result.CustomData = customData; }
+			catch (PlayFabServer.Failure f) { error = f.Error; }
+			if (result != null) result.CustomData = customData;
 			UnityEngine.Engine.Later(() =>
 			{
 				if (error != null) errorCallback?.Invoke(error);
 				else resultCallback?.Invoke(result);
 			});
 		}
-
-		public static bool IsClientLoggedIn() => PlayFabServer.Session != null;
 
 		public static void LoginWithPlayFab(LoginWithPlayFabRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
 			Call(request, resultCallback, errorCallback, customData, PlayFabServer.LoginWithPlayFab);

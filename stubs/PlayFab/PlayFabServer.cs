@@ -18,7 +18,7 @@ namespace PlayFab
 			public readonly PlayFabError Error;
 			public Failure(PlayFabErrorCode code, string message, string detailKey = null) : base(message)
 			{
-				Error = new PlayFabError { Error = code, ErrorMessage = message, HttpCode = 400, HttpStatus = "BadRequest" };
+				Error = new PlayFabError { Error = code, ErrorMessage = message };
 				if (detailKey != null) Error.ErrorDetails[detailKey] = new List<string> { message };
 			}
 		}
@@ -31,7 +31,6 @@ namespace PlayFab
 			public string Password { get; set; }
 			public string DisplayName { get; set; }
 			public string FacebookId { get; set; }
-			public bool Banned { get; set; }
 			public DateTime Created { get; set; }
 			public Dictionary<string, int> Currency { get; set; } = new Dictionary<string, int>();
 			public Dictionary<string, DataEntry> Data { get; set; } = new Dictionary<string, DataEntry>();
@@ -129,9 +128,8 @@ namespace PlayFab
 
 		static LoginResult SignIn(Account a, bool created)
 		{
-			if (a.Banned) throw new Failure(PlayFabErrorCode.AccountBanned, "The account making this request is currently banned");
 			Session = a.PlayFabId;
-			return new LoginResult { PlayFabId = a.PlayFabId, SessionTicket = a.PlayFabId + "-" + Guid.NewGuid().ToString("N"), NewlyCreated = created, LastLoginTime = Now };
+			return new LoginResult { PlayFabId = a.PlayFabId, NewlyCreated = created };
 		}
 
 		static Account Create()
@@ -215,7 +213,7 @@ namespace PlayFab
 			a.DisplayName = r.DisplayName;
 			SignIn(a, true);
 			Save();
-			return new RegisterPlayFabUserResult { PlayFabId = a.PlayFabId, Username = a.Username, SessionTicket = a.PlayFabId };
+			return new RegisterPlayFabUserResult { PlayFabId = a.PlayFabId };
 		}
 
 		public static UpdateUserTitleDisplayNameResult UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest r)
@@ -233,11 +231,7 @@ namespace PlayFab
 		static UserAccountInfo Info(Account a) => new UserAccountInfo
 		{
 			PlayFabId = a.PlayFabId,
-			Username = a.Username,
-			Created = a.Created,
-			PrivateInfo = new UserPrivateAccountInfo { Email = a.Email },
-			TitleInfo = new UserTitleInfo { DisplayName = a.DisplayName, Created = a.Created },
-			FacebookInfo = a.FacebookId == null ? null : new UserFacebookInfo { FacebookId = a.FacebookId }
+			Username = a.Username
 		};
 
 		public static GetAccountInfoResult GetAccountInfo(GetAccountInfoRequest r)
@@ -265,9 +259,7 @@ namespace PlayFab
 			a.Data.Where(p => (keys == null || keys.Contains(p.Key)) && (!onlyPublic || p.Value.Public))
 				.ToDictionary(p => p.Key, p => new UserDataRecord
 				{
-					Value = p.Value.Value,
-					LastUpdated = p.Value.LastUpdated,
-					Permission = p.Value.Public ? UserDataPermission.Public : UserDataPermission.Private
+					Value = p.Value.Value
 				});
 
 		public static GetPlayerCombinedInfoResult GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest r)
@@ -280,10 +272,8 @@ namespace PlayFab
 				PlayFabId = a.PlayFabId,
 				InfoResultPayload = new GetPlayerCombinedInfoResultPayload
 				{
-					AccountInfo = p.GetUserAccountInfo ? Info(a) : null,
-					UserData = p.GetUserData ? Records(a, p.UserDataKeys, a != me) : null,
-					UserVirtualCurrency = p.GetUserVirtualCurrency ? new Dictionary<string, int>(a.Currency) : null,
-					TitleData = p.GetTitleData ? new Dictionary<string, string>(SeedData.TitleData) : null
+					UserData = p.GetUserData ? Records(a, null, a != me) : null,
+					UserVirtualCurrency = p.GetUserVirtualCurrency ? new Dictionary<string, int>(a.Currency) : null
 				}
 			};
 		}
@@ -300,14 +290,14 @@ namespace PlayFab
 			if (r.KeysToRemove != null)
 				foreach (string k in r.KeysToRemove) me.Data.Remove(k);
 			Save();
-			return new UpdateUserDataResult { DataVersion = (uint)me.Data.Count };
+			return new UpdateUserDataResult();
 		}
 
 		public static GetUserDataResult GetUserData(GetUserDataRequest r)
 		{
 			var me = Current;
 			var a = r.PlayFabId == null ? me : FindById(r.PlayFabId) ?? throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
-			return new GetUserDataResult { Data = Records(a, r.Keys, a != me), DataVersion = (uint)a.Data.Count };
+			return new GetUserDataResult { Data = Records(a, r.Keys, a != me) };
 		}
 
 		public static GetTitleDataResult GetTitleData(GetTitleDataRequest r) =>
@@ -316,7 +306,7 @@ namespace PlayFab
 		public static GetTitleNewsResult GetTitleNews(GetTitleNewsRequest r) => new GetTitleNewsResult
 		{
 			News = SeedData.News.OrderByDescending(n => n.Timestamp).Take(r.Count ?? 10)
-				.Select((n, i) => new TitleNewsItem { NewsId = "news" + i, Title = n.Title, Body = n.Body, Timestamp = n.Timestamp }).ToList()
+				.Select(n => new TitleNewsItem { Title = n.Title, Body = n.Body, Timestamp = n.Timestamp }).ToList()
 		};
 
 		public static GetTimeResult GetTime(GetTimeRequest r) => new GetTimeResult { Time = Now };
@@ -330,7 +320,7 @@ namespace PlayFab
 			me.Currency.TryGetValue(currency, out int balance);
 			me.Currency[currency] = balance + change;
 			Save();
-			return new ModifyUserVirtualCurrencyResult { PlayFabId = me.PlayFabId, VirtualCurrency = currency, BalanceChange = change, Balance = balance + change };
+			return new ModifyUserVirtualCurrencyResult();
 		}
 
 		public static ModifyUserVirtualCurrencyResult AddUserVirtualCurrency(AddUserVirtualCurrencyRequest r) => Modify(r.VirtualCurrency, r.Amount);
@@ -346,7 +336,7 @@ namespace PlayFab
 			{
 				Catalog = Catalog(r.CatalogVersion).Select(i => new CatalogItem
 				{
-					ItemId = i.ItemId, DisplayName = i.DisplayName, CatalogVersion = r.CatalogVersion,
+					ItemId = i.ItemId, DisplayName = i.DisplayName,
 					VirtualCurrencyPrices = new Dictionary<string, uint>(i.VirtualCurrencyPrices)
 				}).ToList()
 			};
@@ -361,7 +351,6 @@ namespace PlayFab
 			var store = Store(r.StoreId, r.CatalogVersion);
 			return new GetStoreItemsResult
 			{
-				StoreId = r.StoreId, CatalogVersion = r.CatalogVersion,
 				Store = store.Items.Select(i => new StoreItem { ItemId = i.ItemId, VirtualCurrencyPrices = new Dictionary<string, uint>(i.VirtualCurrencyPrices) }).ToList()
 			};
 		}
@@ -383,9 +372,7 @@ namespace PlayFab
 			Save();
 			return new PurchaseItemResult
 			{
-				Items = new List<ItemInstance> { new ItemInstance {
-					ItemId = item.ItemId, ItemInstanceId = item.InstanceId, DisplayName = item.DisplayName, CatalogVersion = r.CatalogVersion,
-					PurchaseDate = item.PurchaseDate, UnitCurrency = r.VirtualCurrency, UnitPrice = price } }
+				Items = new List<ItemInstance> { new ItemInstance { DisplayName = item.DisplayName, PurchaseDate = item.PurchaseDate } }
 			};
 		}
 

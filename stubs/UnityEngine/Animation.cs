@@ -7,10 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
-	public class Avatar : Object { }
-	public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-
 	/// <summary>Host: one state of an Animator's state table.</summary>
 	public class AnimatorState
 	{
@@ -31,14 +27,7 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		internal string stateName;
-		internal float time, stateLength;
 		public bool IsName(string name) => stateName != null && (stateName == name || stateName.EndsWith("." + name));
-		public bool IsTag(string tag) => false;
-		public float normalizedTime => stateLength > 0 ? time / stateLength : 0;
-		public float length => stateLength;
-		public int shortNameHash => Animator.StringToHash(stateName ?? "");
-		public int fullPathHash => shortNameHash;
-		public bool loop => false;
 	}
 
 	public class Animator : Behaviour
@@ -48,10 +37,6 @@ namespace UnityEngine
 		HashSet<string> triggers = new HashSet<string>();
 		public List<AnimatorState> states = new List<AnimatorState>();
 		public float speed = 1f;
-		public bool applyRootMotion;
-		public RuntimeAnimatorController runtimeAnimatorController;
-		public Avatar avatar;
-		public AnimatorCullingMode cullingMode;
 		[NonSerialized] string played;
 		[NonSerialized] AnimatorState current;
 		[NonSerialized] float stateTime;
@@ -70,26 +55,14 @@ namespace UnityEngine
 		public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && v is bool b && b;
 		public bool GetBool(int id) => GetBool(Name(id));
 		public void SetFloat(string name, float value) => parameters[name] = value;
-		public void SetFloat(int id, float value) => SetFloat(Name(id), value);
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
 		public float GetFloat(string name) => parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
-		public float GetFloat(int id) => GetFloat(Name(id));
-		public void SetInteger(string name, int value) => parameters[name] = value;
-		public int GetInteger(string name) => parameters.TryGetValue(name, out var v) && v is int i ? i : 0;
-		public void SetTrigger(string name) { parameters[name] = true; triggers.Add(name); }
-		public void SetTrigger(int id) => SetTrigger(Name(id));
-		public void ResetTrigger(string name) { parameters[name] = false; triggers.Remove(name); }
-		public void Play(string stateName) => Play(stateName, -1, 0f);
-		public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
 		public void Play(string stateName, int layer, float normalizedTime) { played = stateName; current = null; }
-		public void Play(int hash, int layer = -1, float normalizedTime = 0f) => Play(Name(hash), layer, normalizedTime);
-		public void CrossFade(string stateName, float duration) => Play(stateName);
 		public void Rebind() { parameters.Clear(); triggers.Clear(); played = null; current = null; }
 		public bool IsInTransition(int layerIndex) => false;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Evaluate(0f);
-			return new AnimatorStateInfo { stateName = current?.name ?? played, time = stateTime, stateLength = current?.length ?? 1f };
+			return new AnimatorStateInfo { stateName = current?.name ?? played };
 		}
 
 		void Evaluate(float dt)
@@ -125,8 +98,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4 }
 
 	public class AnimationClip : Object
 	{
@@ -134,25 +106,15 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 	}
 
-	public class AnimationState
-	{
-		public string name;
-		public float speed = 1f, time, length = 1f;
-		public WrapMode wrapMode;
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
-	}
-
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public WrapMode wrapMode;
-		public bool playAutomatically = true;
 		[NonSerialized] string playing;
 		[NonSerialized] float startedAt;
 
 		public bool isPlaying => playing != null && (Loops || Time.time - startedAt < (clip?.length ?? 1f));
 		bool Loops => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong || clip != null && clip.wrapMode == WrapMode.Loop;
-		public bool IsPlaying(string name) => isPlaying && playing == name;
 		public bool Play() => Play(clip?.name ?? "default");
 		public bool Play(string animation)
 		{
@@ -160,11 +122,6 @@ namespace UnityEngine
 			startedAt = Time.time;
 			return true;
 		}
-		public bool Play(PlayMode mode) => Play();
-		public bool Play(string animation, PlayMode mode) => Play(animation);
 		public void Stop() { playing = null; }
-		public void Stop(string name) { if (playing == name) playing = null; }
-		public void CrossFade(string animation) => Play(animation);
-		public AnimationState this[string name] => new AnimationState { name = name, length = clip?.length ?? 1f };
 	}
 }

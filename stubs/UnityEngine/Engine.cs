@@ -239,7 +239,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine { owner = owner, methodName = name, root = routine };
+			var c = new Coroutine { owner = owner, methodName = name };
 			c.stack.Push(routine);
 			coroutines.Add(c);
 			Step(c);
@@ -310,8 +310,6 @@ namespace UnityEngine
 		{
 			foreach (var i in invokes) if (i.target == (object)target && (method == null || i.method == method)) i.cancelled = true;
 		}
-		internal static bool IsInvoking(MonoBehaviour target, string method) =>
-			invokes.Any(i => !i.cancelled && i.target == (object)target && (method == null || i.method == method));
 
 		static void RunInvokes()
 		{
@@ -507,7 +505,6 @@ namespace UnityEngine
 			foreach (var root in objects.Where(g => g.tr.parentT == null && !g.dontDestroy).ToArray()) DestroyNow(root);
 			destroys.RemoveAll(d => d.Key.destroyed);
 			ActiveScene = proper;
-			Time.levelStart = Time.scaledTime;
 			Build(() => SceneBuilder(proper));
 			Debug.Log("[scene] " + proper);
 		}

@@ -11,68 +11,37 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32,
-		FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
 	}
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public Vector3 angularVelocity;
-		public float mass = 1f;
 		public float drag;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic;
-		public bool detectCollisions = true;
-		public float maxAngularVelocity = 7f;
 		public RigidbodyConstraints constraints;
-		public RigidbodyInterpolation interpolation;
-		public CollisionDetectionMode collisionDetectionMode;
-		public Vector3 centerOfMass;
 		[NonSerialized] internal Vector3 pendingAcceleration, pendingVelocity;
-
-		public bool freezeRotation
-		{
-			get { return (constraints & RigidbodyConstraints.FreezeRotation) == RigidbodyConstraints.FreezeRotation; }
-			set { constraints = value ? constraints | RigidbodyConstraints.FreezeRotation : constraints & ~RigidbodyConstraints.FreezeRotation; }
-		}
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void AddForce(Vector3 force) => AddForce(force, ForceMode.Force);
-		public void AddForce(float x, float y, float z) => AddForce(new Vector3(x, y, z), ForceMode.Force);
-		public void AddForce(float x, float y, float z, ForceMode mode) => AddForce(new Vector3(x, y, z), mode);
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
 			switch (mode)
 			{
-				case ForceMode.Force: pendingAcceleration += force / mass; break;
-				case ForceMode.Acceleration: pendingAcceleration += force; break;
-				case ForceMode.Impulse: pendingVelocity += force / mass; break;
+				case ForceMode.Force: case ForceMode.Acceleration: pendingAcceleration += force; break;
 				default: pendingVelocity += force; break;
 			}
 		}
-		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-		public void MovePosition(Vector3 p) => transform.position = p;
-		public void MoveRotation(Quaternion r) => transform.rotation = r;
-		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() => velocity == Vector3.zero;
 	}
 
 	public class PhysicMaterial : Object
 	{
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
+		public float dynamicFriction = 0.6f;
 	}
 
 	public struct Bounds
 	{
 		public Vector3 center, extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
-		public Vector3 size { get { return extents * 2; } set { extents = value / 2; } }
 		public Vector3 min => center - extents;
 		public Vector3 max => center + extents;
 		public bool Contains(Vector3 p) =>
@@ -122,14 +91,6 @@ namespace UnityEngine
 		internal override Vector3 LocalSize => size;
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-		internal override Vector3 LocalCenter => center;
-		internal override Vector3 LocalSize => Vector3.one * radius * 2;
-	}
-
 	public class CapsuleCollider : Collider
 	{
 		public Vector3 center;
@@ -148,54 +109,25 @@ namespace UnityEngine
 		}
 	}
 
-	public class MeshCollider : Collider
-	{
-		public bool convex;
-		public Mesh sharedMesh;
-	}
-
-	public struct ContactPoint
-	{
-		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
-	}
-
 	public class Collision
 	{
 		public Collider collider { get; internal set; }
 		public GameObject gameObject => collider.gameObject;
 		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
-		public Vector3 relativeVelocity { get; internal set; }
-		public ContactPoint[] contacts { get; internal set; }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
-		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; internal set; }
 		public Transform transform => collider?.transform;
-		public Rigidbody rigidbody => collider?.attachedRigidbody;
-	}
-
-	public struct LayerMask
-	{
-		public int value;
-		public static implicit operator int(LayerMask m) => m.value;
-		public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-		public static int NameToLayer(string name) => name == "Ignore Raycast" ? 2 : name == "UI" ? 5 : name == "Default" ? 0 : -1;
-		public static int GetMask(params string[] names) => names.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
 	}
 
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~4;
-		public const int IgnoreRaycastLayer = 4;
-		public const int AllLayers = ~0;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-		public static bool queriesHitTriggers = true;
 		const float Touch = 0.005f;
 		static Dictionary<(Collider, Collider), bool> contacts = new Dictionary<(Collider, Collider), bool>();
 
@@ -319,17 +251,7 @@ namespace UnityEngine
 			var body = self.attachedRigidbody;
 			if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
 			object arg = other;
-			if (!trigger)
-			{
-				var mine = body != null ? body.velocity : Vector3.zero;
-				var theirs = other.attachedRigidbody != null ? other.attachedRigidbody.velocity : Vector3.zero;
-				arg = new Collision
-				{
-					collider = other,
-					relativeVelocity = theirs - mine,
-					contacts = new[] { new ContactPoint { point = other.bounds.center, normal = (self.bounds.center - other.bounds.center).normalized, thisCollider = self, otherCollider = other } }
-				};
-			}
+			if (!trigger) arg = new Collision { collider = other };
 			string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
 			foreach (var g in targets)
 				foreach (var b in g.components.OfType<MonoBehaviour>().ToArray())
@@ -345,15 +267,14 @@ namespace UnityEngine
 			bool any = false;
 			foreach (var c in Colliders())
 			{
-				if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.isTrigger && !queriesHitTriggers) continue;
+				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				// in the collider's own frame, so that a turned box is hit as the box it is
-				Quaternion turn = c.transform.rotation, back = Quaternion.Inverse(turn);
+				Quaternion back = Quaternion.Inverse(c.transform.rotation);
 				Vector3 size = Vector3.Scale(c.LocalSize, c.transform.lossyScale);
 				var b = new Bounds(Vector3.zero, new Vector3(Math.Abs(size.x), Math.Abs(size.y), Math.Abs(size.z)));
 				Vector3 from = back * (origin - c.transform.TransformPoint(c.LocalCenter)), along = back * direction;
 				if (b.Contains(from)) continue;
 				float tmin = 0, tmax = best;
-				int axis = -1;
 				bool miss = false;
 				for (int i = 0; i < 3 && !miss; i++)
 				{
@@ -361,31 +282,19 @@ namespace UnityEngine
 					if (Math.Abs(d) < 1e-8f) { if (o < lo || o > hi) miss = true; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-					if (t1 > tmin) { tmin = t1; axis = i; }
+					tmin = Math.Max(tmin, t1);
 					tmax = Math.Min(tmax, t2);
 					if (tmin > tmax) miss = true;
 				}
 				if (miss || tmin > best) continue;
-				Vector3 normal = Vector3.zero;
-				if (axis >= 0) normal[axis] = along[axis] > 0 ? -1 : 1;
-				hit = new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin, normal = turn * normal };
+				hit = new RaycastHit { collider = c, distance = tmin, point = origin + direction * tmin };
 				best = tmin;
 				any = true;
 			}
 			return any;
 		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction) => Cast(origin, direction, out _, float.PositiveInfinity, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) => Cast(origin, direction, out _, maxDistance, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) => Cast(origin, direction, out _, maxDistance, layerMask);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) => Cast(origin, direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) => Cast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(origin, direction, out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Ray ray) => Cast(ray.origin, ray.direction, out _, float.PositiveInfinity, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, float maxDistance) => Cast(ray.origin, ray.direction, out _, maxDistance, DefaultRaycastLayers);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Cast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) => Cast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask);
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
 	}
 }

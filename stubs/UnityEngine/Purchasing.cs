@@ -10,19 +10,14 @@ using UnityEngine.Purchasing.Extension;
 namespace UnityEngine.Purchasing.Extension
 {
 	public interface IPurchasingModule { }
-	public interface IStore { }
 }
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelledPurchase, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum AppStore { NotSpecified, GooglePlay, AppleAppStore }
-
-	public static class AppleAppStore { public const string Name = "AppleAppStore"; }
-	public static class GooglePlay { public const string Name = "GooglePlay"; }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum InitializationFailureReason { NoProductsAvailable }
+	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
+	public enum PurchaseProcessingResult { Complete }
 
 	public class IDs : IEnumerable<KeyValuePair<string, string>>
 	{
@@ -35,35 +30,19 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; internal set; }
-		public string storeSpecificId { get; internal set; }
 		public ProductType type { get; internal set; }
-	}
-
-	public class ProductMetadata
-	{
-		public string localizedPriceString { get; internal set; } = "";
-		public string localizedTitle { get; internal set; } = "";
-		public string localizedDescription { get; internal set; } = "";
-		public string isoCurrencyCode { get; internal set; } = "USD";
-		public decimal localizedPrice { get; internal set; }
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; internal set; }
-		public ProductMetadata metadata { get; internal set; } = new ProductMetadata();
 		public bool availableToPurchase { get; internal set; } = true;
-		public bool hasReceipt => receipt != null;
-		public string receipt { get; internal set; }
-		public string transactionID { get; internal set; }
 	}
 
 	public class ProductCollection
 	{
 		internal List<Product> list = new List<Product>();
-		public Product[] all => list.ToArray();
 		public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
-		public Product WithStoreSpecificID(string id) => list.FirstOrDefault(p => p.definition.storeSpecificId == id);
 	}
 
 	public class PurchaseEventArgs
@@ -79,8 +58,6 @@ namespace UnityEngine.Purchasing
 	{
 		ProductCollection products { get; }
 		void InitiatePurchase(Product product);
-		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
@@ -96,7 +73,6 @@ namespace UnityEngine.Purchasing
 	public class StandardPurchasingModule : IPurchasingModule
 	{
 		public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
-		public static StandardPurchasingModule Instance(AppStore store) => new StandardPurchasingModule();
 	}
 
 	public class ConfigurationBuilder
@@ -106,9 +82,7 @@ namespace UnityEngine.Purchasing
 		public ConfigurationBuilder AddProduct(string id, ProductType type) => AddProduct(id, type, null);
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
 		{
-			string store = Application.platform == RuntimePlatform.IPhonePlayer ? AppleAppStore.Name : GooglePlay.Name;
-			string specific = storeIDs?.FirstOrDefault(p => p.Key == store).Value ?? id;
-			products.Add(new ProductDefinition { id = id, type = type, storeSpecificId = specific });
+			products.Add(new ProductDefinition { id = id, type = type });
 			return this;
 		}
 	}
@@ -143,7 +117,7 @@ namespace UnityEngine.Purchasing
 			this.listener = listener;
 			controller = new Controller(this);
 			foreach (var d in definitions)
-				controller.products.list.Add(new Product { definition = d, metadata = new ProductMetadata { localizedTitle = d.id } });
+				controller.products.list.Add(new Product { definition = d });
 		}
 
 		internal class Controller : IStoreController
@@ -151,9 +125,7 @@ namespace UnityEngine.Purchasing
 			readonly StoreStandIn store;
 			internal Controller(StoreStandIn store) { this.store = store; }
 			public ProductCollection products { get; } = new ProductCollection();
-			public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
 			public void InitiatePurchase(Product product) => store.Buy(product);
-			public void ConfirmPendingPurchase(Product product) { }
 		}
 
 		void Buy(Product product)
@@ -165,8 +137,6 @@ namespace UnityEngine.Purchasing
 			{
 				if (product == null || !product.availableToPurchase) { listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable); return; }
 				if (!paid) { listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
-				product.transactionID = Guid.NewGuid().ToString("N");
-				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\"}";
 				if (product.definition.type == ProductType.NonConsumable) owned.Add(product.definition.id);
 				listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
 			});
@@ -182,7 +152,6 @@ namespace UnityEngine.Purchasing
 				{
 					var p = controller.products.WithID(id);
 					if (p == null) continue;
-					p.receipt = "{\"Store\":\"StandIn\",\"Restored\":true}";
 					listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = p });
 				}
 				callback?.Invoke(true);

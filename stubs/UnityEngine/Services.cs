@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
-		public static void DeleteKey(string key) => Prefs.Remove(key);
 		public static void DeleteAll() => Prefs.Clear();
 		public static void Save()
 		{
@@ -49,22 +48,16 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static class Application
 	{
 		public static string persistentDataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "app"));
 		public static string dataPath => Path.GetFullPath(Path.Combine(Engine.DataPath, "Data"));
-		public static string temporaryCachePath => persistentDataPath;
 		public static string version => Engine.Version;
 		public static RuntimePlatform platform => Engine.Platform;
-		public static bool isEditor => false;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string loadedLevelName => Engine.ActiveScene;
 		public static void OpenURL(string url) => Debug.Log("[Application.OpenURL] " + url);
 		public static void Quit()
 		{
@@ -77,26 +70,13 @@ namespace UnityEngine
 			Engine.RequestScene(name, op);
 			return op;
 		}
-		public static void LoadLevel(string name) => Engine.RequestScene(name, null);
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Engine.Log.WriteLine(message);
-		public static void Log(object message, Object context) => Log(message);
-		public static void LogWarning(object message) => Engine.Log.WriteLine(message);
-		public static void LogWarning(object message, Object context) => LogWarning(message);
 		public static void LogError(object message) => Engine.Log.WriteLine("[error] " + message);
-		public static void LogError(object message, Object context) => LogError(message);
-		public static void LogException(Exception exception) => Engine.LogException(exception);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public static class Resources
@@ -122,31 +102,21 @@ namespace UnityEngine
 			asset.name = path.Substring(path.LastIndexOf('/') + 1);
 			return asset;
 		}
-		public static void UnloadUnusedAssets() { }
 	}
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static int sleepTimeout { get; set; }
-		public static float dpi => 320;
 	}
-
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
 		public static string deviceModel => "Stand-in device";
-		public static string deviceUniqueIdentifier => "stand-in-device-0001";
-		public static string deviceName => "stand-in";
-		public static string operatingSystem => "stand-in OS";
 	}
 
 	public static class QualitySettings
 	{
 		public static float shadowDistance { get; set; } = 150;
-		public static int vSyncCount { get; set; }
 	}
 
 	public static class Handheld
@@ -160,22 +130,11 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public bool isLoaded => true;
-		public int buildIndex => 0;
 	}
-
-	public enum LoadSceneMode { Single, Additive }
 
 	public static class SceneManager
 	{
 		public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene };
 		public static void LoadScene(string sceneName) => Engine.RequestScene(sceneName, null);
-		public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.RequestScene(sceneName, null);
-		public static AsyncOperation LoadSceneAsync(string sceneName)
-		{
-			var op = new AsyncOperation();
-			Engine.RequestScene(sceneName, op);
-			return op;
-		}
 	}
 }

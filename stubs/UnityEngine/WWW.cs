@@ -1,9 +1,8 @@
-// Stand-in for Unity's WWW and WWWForm. Nothing leaves this machine: the game's web backend is answered by its
-// replacement in stubs/Backend, the Facebook graph's picture addresses by a blank picture, and any other address
-// fails as an unknown host. The answer comes on a later frame.
+// Stand-in for Unity's WWW and WWWForm. Nothing leaves this machine: posts to the game's web backend go to its
+// replacement in stubs/Backend, the Facebook graph's picture addresses are answered by a blank picture, and any other
+// address fails as an unknown host. The answer comes on a later frame.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -12,7 +11,6 @@ namespace UnityEngine
 		internal Dictionary<string, string> fields = new Dictionary<string, string>();
 		public void AddField(string fieldName, string value) => fields[fieldName] = value ?? "";
 		public void AddField(string fieldName, int i) => fields[fieldName] = i.ToString(System.Globalization.CultureInfo.InvariantCulture);
-		public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", System.Linq.Enumerable.Select(fields, f => f.Key + "=" + Uri.EscapeDataString(f.Value))));
 	}
 
 	public class WWW : CustomYieldInstruction, IDisposable
@@ -20,10 +18,7 @@ namespace UnityEngine
 		public string url { get; }
 		public bool isDone { get; private set; }
 		public string error { get; private set; }
-		public string text { get; private set; } = "";
-		public byte[] bytes { get; private set; } = new byte[0];
 		public Texture2D texture { get; private set; }
-		public float progress => isDone ? 1f : 0f;
 		public override bool keepWaiting => !isDone;
 
 		public WWW(string url) : this(url, (WWWForm)null) { }
@@ -39,14 +34,10 @@ namespace UnityEngine
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri) || (uri.Scheme != "http" && uri.Scheme != "https"))
 				error = "<url> malformed";
 			else if (Backend.GameBackend.Serves(uri))
-				text = Backend.GameBackend.Post(uri, form?.fields ?? new Dictionary<string, string>());
+				Backend.GameBackend.Post(uri, form?.fields ?? new Dictionary<string, string>());
 			else if (form == null && Facebook.Unity.Graph.IsPicture(url))
-			{
 				texture = new Texture2D(100, 100) { name = uri.AbsolutePath.Trim('/') };
-				bytes = new byte[] { 0x89, 0x50, 0x4E, 0x47 };
-			}
 			else error = "Could not resolve host: " + uri.Host;
-			if (text != "") bytes = Encoding.UTF8.GetBytes(text);
 			isDone = true;
 		}
 

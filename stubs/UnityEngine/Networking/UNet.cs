@@ -4,46 +4,26 @@
 // The lobby manager keeps over scenes; discovery hears the LAN's other devices.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 
 namespace UnityEngine.Networking
 {
-	[AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { public string hook; }
-	[AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Method)] public class TargetRpcAttribute : Attribute { public int channel; }
-	[AttributeUsage(AttributeTargets.Method)] public class ServerAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public class SyncVarAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Method)] public class CommandAttribute : Attribute { }
+	[AttributeUsage(AttributeTargets.Method)] public class ClientRpcAttribute : Attribute { }
 	[AttributeUsage(AttributeTargets.Method)] public class ServerCallbackAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public class ClientAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Method)] public class ClientCallbackAttribute : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public class NetworkSettingsAttribute : Attribute { public int channel; public float sendInterval = 0.1f; }
-
-	public struct NetworkInstanceId
-	{
-		public uint Value;
-		public override string ToString() => Value.ToString();
-	}
 
 	public class NetworkIdentity : MonoBehaviour
 	{
-		static uint nextId;
-		public bool serverOnly, localPlayerAuthority;
-		[NonSerialized] bool server, client, localPlayer, authority;
-		[NonSerialized] NetworkInstanceId id;
+		[NonSerialized] bool server, client, localPlayer;
 		public bool isServer => server;
-		public bool isClient => client;
 		public bool isLocalPlayer => localPlayer;
-		public bool hasAuthority => authority;
-		public NetworkInstanceId netId => id;
-		public short playerControllerId { get; internal set; }
 		public void ForceSceneId(int newSceneId) { }
 
 		/// <summary>Spawns the object on this device: its roles, then OnStartServer, OnStartClient and OnStartLocalPlayer as UNet calls them.</summary>
 		public void Spawn(bool onServer, bool onClient, bool isLocal)
 		{
-			server = onServer; client = onClient; localPlayer = isLocal; authority = isLocal || onServer;
-			id = new NetworkInstanceId { Value = ++nextId };
+			server = onServer; client = onClient; localPlayer = isLocal;
 			foreach (var b in GetComponents<NetworkBehaviour>())
 			{
 				if (server) b.OnStartServer();
@@ -77,18 +57,10 @@ namespace UnityEngine.Networking
 	{
 		NetworkIdentity Identity => GetComponent<NetworkIdentity>();
 		public bool isServer => Identity != null ? Identity.isServer : NetworkServer.active;
-		public bool isClient => Identity != null ? Identity.isClient : NetworkServer.active;
 		public bool isLocalPlayer => Identity != null && Identity.isLocalPlayer;
-		public bool hasAuthority => Identity != null && Identity.hasAuthority;
-		public bool localPlayerAuthority => Identity != null && Identity.localPlayerAuthority;
-		public NetworkInstanceId netId => Identity != null ? Identity.netId : default(NetworkInstanceId);
-		public uint syncVarDirtyBits { get; private set; }
-		protected void SetDirtyBit(uint dirtyBit) { syncVarDirtyBits |= dirtyBit; }
-		public void ClearAllDirtyBits() { syncVarDirtyBits = 0; }
 		public virtual void OnStartServer() { }
 		public virtual void OnStartClient() { }
 		public virtual void OnStartLocalPlayer() { }
-		public virtual void OnStartAuthority() { }
 		public virtual void OnNetworkDestroy() { }
 		public virtual bool OnSerialize(NetworkWriter writer, bool initialState) => false;
 		public virtual void OnDeserialize(NetworkReader reader, bool initialState) { }
@@ -96,32 +68,10 @@ namespace UnityEngine.Networking
 
 	public class NetworkWriter
 	{
-		readonly MemoryStream stream = new MemoryStream();
-		readonly BinaryWriter w;
-		public NetworkWriter() { w = new BinaryWriter(stream); }
-		public void Write(bool v) => w.Write(v);
-		public void Write(int v) => w.Write(v);
-		public void Write(uint v) => w.Write(v);
-		public void Write(float v) => w.Write(v);
-		public void Write(string v) => w.Write(v ?? "");
-		public void Write(Vector3 v) { w.Write(v.x); w.Write(v.y); w.Write(v.z); }
-		public void Write(Quaternion q) { w.Write(q.x); w.Write(q.y); w.Write(q.z); w.Write(q.w); }
-		public void WritePackedUInt32(uint v) => w.Write(v);
-		public byte[] ToArray() { w.Flush(); return stream.ToArray(); }
 	}
 
 	public class NetworkReader
 	{
-		readonly BinaryReader r;
-		public NetworkReader(byte[] buffer) { r = new BinaryReader(new MemoryStream(buffer)); }
-		public bool ReadBoolean() => r.ReadBoolean();
-		public int ReadInt32() => r.ReadInt32();
-		public uint ReadUInt32() => r.ReadUInt32();
-		public float ReadSingle() => r.ReadSingle();
-		public string ReadString() => r.ReadString();
-		public Vector3 ReadVector3() => new Vector3(r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
-		public Quaternion ReadQuaternion() => new Quaternion(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle());
-		public uint ReadPackedUInt32() => r.ReadUInt32();
 	}
 
 	public static class NetworkServer
@@ -139,16 +89,15 @@ namespace UnityEngine.Networking
 	public class NetworkManager : MonoBehaviour
 	{
 		public static NetworkManager singleton;
-		public bool dontDestroyOnLoad = true;
 		public string networkAddress = "localhost";
 		public NetworkClient client;
 
 		/// <summary>As UNet: the first manager is the singleton and outlives its scene; a copy made when that scene loads again is destroyed.</summary>
 		protected virtual void Awake()
 		{
-			if (dontDestroyOnLoad && singleton != null && singleton != this) { Destroy(gameObject); return; }
+			if (singleton != null && singleton != this) { Destroy(gameObject); return; }
 			singleton = this;
-			if (dontDestroyOnLoad) DontDestroyOnLoad(gameObject);
+			DontDestroyOnLoad(gameObject);
 		}
 		public virtual NetworkClient StartHost() { NetworkServer.active = true; return client = new NetworkClient { isConnected = true }; }
 		public virtual NetworkClient StartClient() => client = new NetworkClient();
@@ -173,7 +122,7 @@ namespace UnityEngine.Networking
 		public byte slot;
 	}
 
-	public struct NetworkBroadcastResult { public string serverAddress; public byte[] broadcastData; }
+	public struct NetworkBroadcastResult { }
 
 	/// <summary>
 	/// Finds games on the local network: a host broadcasts every broadcastInterval ms to the devices listening on
@@ -215,7 +164,7 @@ namespace UnityEngine.Networking
 			foreach (var b in Broadcasters.ToArray())
 			{
 				if (!enabled) return;
-				broadcastsReceived[b.Key] = new NetworkBroadcastResult { serverAddress = b.Key, broadcastData = System.Text.Encoding.Unicode.GetBytes(b.Value) };
+				broadcastsReceived[b.Key] = new NetworkBroadcastResult();
 				OnReceivedBroadcast(b.Key, b.Value);
 			}
 		}
@@ -226,7 +175,7 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-	public struct NetworkPlayer { public string ipAddress; public int port; }
+	public struct NetworkPlayer { }
 
 	/// <summary>Stand-in for Unity's legacy networking (Network): this device has no legacy connections.</summary>
 	public static class Network
@@ -235,6 +184,5 @@ namespace UnityEngine
 		public static float sendRate { get; set; } = 15;
 		public static void CloseConnection(NetworkPlayer target, bool sendDisconnectionNotification) { }
 		public static void Disconnect() { }
-		public static void Disconnect(int timeout) { }
 	}
 }

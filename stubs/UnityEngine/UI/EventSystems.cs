@@ -14,26 +14,17 @@ namespace UnityEngine.EventSystems
 	public class BaseEventData
 	{
 		public BaseEventData(EventSystem eventSystem) { }
-		public GameObject selectedObject => EventSystem.current?.currentSelectedGameObject;
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
-		public InputButton button { get; set; }
-		public GameObject pointerPress { get; set; }
-		public int clickCount { get; set; }
 	}
 
-	public enum EventTriggerType
-	{
-		PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select,
-		Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel
-	}
+	public enum EventTriggerType { PointerClick, Drag, BeginDrag, EndDrag }
 
 	public class EventTrigger : MonoBehaviour
 	{
@@ -57,19 +48,10 @@ namespace UnityEngine.EventSystems
 	public class EventSystem : UIBehaviour
 	{
 		public static EventSystem current { get; set; }
-		public GameObject firstSelectedGameObject;
-		public bool sendNavigationEvents = true;
 		public GameObject currentSelectedGameObject { get; private set; }
-		public bool alreadySelecting => false;
 		public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
-		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { currentSelectedGameObject = selected; }
-		public bool IsPointerOverGameObject() => false;
 
-		void OnEnable()
-		{
-			current = this;
-			if (currentSelectedGameObject == null) currentSelectedGameObject = firstSelectedGameObject;
-		}
+		void OnEnable() { current = this; }
 		void OnDisable() { if (current == this) current = null; }
 	}
 }

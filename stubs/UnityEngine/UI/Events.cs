@@ -9,7 +9,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	public abstract class UnityEventBase
 	{
@@ -19,10 +18,6 @@ namespace UnityEngine.Events
 		/// <summary>Host: a call the scene holds for this event (the inspector's onClick entry).</summary>
 		public void AddPersistentListener(Object target, string method, object argument = null) =>
 			persistent.Add(new PersistentCall { target = target, method = method, argument = argument });
-		public int GetPersistentEventCount() => persistent.Count;
-		public string GetPersistentMethodName(int index) => persistent[index].method;
-		public Object GetPersistentTarget(int index) => persistent[index].target;
-		public object GetPersistentArgument(int index) => persistent[index].argument;
 		public abstract void RemoveAllListeners();
 
 		internal UnityEventBase CloneFor(Func<object, object> remap)
@@ -69,7 +64,6 @@ namespace UnityEngine.Events
 	{
 		List<UnityAction> listeners = new List<UnityAction>();
 		public void AddListener(UnityAction call) => listeners.Add(call);
-		public void RemoveListener(UnityAction call) => listeners.Remove(call);
 		public override void RemoveAllListeners() => listeners.Clear();
 		public void Invoke()
 		{
@@ -88,8 +82,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-		public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
 		public override void RemoveAllListeners() => listeners.Clear();
 		public void Invoke(T0 arg0)
 		{
