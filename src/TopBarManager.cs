@@ -66,8 +66,8 @@ public class topBarManager : MonoBehaviour {
         int trophiesLevelAmount     = int.Parse((string)GameVariables.trophiesKey) - int.Parse(tempTrophy[levelOne-1]);
         if(trophCurrLevelTXT != null) trophCurrLevelTXT.text = trophiesLevelAmount.ToString();    
 
-        // Needs an entry past the current level, so the top level would index past the array.
-        int trophiesLevelBaseAmount = int.Parse(tempTrophy[levelOne]) - int.Parse(tempTrophy[levelOne - 1]);
+        // The top level has no entry past it, so its bar is full.
+        int trophiesLevelBaseAmount = levelOne < tempTrophy.Length ? int.Parse(tempTrophy[levelOne]) - int.Parse(tempTrophy[levelOne - 1]) : trophiesLevelAmount;
         if(trophCurrLevelTXT != null) trophCurrLevelTXT.text += "/" + trophiesLevelBaseAmount.ToString(); 
 
         if(userBarLevel != null) {

@@ -152,12 +152,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void APlayerPastTheLastTrophyThresholdHasTheTopLevelInTheHeaderAndKeepsItAfterAWin()
+		public void APlayerPastTheLastTrophyThresholdHasTheTopLevelInTheHeaderAndTopBarAndKeepsItAfterAWin()
 		{
 			using var game = new TestGame();
 			string shown = game.Run("wait 2\nclick BtnLoginFW\nclick BtnNickname\ntype UserFieldLogin tomturbo\ntype PassFieldLogin rival-6-pass\nclick BtnLogging\nwait 12\nshow");
 			Assert.Contains("UserLevel: 30", shown);
 			Assert.Contains("TrophiesLevel: 5/5", shown);
+			shown = game.Run("click BtnCharacters\nwait 1\nshow");
+			Assert.Contains("TopLevel: 30", shown);
+			Assert.Contains("TopTrophies: 5/5", shown);
+			var bar = GameObject.Find("TopLevelBar").GetComponent<Slider>();
+			Assert.Equal(bar.maxValue, bar.value);
+			game.Run("click BtnBack\nwait 1");
 			Race(game, "thumby");
 			game.Run(ToGo + Win);
 			var account = PlayFabServer.FindByUsername("tomturbo");
