@@ -45,11 +45,10 @@ public class dedinhoBlendShapes : MonoBehaviour {
 	}
 
 	public void cleanFaces() {
-		// sadFaceBS is not cleared here, so the sad blend keeps running after a switch to another
-		// face.
 		initFaceBS = false;
 		runFaceBS = false;
 		happyFaceBS = false;
+		sadFaceBS = false;
 		tiredFaceBS = false;
 
 		// Weights go to zero, but happy, eyes and the other stored values keep their old levels,

@@ -44,6 +44,7 @@ public class knuckleBlendShapes : MonoBehaviour
         initFaceBS = false;
         runFaceBS = false;
         happyFaceBS = false;
+        sadFaceBS = false;
         tiredFaceBS = false;
 
         for (int i = 0; i < blendShapeCount; i++)

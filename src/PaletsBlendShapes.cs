@@ -42,6 +42,7 @@ public class paletsBlendShapes : MonoBehaviour
         initFaceBS = false;
         runFaceBS = false;
         happyFaceBS = false;
+        sadFaceBS = false;
         tiredFaceBS = false;
 
         for (int i = 0; i < blendShapeCount; i++)

@@ -43,6 +43,7 @@ public class pinkyBlendShapes : MonoBehaviour
         initFaceBS = false;
         runFaceBS = false;
         happyFaceBS = false;
+        sadFaceBS = false;
         tiredFaceBS = false;
 
         for (int i = 0; i < blendShapeCount; i++)

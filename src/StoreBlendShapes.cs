@@ -152,13 +152,13 @@ public class storeBlendShapes : MonoBehaviour {
 
             if (mouthOpening < 100)
                 mouthOpening += 5;
-            skinnedMeshRenderer.SetBlendShapeWeight(4, 100);
+            skinnedMeshRenderer.SetBlendShapeWeight(4, mouthOpening);
 
             skinnedMeshRenderer.SetBlendShapeWeight(6, 0);
 
             if (eyeBrowsOpening < 100)
                 eyeBrowsOpening++;
-            skinnedMeshRenderer.SetBlendShapeWeight(6, 100);
+            skinnedMeshRenderer.SetBlendShapeWeight(6, eyeBrowsOpening);
 
         }
         // These characters hold shape 0 at full and ease only the eyes. The closeMouth and

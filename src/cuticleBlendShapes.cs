@@ -46,11 +46,10 @@ public class cuticleBlendShapes : MonoBehaviour {
 	}
 
 	public void cleanFaces() {
-		// sadFaceBS is not cleared here, so the sad blend keeps running after a switch to another
-		// face.
 		initFaceBS = false;
 		runFaceBS = false;
 		happyFaceBS = false;
+		sadFaceBS = false;
 		tiredFaceBS = false;
 
 		// Weights go to zero, but the stored values (eyes, smile and so on) are not reset, so the
