@@ -378,8 +378,7 @@ public class OpponentController : MonoBehaviour
 			}
 		}
 
-		// This runs every tick while racing, so it restarts the run clip each physics step.
-		if (_as != null && runSound != null)
+		if (_as != null && runSound != null && !_as.isPlaying)
 		{
 			_as.clip = runSound;
 			_as.pitch = 1.0f;
@@ -460,6 +459,7 @@ public class OpponentController : MonoBehaviour
 				if (_as != null)
 				{
 					_as.clip = jumpSound;
+					_as.loop = false;
 					_as.Play ();
 				}
 

@@ -450,7 +450,7 @@ public class PlayerControllerCampaign : MonoBehaviour {
 
 		//RUN SOUND
 		//
-		if ( _as != null && runSound != null ) {
+		if ( _as != null && runSound != null && !_as.isPlaying ) {
 			_as.clip = runSound;
 			_as.pitch = 1;
 			_as.loop = true;
@@ -537,6 +537,7 @@ public class PlayerControllerCampaign : MonoBehaviour {
 
 					if ( _as != null ) {
 						_as.clip = jumpSound;
+						_as.loop = false;
 						_as.Play();
 					}
 

@@ -78,9 +78,18 @@ namespace Tests
 			opponent.GetComponent<OpponentController>().failureRate = 100;
 			var knocked = new bool[10];
 			float top = 0, oppTop = 0;
+			// each runner's jump clip plays out (frames heard), then its run loop again
+			var sounds = new[] { player, opponent }.Select(r => r.GetComponent<AudioSource>()).ToArray();
+			int[] jumpHeard = new int[2];
+			bool[] runAfterJump = new bool[2];
 			Action watch = () =>
 			{
 				for (int i = 0; i < 10; i++) knocked[i] |= oppHurdles[i].GetComponent<Animation>().isPlaying;
+				for (int i = 0; i < 2; i++)
+				{
+					if (sounds[i].clip?.name == "jumpSound") jumpHeard[i]++;
+					runAfterJump[i] |= jumpHeard[i] > 0 && sounds[i].clip?.name == "runSound" && sounds[i].isPlaying;
+				}
 				top = Math.Max(top, player.position.y);
 				oppTop = Math.Max(oppTop, opponent.position.y);
 			};
@@ -113,6 +122,8 @@ namespace Tests
 			Assert.True(oppHurdles.All(h => !h.GetComponent<Collider>().enabled));
 			Assert.InRange(oppTop, 0.9f, 2f);
 			Assert.Equal(new[] { true, true, true, false, false, false, false, false, false, false }, knocked);
+			Assert.All(jumpHeard, n => Assert.InRange(n, 40, 5000));
+			Assert.Equal(new[] { true, true }, runAfterJump);
 
 			// the result, as in the 100 m
 			string shown = game.Run("click REPLAY\nwait 6.5\nshow");
