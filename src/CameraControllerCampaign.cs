@@ -105,8 +105,7 @@ public class CameraControllerCampaign : MonoBehaviour
             }
             else
             {
-                // Started by name so skipCameraIntro can stop it by name. The LAN path starts it
-                // by reference, which a stop by name does not reach.
+                // Started by name so skipCameraIntro can stop it by name, as the LAN path does.
                 StartCoroutine("startMoveCamera", "smc");
             }
         }
@@ -121,7 +120,7 @@ public class CameraControllerCampaign : MonoBehaviour
         {
             if (runnersCount >= 2)
             {
-                StartCoroutine(startMoveCamera());
+                StartCoroutine("startMoveCamera");
                 yield break;
             }
 
@@ -188,8 +187,14 @@ public class CameraControllerCampaign : MonoBehaviour
         //Campaign
         if (Ixrario.PlayerPrefs.GetBoolACT("isLanMode"))
         {
-            // In LAN mode start is set here directly, so the runner lookup and countdown in
-            // startState do not run on this path.
+            // In LAN mode start is set here directly, so the countdown in startState does not run
+            // on this path; the camera follows the runner from where the fly-in left it.
+            player = GameObject.FindGameObjectWithTag("Player");
+            if (player != null)
+            {
+                diffPosX = transform.position.x - player.transform.position.x;
+                diffPosY = transform.position.y;
+            }
             inStartPosition = true;
             start = true;
         }

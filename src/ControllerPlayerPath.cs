@@ -86,8 +86,9 @@ public class ControllerPlayerPath : MonoBehaviour {
             // Stops once the path is effectively finished, the same threshold FixedUpdate uses to
             // stop moving.
             if(pathPercent > 0.998f) yield break;
-            if(character == null) {
-                character = GameObject.FindGameObjectWithTag("Player").transform;
+            if(playerCtrl_script == null) {
+                GameObject tagged = GameObject.FindGameObjectWithTag("Player");
+                if(character == null && tagged != null) character = tagged.transform;
                 if(character != null) {
                     playerCtrl_script = (PlayerControllerCampaign) character.GetComponent("PlayerControllerCampaign");
                     playerCtrl_script.setPathController(this);
@@ -105,9 +106,9 @@ public class ControllerPlayerPath : MonoBehaviour {
             else {
                 // Taps are reset to zero after every window, so this is nonzero whenever any tap
                 // arrived. With touchCounterOld set to the same count, an equal count in the next
-                // window skips the speed update.
+                // window updates the speed only while it is off the cap.
                 float touchDelta = touchCounter - touchCounterOld;
-                if(touchDelta != 0) {
+                if(touchDelta != 0 || speed != speedLimit) {
                     switch(touchCounter) {
                         case 1:
                             speedLimit = 0f;
@@ -175,8 +176,9 @@ public class ControllerPlayerPath : MonoBehaviour {
     IEnumerator speedCalcOpponent() {
         while(true) {
             if(pathPercent > 0.998f) yield break;
-            if(character == null) {
-                character = GameObject.FindGameObjectWithTag("Opponent").transform;
+            if(opctrl_script == null) {
+                GameObject tagged = GameObject.FindGameObjectWithTag("Opponent");
+                if(character == null && tagged != null) character = tagged.transform;
                 if(character != null) {
                     opctrl_script = (OpponentController) character.GetComponent("OpponentController");
                     opctrl_script.setPathController(this);

@@ -115,6 +115,8 @@ public class GUIManagerCampaign : MonoBehaviour
 		{
 			//--Swimming
 			_pcSW = _pcGO.GetComponent<PlayerControllerSwimming>() as PlayerControllerSwimming;
+			//
+			_pc = _pcGO.GetComponent<PlayerController>() as PlayerController;
 		}
 
         //--Find Recorder
@@ -904,7 +906,7 @@ public class GUIManagerCampaign : MonoBehaviour
 		{
 			// An active podium means the skip path has already run. Returning here stops a second
 			// store model from being spawned under it.
-			if (podium.activeSelf) 
+			if (podium != null && podium.activeSelf) 
 			{
 				return;
 			}
@@ -1251,12 +1253,12 @@ public class GUIManagerCampaign : MonoBehaviour
 				//--EXTRACT THE CORRESPONDING LEVEL OF TROPHIES ACCORDING TO NO MULTIP NUMBER
 				string[] lvs = PlayerPrefs.GetStringArrayACT ("Levels", ",");
 				string[] noMulti = PlayerPrefs.GetStringArrayACT ("trophiesXLevel", ",");
-				string lvExtract = "1";
+				string lvExtract = lvs [lvs.Length - 1];
 
 				// The player's level is the one before the first threshold that exceeds the new
 				// trophy count. With thresholds "0,50,100", levels "1,2,3" and 70 trophies, the
 				// loop stops at i = 2 and the level becomes "2". If no threshold exceeds the
-				// count, the level stays "1".
+				// count, it is the top level.
 				for (int i = 0; i < noMulti.Length; i++) 
 				{
 					if (int.Parse (noMulti [i]) > tra) 

@@ -655,7 +655,7 @@ public class GUIPlayerSwimming : MonoBehaviour
         if (_pc != null)
         {
             // float.Parse throws if impulseTxt holds text that is not a number.
-            _pc.aceleration(float.Parse(impulseTxt.text));
+            _pc.aceleration(float.Parse(impulseTxt.text, System.Globalization.CultureInfo.InvariantCulture));
         }            
     }
 }
