@@ -583,10 +583,10 @@ public class GameManagerMultiplayer : MonoBehaviour {
 			int raceEnded = IxrarioPrefs.GetIntACT("raceEnded");
 			raceEnded = raceEnded + 1;
 			if (raceEnded >= AdsFreq) {
-				gmc_script.showAd = true;
+				if (gmc_script != null) gmc_script.showAd = true;
 				raceEnded = 0;
 			}else{
-				gmc_script.showAd = false;
+				if (gmc_script != null) gmc_script.showAd = false;
 			}
 			IxrarioPrefs.SetIntACT("raceEnded", raceEnded);
 			IxrarioPrefs.saveACT();

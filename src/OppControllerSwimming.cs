@@ -264,7 +264,7 @@ public class OppControllerSwimming : MonoBehaviour {
   IEnumerator releaseBreathe () {
     yield return new WaitForSeconds(0.5f);
     _anim.SetBool("respirar", false);
-    _anim.SetBool("nadar", true);
+    if (!arrived) _anim.SetBool("nadar", true);
     breathing = false;
   }
   IEnumerator lastAnim () {
@@ -289,8 +289,8 @@ public class OppControllerSwimming : MonoBehaviour {
   public void turnAround (int nada) {
     Debug.Log("-fin-vuelta-americana");
     _anim.SetBool("girar", false);
-    // Passes the quaternion's raw x and z components, not Euler angles, into Quaternion.Euler.
-    transform.root.localRotation = Quaternion.Euler (new Vector3(transform.root.localRotation.x, -90f, transform.root.localRotation.z));
+    // Keeps the root's x and z angles and turns it to -90 on Y.
+    transform.root.localRotation = Quaternion.Euler (new Vector3(transform.root.localEulerAngles.x, -90f, transform.root.localEulerAngles.z));
     turningAround = false;
     timeSwimming = PlayerPrefs.GetFloat("eventTime");
   }

@@ -485,11 +485,10 @@ public class PlayerControllerSwimming : MonoBehaviour {
 
 		_anim.SetBool("girar", false);
 
-		// Only the y angle is set to -90; x and z take raw quaternion components, not Euler
-		// angles.
-		transform.root.localRotation = Quaternion.Euler(new Vector3(transform.root.localRotation.x, 
+		// Only the y angle is set to -90; x and z keep the root's angles.
+		transform.root.localRotation = Quaternion.Euler(new Vector3(transform.root.localEulerAngles.x, 
 			                                                        -90, 
-			                                                        transform.root.localRotation.z));
+			                                                        transform.root.localEulerAngles.z));
 		// Moves the swimmer one unit back along x to clear the wall after turning.
 		transform.root.localPosition = new Vector3(transform.root.localPosition.x - 1, 
 			                                       transform.root.localPosition.y, 
