@@ -115,8 +115,6 @@ public class GUIManagerCampaign : MonoBehaviour
 		{
 			//--Swimming
 			_pcSW = _pcGO.GetComponent<PlayerControllerSwimming>() as PlayerControllerSwimming;
-			//
-			_pc = _pcGO.GetComponent<PlayerController>() as PlayerController;
 		}
 
         //--Find Recorder
