@@ -103,6 +103,7 @@ public class CameraControllerMultiplayer : MonoBehaviour {
 
 			if (runner != null) {
 
+				if (tagSearch == "Player") player = runner; else opponent = runner;
 				tagSearch = "Opponent";
 				runnersCount++;
 				runner = null;
@@ -162,8 +163,7 @@ public class CameraControllerMultiplayer : MonoBehaviour {
 
 		float posXcam = 0f;
 
-		// Frames 4 units ahead of the runner who is further along. player and opponent are never
-		// assigned in this class, so posXcam stays 0 unless they are.
+		// Frames 4 units ahead of the runner who is further along, as searchRunners found them.
 		if (player != null && opponent != null) {
 			
 			if (player.transform.position.x > opponent.transform.position.x) {

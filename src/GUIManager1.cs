@@ -283,11 +283,15 @@ public class GUIManager1 : MonoBehaviour {
 
     public void buttonNext() {
         // Advances to the next opponent in the stored "opponentSequence" list and reloads the scene.
-        // The new id must be below the list length.
+        // Past the last opponent of the list there is no next one, and Next goes home.
         int id = Ixrario.PlayerPrefs.GetIntACT("currOppID");
         id += 1;
         string[] opps;
         opps = Ixrario.PlayerPrefs.GetStringArrayACT("opponentSequence", ",");
+        if(id >= opps.Length) {
+            buttonHome();
+            return;
+        }
         Ixrario.PlayerPrefs.SetIntACT("currOppID", id);
         string currOpp = opps[id];
         Ixrario.PlayerPrefs.SetString("currentOpponent", currOpp);

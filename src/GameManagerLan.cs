@@ -765,7 +765,7 @@ public class GameManagerLan : NetworkBehaviour {
 
       int raceEnded = Ixrario.PlayerPrefs.GetIntACT("raceEnded");
       raceEnded = raceEnded + 1;
-      gmc_script.showAd = false;
+      if (gmc_script != null) gmc_script.showAd = false;
       Ixrario.PlayerPrefs.SetIntACT("raceEnded", raceEnded);
       Ixrario.PlayerPrefs.saveACT();
 

@@ -34,7 +34,7 @@ public class PlayerCapsuleCtrl : NetworkBehaviour
 
 
 		//camera follow ball controller
-		if (camCtrl_script != null && !camCtrl_script.start)
+		if (mainCamera == null || (camCtrl_script != null && !camCtrl_script.start))
 			return;
 
 		// Follows 5 units behind on world z regardless of facing.

@@ -207,6 +207,8 @@ public class PlayerController : NetworkBehaviour
 
     void FixedUpdate()
     {
+        prevPos = transform.position.x;
+
         if (camCtrl_script != null)
         {
             if (!camCtrl_script.start) return;
@@ -296,7 +298,7 @@ public class PlayerController : NetworkBehaviour
         #region Sound
         if (_as != null)
         {
-            if (runSound != null)
+            if (runSound != null && !_as.isPlaying)
             {
                 _as.clip = runSound;
                 _as.pitch = 1;

@@ -109,6 +109,8 @@ public class PlayerController1 : MonoBehaviour {
 
     void FixedUpdate()
 	{
+        prevPos = transform.position.x;
+
         // A negative direction (the runner moved back since the last sample) freezes the body and
         // stops running and jumping animations until direction is set again.
         if (arrived || direction < 0)
@@ -166,7 +168,7 @@ public class PlayerController1 : MonoBehaviour {
 	public void jumpAnim()
 	{
         // Hurdle jumps need the 110 scene, a body speed above 4.5 and forward movement since
-        // prevPos.
+        // prevPos, the position before the last physics step.
         if (SceneManager.GetActiveScene().name.Contains("110") && jumping == false)
         {
             if(_rb.velocity.magnitude > 4.5f)
@@ -247,9 +249,9 @@ public class PlayerController1 : MonoBehaviour {
     {
         if(_rb != null)
         {
-            // Impulses are only added below speedLimit, so one tap can still push the speed
-            // slightly over the limit.
-            if (_rb.velocity.magnitude < speedLimit)
+            // Impulses are only added below speedLimit and while the stamina lock is off, so one
+            // tap can still push the speed slightly over the limit.
+            if (_rb.velocity.magnitude < speedLimit && !lockSpeed)
             {
                 _rb.AddForce(Vector3.right * deltaSpeed, ForceMode.Impulse);
             }

@@ -74,7 +74,11 @@ namespace Tests
 		public void TheWinnerAndLoserCelebrateOrCryEachSeesItsOwnTimeAndTheHostGetsOrLosesTrophiesCoinsAndKeepsItsBestRecord()
 		{
 			using var game = SignedIn("ritarocket", 20);
-			string shown = game.Run(ToLobby + "click BtnHost\nwait 21\n" + Taps(200, 0.04f) + "wait 16\nshow");
+			string shown = game.Run(ToLobby + "click BtnHost\nwait 21\n" + Taps(200, 0.04f));
+			for (int i = 0; i < 200 && RaceSound.clip.name != "celebration"; i++) shown += game.Run("wait 0.1");
+			shown += game.Run("wait 0.1");
+			Assert.Equal("winSound", GameObject.FindGameObjectWithTag("Player").GetComponent<AudioSource>().clip.name);
+			shown += game.Run("wait 16\nshow");
 			float won = PlayerPrefs.GetFloat("playerScore"), peer = PlayerPrefs.GetFloat("opponentTime");
 			Assert.True(won < peer);
 			Assert.Contains("WIN!", shown);

@@ -43,36 +43,48 @@ namespace Tests
 			Assert.InRange(player, 10f, 20f);
 			Assert.Contains("PlayerTime: " + player.ToString("##.000"), shown);
 			Assert.Contains("OpponentName: THUMBY TIME:", shown);
+			Assert.DoesNotContain("TouchesTotal: 0", shown);
 			Assert.True(opp > player);
 			Assert.Contains("BtnNextText", shown);
 			Assert.Contains("scene: SceneMainMenu_07", game.Run("click BtnHomeResult\nwait 0.1\nshow"));
 		}
 
 		[Fact]
-		public void FastRunningOver400DrainsTheStaminaAndItBlinksBelowAThird()
+		public void FastRunningOver400DrainsTheStaminaAndBelowSixTenthsTapsNoLongerSpeedTheRunnerUpTillItHasSlowedDown()
 		{
 			using var game = new TestGame(scene: "SceneRunner400");
 			game.Run("wait 9.6");
 			var bar = GameObject.Find("StamineBar").GetComponent<Image>();
+			var runner = GameObject.FindGameObjectWithTag("Player");
 			Run(game, 150f);
 			Assert.InRange(bar.fillAmount, 0.3f, 0.8f);
 			Assert.False(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
-			Run(game, 250f);
-			Assert.InRange(bar.fillAmount, 0f, 0.3f);
-			Assert.True(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
+			float slowest = 99f;
+			for (int i = 0; i < 3000 && runner.transform.position.x < 250f; i++)
+			{
+				game.Run("click BtnRun\nwait 0.02");
+				slowest = Mathf.Min(slowest, runner.GetComponent<Rigidbody>().velocity.x);
+			}
+			Assert.True(slowest < 2f);
+			Assert.False(GameObject.Find("StamineText").GetComponent<Animator>().enabled);
 		}
 
 		[Fact]
-		public void Over400TheResultWaitsForTheOpponentsTime()
+		public void Over400TheResultWaitsForTheOpponentsTimeAndNextPastTheLastOpponentGoesHome()
 		{
 			using var game = new TestGame(scene: "SceneRunner400");
 			game.Run("wait 9.6");
-			Run(game, 401f);
+			var runner = GameObject.FindGameObjectWithTag("Player");
+			// Spares the stamina: taps only below 7.5.
+			for (int i = 0; i < 6000 && runner.transform.position.x < 401f; i++)
+				game.Run(runner.GetComponent<Rigidbody>().velocity.x < 7.5f ? "click BtnRun\nwait 0.02" : "wait 0.02");
 			Assert.DoesNotContain("OpponentTime", game.Run("wait 6\nshow"));
 			string shown = game.Run("wait 8\nshow");
 			float opp = PlayerPrefs.GetFloat("opponentTime");
 			Assert.InRange(opp, PlayerPrefs.GetFloat("playerScore"), 90f);
 			Assert.Contains("OpponentTime: " + opp.ToString("##.000"), shown);
+			Assert.Contains("scene: SceneMainMenu_07", game.Run("click BtnNext\nwait 0.1\nshow"));
+			Assert.Equal(0, Ixrario.PlayerPrefs.GetIntACT("currOppID"));
 		}
 
 		[Fact]

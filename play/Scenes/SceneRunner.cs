@@ -77,7 +77,7 @@ namespace Play
 			opponent.transform.position = new Vector3(0, 0, 1.5f);
 			opponent.transform.rotation = player.transform.rotation;
 			var ai = opponent.AddComponent<OpponentController>();
-			ai.speedLimit = 0.95f;
+			ai.speedLimit = length > 110 ? 0.7f : 0.95f;
 			ai.overSpeed = 0.1f;
 			Make.Fill(ai);
 
