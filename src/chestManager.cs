@@ -393,6 +393,9 @@ public class chestManager : MonoBehaviour
 		Debug.Log ("<- cofre: " + id + " -" + state + " -" + started + " -" + price + " -" + duration);
 		if(_state[id] == Ixrario.chestStates.empty || _state[id] == Ixrario.chestStates.inactive){
 			chests[id].gameObject.SetActive(false);
+			if (id == chests.Length - 1 && _state.Contains (Ixrario.chestStates.counting) && !countingDown) { //last one - the clock for the others
+				StartCoroutine ("doCountdown", "dc");
+			}
 			return;
 		}
 		DateTime startDate = DateTime.Parse (started);

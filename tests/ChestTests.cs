@@ -35,6 +35,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WithTheLastChestEmptyTheOthersCountDownAtTheNextSignIn()
+		{
+			using var game = new TestGame();
+			// the golden chest is opened by hand, so it stays empty
+			PlayFabServer.TitleData["settings"] = PlayFabServer.TitleData["settings"].Replace("\"mode\":\"automatic\",\"duration\":\"24\"", "\"mode\":\"manual\",\"duration\":\"24\"");
+			game.Run(AccountTests.Register);
+			game.Restart();
+			game.Run("wait 8");
+			Assert.Null(Find("BtnChest2"));
+			Assert.Equal("03", Text("timerhour0"));
+			Assert.Equal("07", Text("timerhour1"));
+		}
+
+		[Fact]
 		public void AfterALogoutTheNextAccountGetsChestsOfItsOwn()
 		{
 			using var game = new TestGame();
