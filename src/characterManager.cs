@@ -73,6 +73,7 @@ public class characterManager : MonoBehaviour {
 
 	void titleDataError(PlayFabError error) {
 		Debug.Log("- Got error getting titleData: " + error.ErrorMessage);
+		if(loadingPanel != null) { loadingPanel.SetActive (false); }
 	}
 		
 	public void savePlayFabPurchase(string currency, int idChar, int amount) {
@@ -80,8 +81,6 @@ public class characterManager : MonoBehaviour {
 		buying = true;
 		charPurchased = Ixrario.PlayerPrefs.GetStringArrayACT ("CharacterPurchased", ",");
 		charPurchased [idChar] = "1";
-		Ixrario.PlayerPrefs.SetStringArrayACT ("CharacterPurchased", charPurchased, ",");
-		Ixrario.PlayerPrefs.saveACT ();
 		string temp = string.Empty;
 		for(int i = 0; i < charPurchased.Length; i++) {
 			temp += charPurchased [i] + ",";
@@ -92,6 +91,8 @@ public class characterManager : MonoBehaviour {
 			Permission = UserDataPermission.Public };
 		PlayFabClientAPI.UpdateUserData (request, result => {
 			Debug.Log ("Successfully updated user data");
+			Ixrario.PlayerPrefs.SetStringArrayACT ("CharacterPurchased", charPurchased, ",");
+			Ixrario.PlayerPrefs.saveACT ();
 			if (charslctn_script != null) {
 				for (int i = 0; i < charPurchased.Length; i++) {
 					charslctn_script.charPurchased [i] = charPurchased [i];

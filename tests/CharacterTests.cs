@@ -96,6 +96,9 @@ namespace Tests
 			game.Run("type IdCharacter 03\ntype Level 4\nclick BtnSaveJson\nwait 1");
 			Assert.StartsWith("03,4,", Ixrario.PlayerPrefs.GetStringACT("CharacterFeatures03"));
 			Assert.Contains("\"level03\":\"4\"", PlayFabServer.FindByUsername("sprinter7").Data["CharacterFeatures"].Value);
+			// offline the server never takes the purchase, so it is not kept
+			game.Run("network off\nclick BtnKnuckle\nclick BtnBuy\nclick BtnYes\nwait 1\nnetwork on\nclick BtnBack\nwait 1");
+			Assert.Contains("BtnBuyText: Buy", game.Run("click BtnCharacters\nwait 1\nclick BtnKnuckle\nshow"));
 			game.Run("click BtnKnuckle\nclick BtnBuy\nclick BtnYes\nwait 1");
 			var account = PlayFabServer.FindByUsername("sprinter7");
 			Assert.Equal("1,1,1,0,0,0,0,0,0,0,0,0", account.Data["CharacterPurchased"].Value);
