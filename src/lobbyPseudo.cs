@@ -248,8 +248,8 @@ public class lobbyPseudo : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Without a title data reply, a warning appears after 10 seconds and the scene returns to the
-	/// main menu after 15.
+	/// Without a title data reply, a rival in it, or the rival's data, a warning appears after 10
+	/// seconds and the scene returns to the main menu after 15.
 	/// </summary>
 	void FixedUpdate()
 	{
@@ -356,11 +356,14 @@ public class lobbyPseudo : MonoBehaviour {
 
 		if(bestOpp_list.Count > 0)
             StartCoroutine("spinFaces", "sp");
+        else
+            connectionOk = false;
 	}
 
     void titleDataError(PlayFabError error)
     {
 		Debug.Log("- Got error getting titleData: " +  error.ErrorMessage);
+        connectionOk = false;
     }
 
     void getUserDataPF()
