@@ -106,10 +106,10 @@ public class leaderBoard : MonoBehaviour {
                 increaseId = 1;
             }
 
-            // Entry index 99 is the 100th row; it is dropped when the player already holds a
-            // place, keeping the list at 100.
+            // Entry index 99 is the 100th row; it is dropped when the player's row was inserted
+            // ahead of it, keeping the list at 100.
             if(i == 99) {
-                if(playerOk) {Debug.Log(string.Empty);
+                if(increaseId == 1) {Debug.Log(string.Empty);
                 } else {AddPlayer(i);
                 }
             } else {

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Ixrario;
@@ -192,7 +193,7 @@ public class Leaderboards : MonoBehaviour {
 
 				if (isPlayerRecord == false) {
 
-                    timesArray [timesArray.Length - 1] = recordPlayer.ToString ("00.000");
+                    timesArray [timesArray.Length - 1] = recordPlayer.ToString ("00.000", CultureInfo.InvariantCulture);
                     namesArray [namesArray.Length - 1] = GameVariables.playerNameKey;
                     idsArray [idsArray.Length - 1] = GameVariables.playerIdKey;
 					trophiesArray [trophiesArray.Length - 1] = (string)GameVariables.trophiesKey;
@@ -201,7 +202,7 @@ public class Leaderboards : MonoBehaviour {
 
                     // The existing entry takes the current record even if it was faster; the
                     // record is assumed never to get slower.
-                    timesArray [playerRecordPosition] = recordPlayer.ToString ("00.000");
+                    timesArray [playerRecordPosition] = recordPlayer.ToString ("00.000", CultureInfo.InvariantCulture);
 
 				}
 

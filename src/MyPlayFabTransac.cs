@@ -111,7 +111,7 @@ public class MyPlayFabTransac : MonoBehaviour
             txtGems.color = Color.green;
         }
 
-        int currMoney = int.Parse(tempM);
+        int currMoney = int.Parse(tempM, System.Globalization.NumberStyles.AllowThousands);
         yield return new WaitForSeconds(0.5f);
         while (true)
         {            
@@ -326,7 +326,14 @@ public class MyPlayFabTransac : MonoBehaviour
         {
             VirtualCurrency = currency,
             Amount = amount
-        }, balanceCurrencyCallBack, errorCallBack);
+        }, balanceCurrencyCallBack, error =>
+        {
+            errorCallBack(error);
+            // The server kept the amount, so the local balance gets it back.
+            if (currency == "HC") GameVariables.hardCurrencyKey = (int.Parse(GameVariables.hardCurrencyKey) + amount).ToString();
+            if (currency == "SC") GameVariables.softCurrencyKey = (int.Parse(GameVariables.softCurrencyKey) + amount).ToString();
+            showAddCurrency(currency, amount);
+        });
 
         try
         {            
