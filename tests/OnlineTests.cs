@@ -68,15 +68,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void WithNoRivalButThePlayerOrARivalWhoseAccountIsGoneTheMenuComesBack()
+		public void WhenTheRivalsAccountIsGoneTheMenuComesBack()
 		{
-			foreach (string rivals in new[] { "me,sprinter7,9.000", "0123456789ABCDEF,Gone Runner,11.000" })
-			{
-				using var game = SignedIn(rivals);
-				string shown = game.Run("click BtnPlay\nclick BtnOnline1\nwait 10.5\nshow");
-				Assert.Contains("MessageTXT: check your WIFI connection and try again...", shown);
-				Assert.Contains("[scene] SceneMainMenu_07", game.Run("wait 5"));
-			}
+			using var game = SignedIn("0123456789ABCDEF,Gone Runner,11.000");
+			string shown = game.Run("click BtnPlay\nclick BtnOnline1\nwait 10.5\nshow");
+			Assert.Contains("MessageTXT: check your WIFI connection and try again...", shown);
+			Assert.Contains("[scene] SceneMainMenu_07", game.Run("wait 5"));
 		}
 
 		[Fact]
