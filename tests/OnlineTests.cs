@@ -68,6 +68,15 @@ namespace Tests
 		}
 
 		[Fact]
+		public void WhenTheRivalsAccountIsGoneTheMenuComesBack()
+		{
+			using var game = SignedIn("0123456789ABCDEF,Gone Runner,11.000");
+			string shown = game.Run("click BtnPlay\nclick BtnOnline1\nwait 10.5\nshow");
+			Assert.Contains("MessageTXT: check your WIFI connection and try again...", shown);
+			Assert.Contains("[scene] SceneMainMenu_07", game.Run("wait 5"));
+		}
+
+		[Fact]
 		public void TheCountdownStartsTheRaceTheRivalRunsAtItsRecordsPaceAndBothFinish()
 		{
 			using var game = SignedIn(Blaze);
