@@ -190,7 +190,6 @@ public class GuestLinkPF : MonoBehaviour
           
             PlayerPrefs.SetString("ixrarioUser", mpfm_script.userField.text);
             PlayerPrefs.SetString("ixrarioEmail", mpfm_script.emailField.text);
-            PlayerPrefs.SetString("ixrarioPassword", mpfm_script.passField.text);
 
             PlayFabClientAPI.LoginWithEmailAddress(new LoginWithEmailAddressRequest()
             {
@@ -315,12 +314,11 @@ public class GuestLinkPF : MonoBehaviour
 
         PlayerPrefs.SetString("ixrarioUser", mpfm_script.userField.text);
         PlayerPrefs.SetString("ixrarioEmail", mpfm_script.emailField.text);
-        PlayerPrefs.SetString("ixrarioPassword", mpfm_script.passField.text);
 
 
         if (!mpfm_script.loginFromFacebook)
         {
-            CustomEvents.AN_UserRegistrationEvent("USER LINK REGISTRATION - Guest linked to Ixrario", mpfm_script.playerID, mpfm_script.userField.text, mpfm_script.emailField.text, mpfm_script.passField.text);
+            CustomEvents.AN_UserRegistrationEvent("USER LINK REGISTRATION - Guest linked to Ixrario", mpfm_script.playerID, mpfm_script.userField.text, mpfm_script.emailField.text, string.Empty);
         }
         else
         {

@@ -427,10 +427,10 @@ public class MyPlayFabManager : MonoBehaviour {
                         btnLoginFWSettings.interactable = false;
                     }
                     connectingMsg(true);
-                    if (PlayerPrefs.GetString("ixrarioEmail") != string.Empty) {
+                    if (PlayerPrefs.GetString("ixrarioEmail") != string.Empty && PlayerPrefs.GetString("ixrarioLoginId") != string.Empty) {
                         PFLogin(PlayFabId, true);
                     } else {
-                        if (PlayerPrefs.GetString("ixrarioUser") != string.Empty) {
+                        if (PlayerPrefs.GetString("ixrarioUser") != string.Empty && PlayerPrefs.GetString("ixrarioLoginId") != string.Empty) {
                             PFLogin(PlayFabId, false);
                         } else {
                             restartGameLogin recPP = GetComponent<restartGameLogin>();
@@ -450,15 +450,26 @@ public class MyPlayFabManager : MonoBehaviour {
         loginFromFacebook = false;
 
         loginByEmail = emailLogin;
+        if (PlayerPrefs.GetInt("ixrarioLogin") == 1) {
+            //The device keeps no password: the id that the last sign-in linked to the account (rememberLogin) signs in again
+            if (!loginByEmail) {
+                userFieldLogin.text = PlayerPrefs.GetString("ixrarioUser");
+            } else {
+                emailFieldLogin.text = PlayerPrefs.GetString("ixrarioEmail");
+            }
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest() {
+                CustomId = PlayerPrefs.GetString("ixrarioLoginId"),
+                TitleId = PlayFabId
+            }, OnLoginCompleted, OnLoginError, null, null);
+            return;
+        }
         if (!loginByEmail) {
             Debug.Log("- BY NICK -");
 			LoginWithPlayFabRequest request = new LoginWithPlayFabRequest();
 
 			if (PlayerPrefs.GetInt("ixrarioLogin") == 1 || isGuest) {
 				request.Username = PlayerPrefs.GetString("ixrarioUser");
-				request.Password = PlayerPrefs.GetString("ixrarioPassword");
 				userFieldLogin.text = PlayerPrefs.GetString("ixrarioUser");
-				passFieldLogin.text = PlayerPrefs.GetString("ixrarioPassword");
 			} else {
 				request.Username = userFieldLogin.text;
 				request.Password = passFieldLogin.text;
@@ -473,9 +484,7 @@ public class MyPlayFabManager : MonoBehaviour {
 
             if (PlayerPrefs.GetInt ("ixrarioLogin") == 1 || isGuest) {
                 request.Email = PlayerPrefs.GetString("ixrarioEmail");
-				request.Password = PlayerPrefs.GetString("ixrarioPassword");
 				emailFieldLogin.text = PlayerPrefs.GetString("ixrarioEmail");
-				passFieldLogin.text = PlayerPrefs.GetString("ixrarioPassword");
 			} else {
 				request.Email = emailFieldLogin.text;
 				request.Password = passFieldLogin.text;
@@ -532,6 +541,7 @@ public class MyPlayFabManager : MonoBehaviour {
         PlayerPrefs.SetString("ixrarioEmail", string.Empty);
         PlayerPrefs.SetString("ixrarioUser", string.Empty);
         PlayerPrefs.SetString("ixrarioPassword", string.Empty);
+        PlayerPrefs.SetString("ixrarioLoginId", string.Empty);
 
         showUserPicture(true, true);
 
@@ -738,11 +748,10 @@ public class MyPlayFabManager : MonoBehaviour {
                 if (!isNewUser) {
                     PlayerPrefs.SetString("ixrarioUser", userFieldLogin.text);
                     PlayerPrefs.SetString("ixrarioEmail", emailFieldLogin.text);
-                    PlayerPrefs.SetString("ixrarioPassword", passFieldLogin.text);
+                    rememberLogin();
                     if (isGuest) {
                         PlayerPrefs.SetString("ixrarioUser", userField.text);
                         PlayerPrefs.SetString("ixrarioEmail", emailField.text);
-                        PlayerPrefs.SetString("ixrarioPassword", passField.text);
                         if (PlayerPrefs.GetInt("ixrarioLogin") == 1) {
                             isGuest = false;
                         }
@@ -776,6 +785,14 @@ public class MyPlayFabManager : MonoBehaviour {
             errorLabel = invalidUsername;
         } else if (error.Error == PlayFabErrorCode.AccountNotFound) {
             errorLabel = accountNotFound;
+            if (PlayerPrefs.GetInt("ixrarioLogin") == 1) {
+                //the kept id no longer signs in (the account linked another one signing in elsewhere): sign in again
+                restartGameLogin recPP = GetComponent<restartGameLogin>();
+                if (recPP != null) {
+                    recPP.toLogout(); //reset
+                }
+                this.enabled = false;
+            }
         } else if (error.Error == PlayFabErrorCode.AccountBanned) {
             errorLabel = accountBanned;
         } else if (error.Error == PlayFabErrorCode.InvalidUsernameOrPassword || error.Error == PlayFabErrorCode.InvalidEmailOrPassword) {
@@ -891,8 +908,18 @@ public class MyPlayFabManager : MonoBehaviour {
 
         PlayerPrefs.SetString("ixrarioUser", userField.text);
         PlayerPrefs.SetString("ixrarioEmail", emailField.text);
-        PlayerPrefs.SetString("ixrarioPassword", passField.text);
+        rememberLogin();
         PlayerPrefs.SetInt("ixrarioLogin", 1);
+    }
+
+    //Links a new random id to the signed-in account and keeps it in place of the password, for the next start (PFLogin)
+    private void rememberLogin() {
+        string loginId = Guid.NewGuid().ToString("N");
+        PlayFabClientAPI.LinkCustomID(new LinkCustomIDRequest() {
+            CustomId = loginId
+        }, result => {
+            PlayerPrefs.SetString("ixrarioLoginId", loginId);
+        }, OnAddDataError);
     }
 
     void OnAddMoreDataRegistSuccess(UpdateUserDataResult result) {

@@ -109,6 +109,7 @@ public class restartGameLogin : MonoBehaviour
         PlayerPrefs.SetString("ixrarioEmail", string.Empty);
         PlayerPrefs.SetString("ixrarioUser", string.Empty);
         PlayerPrefs.SetString("ixrarioPassword", string.Empty);
+        PlayerPrefs.SetString("ixrarioLoginId", string.Empty);
         Ixrario.PlayerPrefs.SetStringACT("multiplayerCharacter", "A01");
 
         //reset the flag to rejoin the game

@@ -46,6 +46,7 @@ namespace Tests
 
 			game.Restart();
 			Assert.Contains("UserName: sprinter7", game.Run("wait 6\nshow"));
+			Assert.DoesNotContain("secret77", GuestTests.Prefs(game));
 		}
 
 		[Fact]

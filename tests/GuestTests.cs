@@ -1,3 +1,4 @@
+using System.IO;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -8,6 +9,7 @@ namespace Tests
 	{
 		public const string PlayAsGuest = "wait 2\nclick BtnGuest\nwait 6";
 		const string SignUp = "click BtnStats\nclick BtnConnect\ntype UserField guestrunner\ntype PassField secret77\n";
+		internal static string Prefs(TestGame game) => File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.json"));
 
 
 		// A guest who has played before: the guest file holds some progress.
@@ -70,6 +72,11 @@ namespace Tests
 			Assert.Equal(0, PlayerPrefs.GetInt("guestLogin"));
 			Assert.Equal(1, PlayerPrefs.GetInt("ixrarioLogin"));
 			Assert.Contains("UserName: guestrunner", shown);
+
+			// the next start signs in by itself, and neither the device nor the analytics keep the password
+			game.Restart();
+			Assert.Contains("UserName: guestrunner", game.Run("wait 8\nshow"));
+			Assert.DoesNotContain("secret77", Prefs(game) + game.Output);
 		}
 
 		[Fact]
@@ -86,6 +93,9 @@ namespace Tests
 			Assert.Equal("oldrunner", Text("UserName"));
 			Assert.Equal(0, PlayerPrefs.GetInt("guestLogin"));
 			Assert.Equal(1, PlayerPrefs.GetInt("ixrarioLogin"));
+			game.Restart();
+			Assert.Contains("UserName: oldrunner", game.Run("wait 8\nshow"));
+			Assert.DoesNotContain("oldrunner-pass", Prefs(game));
 		}
 	}
 }

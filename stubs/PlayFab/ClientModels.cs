@@ -34,6 +34,9 @@ namespace PlayFab.ClientModels
 	public class LoginWithFacebookRequest : PlayFabRequestCommon { public string TitleId, AccessToken; public bool? CreateAccount; }
 	public class LinkFacebookAccountRequest : PlayFabRequestCommon { public string AccessToken; public bool? ForceLink; }
 	public class LinkFacebookAccountResult : PlayFabResultCommon { }
+	public class LoginWithCustomIDRequest : PlayFabRequestCommon { public string TitleId, CustomId; }
+	public class LinkCustomIDRequest : PlayFabRequestCommon { public string CustomId; }
+	public class LinkCustomIDResult : PlayFabResultCommon { }
 
 	public class RegisterPlayFabUserRequest : PlayFabRequestCommon
 	{

@@ -34,6 +34,10 @@ namespace PlayFab
 			Call(request, resultCallback, errorCallback, customData, PlayFabServer.LoginWithFacebook);
 		public static void LinkFacebookAccount(LinkFacebookAccountRequest request, Action<LinkFacebookAccountResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
 			Call(request, resultCallback, errorCallback, customData, PlayFabServer.LinkFacebookAccount);
+		public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
+			Call(request, resultCallback, errorCallback, customData, PlayFabServer.LoginWithCustomID);
+		public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
+			Call(request, resultCallback, errorCallback, customData, PlayFabServer.LinkCustomID);
 		public static void RegisterPlayFabUser(RegisterPlayFabUserRequest request, Action<RegisterPlayFabUserResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>
 			Call(request, resultCallback, errorCallback, customData, PlayFabServer.RegisterPlayFabUser);
 		public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null, Dictionary<string, string> extraHeaders = null) =>

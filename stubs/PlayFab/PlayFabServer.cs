@@ -1,6 +1,6 @@
 // Stand-in for the PlayFab game server (the title's back end): accounts and logins, user data with permissions,
-// virtual currencies, title data and news, catalog and store purchases, server time and Facebook links. Its seed
-// data is PlayFabSeed.json beside this file; its state is kept in the data folder, so a second run finds it.
+// virtual currencies, title data and news, catalog and store purchases, server time, Facebook links and custom ids.
+// Its seed data is PlayFabSeed.json beside this file; its state is kept in the data folder, so a second run finds it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,6 +31,7 @@ namespace PlayFab
 			public string Password { get; set; }
 			public string DisplayName { get; set; }
 			public string FacebookId { get; set; }
+			public string CustomId { get; set; }
 			public DateTime Created { get; set; }
 			public Dictionary<string, int> Currency { get; set; } = new Dictionary<string, int>();
 			public Dictionary<string, DataEntry> Data { get; set; } = new Dictionary<string, DataEntry>();
@@ -196,6 +197,23 @@ namespace PlayFab
 			me.FacebookId = fb;
 			Save();
 			return new LinkFacebookAccountResult();
+		}
+
+		public static LoginResult LoginWithCustomID(LoginWithCustomIDRequest r)
+		{
+			if (string.IsNullOrEmpty(r.CustomId)) throw new Failure(PlayFabErrorCode.InvalidParams, "CustomId is required", "CustomId");
+			var a = Data.Accounts.FirstOrDefault(x => x.CustomId == r.CustomId) ?? throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
+			return SignIn(a, false);
+		}
+
+		// An account has one custom id: a new link takes the place of the one before.
+		public static LinkCustomIDResult LinkCustomID(LinkCustomIDRequest r)
+		{
+			var me = Current;
+			if (string.IsNullOrEmpty(r.CustomId)) throw new Failure(PlayFabErrorCode.InvalidParams, "CustomId is required", "CustomId");
+			me.CustomId = r.CustomId;
+			Save();
+			return new LinkCustomIDResult();
 		}
 
 		public static RegisterPlayFabUserResult RegisterPlayFabUser(RegisterPlayFabUserRequest r)
