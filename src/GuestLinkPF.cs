@@ -407,10 +407,11 @@ public class GuestLinkPF : MonoBehaviour
         }
     }
 
-    //Manejar eventos - Error CallBack
+    //Manejar eventos - Error CallBack: shown as a sign-in's error (the message, or the reconnect)
     private void errorCallBack(PlayFabError error)
     {
         Debug.LogError("PF error CallBack: " + error.Error + " - " + error.ErrorMessage);
+        mpfm_script.OnLoginError(error);
     }
 
 }

@@ -58,7 +58,10 @@ namespace Tests
 		{
 			using var game = new TestGame();
 			GuestWithProgress(game);
-			game.Run("wait 6\n" + SignUp + "type EmailField guest.runner@example.com\nclick BtnCreate\nwait 2");
+			// a nickname the server refuses shows its error, and the corrected one goes on
+			game.Run("wait 6\n" + SignUp.Replace("guestrunner", "guest_runner") + "type EmailField guest.runner@example.com\nclick BtnCreate\nwait 2\nclick BtnConfirmRegister\nwait 2");
+			Assert.Equal("Nickname is invalid (6-24 characters)", Text("ErrorTXT"));
+			game.Run("click BtnCancelRegister\ntype UserField guestrunner\nclick BtnCreate\nwait 2");
 			Assert.Equal("Confirm registration with guest.runner@example.com ?", Text("TxtConfirmation"));
 			string shown = game.Run("click BtnConfirmRegister\nwait 10\nshow");
 
