@@ -1336,21 +1336,9 @@ public class MyPlayFabManager : MonoBehaviour {
                 Ixrario.PlayerPrefs.SetStringArrayACT("opponentSequence", oppKeys, ",");
 
                 if (oppKeys.Length >= 6) {
-                    string remVer = oppKeys[5];
-                    remVer = remVer.Replace(".", string.Empty);
-                    if (remVer.Length < 3) {
-                        remVer += "0";
-                    }
-                    int remoteVersion = int.Parse(remVer);
+                    int remoteVersion = versionNumber(oppKeys[5]);
 
-                    string curVer = Application.version.Replace(".", string.Empty);
-                    if (curVer.Length < 3) {
-                        curVer += "0";
-                    }
-                    if (curVer.Length > 4) {
-                        print("curVer: " + curVer);
-                    }
-                    int currVersion = int.Parse(curVer);
+                    int currVersion = versionNumber(Application.version);
 
                     Debug.Log("/// server version: " + remoteVersion + ", client: " + currVersion + " ///");
                     if (currVersion < remoteVersion) {
@@ -1611,6 +1599,16 @@ public class MyPlayFabManager : MonoBehaviour {
         } else {
             startGame();
         }
+    }
+
+    //A version's first three parts as one number, three digits each: 1.10 (1010000) is after 1.9.1 (1009001)
+    private int versionNumber(string version) {
+        string[] parts = version.Split('.');
+        int number = 0;
+        for (int i = 0; i < 3; i++) {
+            number = number * 1000 + (i < parts.Length ? int.Parse(parts[i]) : 0);
+        }
+        return number;
     }
 
     private void startGame() {

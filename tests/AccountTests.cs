@@ -125,8 +125,15 @@ namespace Tests
 		public void AnOlderAppThanTitleDataAsksIsSentToTheStore()
 		{
 			using var game = new TestGame();
-			PlayFabServer.TitleData["opponentSequence"] = ",thumby,pinky,yubi,toe,9.9.9,2";
+			// 1.3.2 is after 1.2.10: the parts are compared one by one
+			PlayFabServer.TitleData["opponentSequence"] = ",thumby,pinky,yubi,toe,1.2.10,2";
 			game.Run(Register);
+			Assert.Null(GameObject.Find("VersionPanel"));
+			Assert.Equal("sprinter7", Text("UserName"));
+
+			game.Restart();
+			PlayFabServer.TitleData["opponentSequence"] = ",thumby,pinky,yubi,toe,9.9.9,2";
+			game.Run("wait 8");
 			Assert.NotNull(GameObject.Find("VersionPanel"));
 			string shown = game.Run("click BtnAppStore");
 			Assert.Contains("[Application.OpenURL] https://play.google.com/store/apps/details?id=", shown);
