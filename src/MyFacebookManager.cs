@@ -89,6 +89,10 @@ public static class MyFacebookManager {
 	private static void OnProfileInfoLoaded (IResult result) {
 		// Parses RawResult itself, and the age code below parses the same text again.
 		var details = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
+		if (!string.IsNullOrEmpty(result.Error) || details == null) {
+			loginState = "loginKo";
+			return;
+		}
 		
 		if (details.ContainsKey("first_name") && details.ContainsKey("last_name")) {
 			playerName = details["first_name"].ToString() + " " + details["last_name"].ToString();
@@ -152,6 +156,8 @@ public static class MyFacebookManager {
 	
 	private static void OnPictureLoaded (IResult result) {
 		var details = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
+		if (details == null || !details.ContainsKey("data"))
+			return;
 		var details2 = (Dictionary<string, object>)details["data"];
 		
 		playerPictureURL = details2 ["url"].ToString();
