@@ -171,8 +171,10 @@ public class MyFacebook : MonoBehaviour {
 	}
 
 	private void OnPictureLoaded (IResult result) {
-		// Expects a data object holding a url; an error response without it throws here.
+		// Expects a data object holding a url; an error response without it leaves the picture as it is.
 		var details = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
+		if (details == null || !details.ContainsKey("data"))
+			return;
 		var details2 = (Dictionary<string, object>)details["data"];
 		
 		pfmngr_script.FBplayerPictureURL = details2 ["url"].ToString();
@@ -254,21 +256,25 @@ public class MyFacebook : MonoBehaviour {
 
 #region LoadPicture
 	/// <summary>
-	/// Builds a sprite from the downloaded picture and keeps a hidden copy under the name
-	/// "userPictureBK" that survives scene loads; logoutFacebook finds and destroys it by that
-	/// name.
+	/// Builds a sprite from the downloaded picture and keeps one hidden copy, in place of an
+	/// earlier one, under the name "userPictureBK" that survives scene loads; logoutFacebook finds
+	/// and destroys it by that name.
 	/// </summary>
 	IEnumerator LoadPicutre() {
 		WWW request = new WWW(pfmngr_script.FBplayerPictureURL);
 		yield return request;
 		
 		//Create new sprite from texture
-		Rect imageRect = new Rect(0.0f, 0.0f, request.texture.width, request.texture.height);
+		Texture2D texture = request.texture;
+		Rect imageRect = new Rect(0.0f, 0.0f, texture.width, texture.height);
 		if (FbPicture != null) {
-			FbPicture.sprite = Sprite.Create(request.texture, imageRect, new Vector2(0.5f, 0.5f));
+			FbPicture.sprite = Sprite.Create(texture, imageRect, new Vector2(0.5f, 0.5f));
 			showUserPicture (true, false);
 			//Crear Background con la imagen
-			GameObject fbImageGO = Instantiate(new GameObject());
+			GameObject oldImageGO = GameObject.Find("userPictureBK");
+			if (oldImageGO != null)
+				Destroy(oldImageGO);
+			GameObject fbImageGO = new GameObject();
 			fbImageGO.AddComponent<SpriteRenderer>();
 			fbImageGO.GetComponent<SpriteRenderer>().sprite = FbPicture.sprite;
 			fbImageGO.GetComponent<SpriteRenderer>().enabled = false;
@@ -276,6 +282,7 @@ public class MyFacebook : MonoBehaviour {
 			
 			DontDestroyOnLoad(fbImageGO);
 		}
+		request.Dispose();
 	}
 #endregion
 	

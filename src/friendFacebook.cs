@@ -91,9 +91,11 @@ public class friendFacebook : MonoBehaviour
 		// retries.
 		if (request.error == null)
 		{
-			Rect rec = new Rect(0, 0, request.texture.width, request.texture.height);
-			userPicture.sprite = Sprite.Create(request.texture, rec, new Vector2(0.5f, 0.5f));
+			Texture2D texture = request.texture;
+			Rect rec = new Rect(0, 0, texture.width, texture.height);
+			userPicture.sprite = Sprite.Create(texture, rec, new Vector2(0.5f, 0.5f));
 		}
+		request.Dispose();
 	}
 
 }

@@ -96,5 +96,6 @@ public class wwwtransfer : MonoBehaviour
         {
             Debug.Log("WWW error: " + www.error);
         }
+        www.Dispose();
     }
 }
