@@ -1,3 +1,4 @@
+using System.IO;
 using PlayFab;
 using UnityEngine;
 using Xunit;
@@ -8,6 +9,7 @@ namespace Tests
 	{
 		public const string PlayAsGuest = "wait 2\nclick BtnGuest\nwait 6";
 		const string SignUp = "click BtnStats\nclick BtnConnect\ntype UserField guestrunner\ntype PassField secret77\n";
+		internal static string Prefs(TestGame game) => File.ReadAllText(Path.Combine(game.DataPath, "PlayerPrefs.json"));
 
 
 		// A guest who has played before: the guest file holds some progress.
@@ -56,7 +58,10 @@ namespace Tests
 		{
 			using var game = new TestGame();
 			GuestWithProgress(game);
-			game.Run("wait 6\n" + SignUp + "type EmailField guest.runner@example.com\nclick BtnCreate\nwait 2");
+			// a nickname the server refuses shows its error, and the corrected one goes on
+			game.Run("wait 6\n" + SignUp.Replace("guestrunner", "guest_runner") + "type EmailField guest.runner@example.com\nclick BtnCreate\nwait 2\nclick BtnConfirmRegister\nwait 2");
+			Assert.Equal("Nickname is invalid (6-24 characters)", Text("ErrorTXT"));
+			game.Run("click BtnCancelRegister\ntype UserField guestrunner\nclick BtnCreate\nwait 2");
 			Assert.Equal("Confirm registration with guest.runner@example.com ?", Text("TxtConfirmation"));
 			string shown = game.Run("click BtnConfirmRegister\nwait 10\nshow");
 
@@ -70,6 +75,11 @@ namespace Tests
 			Assert.Equal(0, PlayerPrefs.GetInt("guestLogin"));
 			Assert.Equal(1, PlayerPrefs.GetInt("ixrarioLogin"));
 			Assert.Contains("UserName: guestrunner", shown);
+
+			// the next start signs in by itself, and neither the device nor the analytics keep the password
+			game.Restart();
+			Assert.Contains("UserName: guestrunner", game.Run("wait 8\nshow"));
+			Assert.DoesNotContain("secret77", Prefs(game) + game.Output);
 		}
 
 		[Fact]
@@ -86,6 +96,9 @@ namespace Tests
 			Assert.Equal("oldrunner", Text("UserName"));
 			Assert.Equal(0, PlayerPrefs.GetInt("guestLogin"));
 			Assert.Equal(1, PlayerPrefs.GetInt("ixrarioLogin"));
+			game.Restart();
+			Assert.Contains("UserName: oldrunner", game.Run("wait 8\nshow"));
+			Assert.DoesNotContain("oldrunner-pass", Prefs(game));
 		}
 	}
 }
