@@ -189,6 +189,10 @@ public class GUIManager : NetworkBehaviour {
         }
     }
 
+    public void countTouch() {
+        touchesTotal++;
+    }
+
     public void setSkipButton(bool active) {
         if(btnSkip != null) btnSkip.gameObject.SetActive(active);
     }

@@ -125,6 +125,9 @@ public class PlayerController : NetworkBehaviour
             camCtrl_script = mainCamera.GetComponent<CameraControllerMultiplayer>();
         }
 
+        GameObject gui = GameObject.Find("GUI");
+        if (gui != null) _guiManager = gui.GetComponent<GUIManager>();
+
 
         charHeight = transform.GetComponent<CapsuleCollider>().height;
 
@@ -334,6 +337,7 @@ public class PlayerController : NetworkBehaviour
 
                 if (!started) { startAnim(); started = true; }
                 touches++;
+                if (_guiManager != null) _guiManager.countTouch();
                 aceleration();
                 break;
             case "jump":
