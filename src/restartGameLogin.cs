@@ -52,9 +52,8 @@ public class restartGameLogin : MonoBehaviour
             {
                 playfab_script.errorBack.SetActive(false);
             }
-            InputField inFie = playfab_script.userField;
             // Clears the email, user and password fields so a new login starts with empty inputs.
-            playfab_script.emailField.text = inFie.text = playfab_script.passField.text = string.Empty;
+            playfab_script.emailField.text = playfab_script.userField.text = playfab_script.passField.text = string.Empty;
         }
 
         if (acpanels_script != null)
@@ -161,26 +160,26 @@ public class restartGameLogin : MonoBehaviour
         GameVariables.playerIdKey = "playerId";
         GameVariables.playerNameKey = "playerName";
         GameVariables.levelKey = "Level";
-        GameVariables.trophiesKey = (ObscuredString)"Trophies";
-        GameVariables.softCurrencyKey = (ObscuredString)"SoftCurrency";
-        GameVariables.hardCurrencyKey = (ObscuredString)"HardCurrency";
+        GameVariables.trophiesKey = "Trophies";
+        GameVariables.softCurrencyKey = "SoftCurrency";
+        GameVariables.hardCurrencyKey = "HardCurrency";
 
-        GameVariables.totalEventsKey = (ObscuredInt)5;
+        GameVariables.totalEventsKey = 5;
         GameVariables.recordEvent.Clear();
         GameVariables.recordEventChar.Clear();
         // Refills the event records to totalEventsKey entries, five here, so code that indexes
         // them finds every slot.
         for(int i=0; i<GameVariables.totalEventsKey; i++)
         {
-            GameVariables.recordEvent.Add((ObscuredString)"9999");
-            GameVariables.recordEventChar.Add((ObscuredString)"1");
+            GameVariables.recordEvent.Add("9999");
+            GameVariables.recordEventChar.Add("1");
         }
 
         GameVariables.oppDefeated.Clear();
         // Keeps exactly 20 entries, all set to "0", to match the expected opponent slots.
         for(int i=0; i<20; i++)
         {
-            GameVariables.oppDefeated.Add((ObscuredString)"0");
+            GameVariables.oppDefeated.Add("0");
         }
 
         GameVariables.currentCharacterKey = "CurrentCharacter";
