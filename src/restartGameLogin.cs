@@ -140,7 +140,6 @@ public class restartGameLogin : MonoBehaviour
 
 
     
-    private static FacebookDelegate<IAccessTokenRefreshResult> pn =null;
     static void RefreshCallback(IAccessTokenRefreshResult result)
     {
         if (FB.IsLoggedIn)
