@@ -399,8 +399,8 @@ public class PanelManager : MonoBehaviour
 		// this throws.
 		string[] sceneOpp = discipAndOpp.Split (","[0]);
 
-		string		scene = ((object)sceneOpp[0]).ToString();
-		string     oppoName = ((object)sceneOpp [1]).ToString ();
+		string		scene = sceneOpp[0].ToString();
+		string     oppoName = sceneOpp [1].ToString ();
 
 
 		Ixrario.PlayerPrefs.SetStringACT ("currentOpponent", oppoName);
@@ -440,7 +440,7 @@ public class PanelManager : MonoBehaviour
 				int oppIndex = 4 * int.Parse (scene.Substring (5, 1)) - 
 							(4 - Ixrario.PlayerPrefs.GetIntACT ("currOppID")) - 1;
 
-				oppDefeated = (string)GameVariables.oppDefeated [oppIndex - 1];
+				oppDefeated = GameVariables.oppDefeated [oppIndex - 1];
 			}
 
 			if (PlayerPrefs.GetInt ("guestLogin") == 1) {
