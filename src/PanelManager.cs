@@ -58,10 +58,10 @@ public class PanelManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		GameObject obj = GameObject.Find ("_UnityAds");
+		GameObject unityAdsGO = GameObject.Find ("_UnityAds");
 
-		if (obj != null)
-			admgr_script = obj.GetComponent<AdsManager> ();
+		if (unityAdsGO != null)
+			admgr_script = unityAdsGO.GetComponent<AdsManager> ();
 
 		if (freeCoindBtn != null && admgr_script != null)
 		{
@@ -491,10 +491,10 @@ public class PanelManager : MonoBehaviour
         if (accountCanvas != null)
         {
 			// Reads the selected button to decide whether to open the Facebook login variant.
-			string parentName = EventSystem.current.currentSelectedGameObject.name;
+			string selectedName = EventSystem.current.currentSelectedGameObject.name;
 			AccountPanels pnls = accountCanvas.GetComponentInChildren<AccountPanels>(true);
 			if (pnls != null) {
-				if (parentName.ToLower().Contains("facebook"))
+				if (selectedName.ToLower().Contains("facebook"))
 					pnls.openLoginPanel ("FB");
 				else
 					pnls.openLoginPanel (string.Empty);
