@@ -1325,7 +1325,7 @@ public class MyPlayFabManager : MonoBehaviour {
 
         List<string> characNameList = new List<string>();
         foreach (KeyValuePair<string, string> keyValue in result.Data) {
-            if (((object)keyValue.Key).ToString().ToLower().Contains("opponentsequence")) {
+            if (keyValue.Key.ToString().ToLower().Contains("opponentsequence")) {
                 string resultl = keyValue.Value;
                 string[] resultKeys = resultl.Split(","[0]);   //Split the string up with a ',' as the delimiter place each substring into a string array
                 string[] oppKeys = new string[resultKeys.Length];   //Create a new string array that is the length of the original array	
@@ -1359,7 +1359,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 }
             }
             
-            if (((object)keyValue.Key).ToString().ToLower().Contains("settings")) {
+            if (keyValue.Key.ToString().ToLower().Contains("settings")) {
                 var json = (Dictionary<string, object>)Json.Deserialize(keyValue.Value);
                 if (json == null) {
                     break;
@@ -1457,7 +1457,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 }
             }
 
-            if (((object)keyValue.Key).ToString().ToLower().Contains("opponentdata")) {
+            if (keyValue.Key.ToString().ToLower().Contains("opponentdata")) {
                 string resultl = keyValue.Value;
                 string[] resultKeys = resultl.Split(","[0]);   //Split the string up with a ',' as the delimiter place each substring into a string array
                 string[] oppKeys = new string[resultKeys.Length];   //Create a new string array that is the length of the original array	
@@ -1468,7 +1468,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 string n = keyValue.Key.Substring(keyValue.Key.Length - 1, 1);
                 Ixrario.PlayerPrefs.SetStringArrayACT("opponentData" + n, oppKeys, ",");
             }
-            if (((object)keyValue.Key).ToString().ToLower().Contains("multiplayersequence")) {
+            if (keyValue.Key.ToString().ToLower().Contains("multiplayersequence")) {
                 string resultl = keyValue.Value;
                 string[] resultKeys = resultl.Split(","[0]);   //Split the string up with a ',' as the delimiter place each substring into a string array
                 string[] oppKeys = new string[resultKeys.Length];   //Create a new string array that is the length of the original array	
@@ -1478,7 +1478,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 }
                 Ixrario.PlayerPrefs.SetStringArrayACT("multiplayerSequence", oppKeys, ",");
             }
-            if (((object)keyValue.Key).ToString().ToLower().Contains("levels")) {
+            if (keyValue.Key.ToString().ToLower().Contains("levels")) {
                 string resultl = keyValue.Value;
                 string[] resultKeys = resultl.Split(","[0]);   //Split the string up with a ',' as the delimiter place each substring into a string array
                 string[] oppKeys = new string[resultKeys.Length];   //Create a new string array that is the length of the original array	
@@ -1488,7 +1488,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 }
                 Ixrario.PlayerPrefs.SetStringArrayACT("Levels", oppKeys, ",");
             }
-            if (((object)keyValue.Key).ToString().ToLower().Contains("trophiesxlevel")) {
+            if (keyValue.Key.ToString().ToLower().Contains("trophiesxlevel")) {
                 string resultl = keyValue.Value;
                 string[] resultKeys = resultl.Split(","[0]);   //Split the string up with a ',' as the delimiter place each substring into a string array
                 string[] oppKeys = new string[resultKeys.Length];   //Create a new string array that is the length of the original array	
@@ -1499,23 +1499,23 @@ public class MyPlayFabManager : MonoBehaviour {
                 Ixrario.PlayerPrefs.SetStringArrayACT("trophiesXLevel", oppKeys, ",");
             }
 
-            if (((object)keyValue.Key).ToString().ToLower().Contains("adsapplefreq")) {
+            if (keyValue.Key.ToString().ToLower().Contains("adsapplefreq")) {
                 Ixrario.PlayerPrefs.SetIntACT("AdsAppleFreq", int.Parse(keyValue.Value));
             }
-            if (((object)keyValue.Key).ToString().ToLower().Contains("adsgooglefreq")) {
+            if (keyValue.Key.ToString().ToLower().Contains("adsgooglefreq")) {
                 Ixrario.PlayerPrefs.SetIntACT("AdsGoogleFreq", int.Parse(keyValue.Value));
             }
 
-            if (((object)keyValue.Key).ToString().ToLower().Contains("videoreward")) { //iAds disabled
+            if (keyValue.Key.ToString().ToLower().Contains("videoreward")) { //iAds disabled
                 Ixrario.PlayerPrefs.SetIntACT("videoReward", 0);
             }
 			
-			if(((object)keyValue.Key).ToString().ToLower().Contains("coinsinmultip")) { //iAds disabled
+			if(keyValue.Key.ToString().ToLower().Contains("coinsinmultip")) { //iAds disabled
             	Ixrario.PlayerPrefs.SetIntACT("coinsInMultip", 5);
             }	
 
-            if (((object)keyValue.Key).ToString().ToLower().Contains("leaderboardevent")) {
-                string evt = ((object)keyValue.Key).ToString().Substring(11, ((object)keyValue.Key).ToString().Length-11);
+            if (keyValue.Key.ToString().ToLower().Contains("leaderboardevent")) {
+                string evt = keyValue.Key.ToString().Substring(11, keyValue.Key.ToString().Length-11);
 
                 string resultl = keyValue.Value;
                 if (resultl != null) {
@@ -1545,7 +1545,7 @@ public class MyPlayFabManager : MonoBehaviour {
                 }
             }
 
-            if (((object)keyValue.Key).ToString().ToLower().Contains("character")) {
+            if (keyValue.Key.ToString().ToLower().Contains("character")) {
                 var json = (Dictionary<string, object>)Json.Deserialize(keyValue.Value);
                 if (json == null) {
                     break;
