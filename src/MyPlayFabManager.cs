@@ -703,9 +703,9 @@ public class MyPlayFabManager : MonoBehaviour {
                 if (acpanels_script != null) {
                     acpanels_script.loginPanel.SetActive(false);
                 }
-                MyPlayFabTransac ma = GetComponent<MyPlayFabTransac>();
-                if (ma != null) {
-                    ma.updateUserVC("SC", 100, null, null, true);
+                MyPlayFabTransac mpft_script = GetComponent<MyPlayFabTransac>();
+                if (mpft_script != null) {
+                    mpft_script.updateUserVC("SC", 100, null, null, true);
                 }
 
                 AccessToken fbToken = AccessToken.CurrentAccessToken;
@@ -726,9 +726,9 @@ public class MyPlayFabManager : MonoBehaviour {
             }
             if (loginFromFacebook) {
                 if (giveLinkPrize) {
-                    MyPlayFabTransac ma = GetComponent<MyPlayFabTransac>();
-                    if (ma != null) {
-                        ma.updateUserVC("SC", 100, null, null, true);
+                    MyPlayFabTransac mpft_script = GetComponent<MyPlayFabTransac>();
+                    if (mpft_script != null) {
+                        mpft_script.updateUserVC("SC", 100, null, null, true);
                     }
                     if (fbmngr_script != null) {
                         fbmngr_script.getFacebookFriends();
