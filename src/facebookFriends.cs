@@ -191,7 +191,7 @@ public class facebookFriends : MonoBehaviour
                 friendPictureURL[arrayIndex] = "www.verdura.en.arg";
             }
             friendName[arrayIndex] = result.CustomData.ToString();
-            friendTrophies[arrayIndex] = (string)(result.Data["Trophies"].Value).ToString();
+            friendTrophies[arrayIndex] = result.Data["Trophies"].Value.ToString();
 
             // txlArray holds ascending trophy thresholds; the level is the index of the first
             // threshold above the trophy count. With thresholds 10,50,100 and 60 trophies, the
@@ -327,7 +327,7 @@ public class facebookFriends : MonoBehaviour
                     // With no Facebook friends the list shows only the player, ranked first.
                     GameObject fFBf = Instantiate(facebookFriendGO) as GameObject;
                     friendFacebook ff_script = fFBf.GetComponent<friendFacebook>();
-                    ff_script.setData("1", GameVariables.playerNameKey, (string)GameVariables.trophiesKey, GameVariables.levelKey, 1, null);
+                    ff_script.setData("1", GameVariables.playerNameKey, GameVariables.trophiesKey, GameVariables.levelKey, 1, null);
                     fFBf.transform.SetParent(friendListContent, false);
                 }
             }
@@ -405,9 +405,9 @@ public class facebookFriends : MonoBehaviour
 
                 // The player goes above the first friend with equal or fewer trophies, so ties
                 // rank the player higher; later ranks shift by increaseId.
-                if (!playerProcessed && int.Parse(friendTrophies[i0]) <= int.Parse((string)GameVariables.trophiesKey))
+                if (!playerProcessed && int.Parse(friendTrophies[i0]) <= int.Parse(GameVariables.trophiesKey))
                 {
-                    ff_script.setData((i0 + 1).ToString(), GameVariables.playerNameKey, (string)GameVariables.trophiesKey,
+                    ff_script.setData((i0 + 1).ToString(), GameVariables.playerNameKey, GameVariables.trophiesKey,
                                       GameVariables.levelKey, 1, null);  
                     increaseId = 1;   
                     playerProcessed = true;
@@ -436,7 +436,7 @@ public class facebookFriends : MonoBehaviour
         {
             GameObject fFBlast = Instantiate(facebookFriendGO) as GameObject;
             friendFacebook ff_scriptLast = fFBlast.GetComponent<friendFacebook>();
-            ff_scriptLast.setData((i0 + 1 - lessFriends).ToString(), GameVariables.playerNameKey, (string)GameVariables.trophiesKey,
+            ff_scriptLast.setData((i0 + 1 - lessFriends).ToString(), GameVariables.playerNameKey, GameVariables.trophiesKey,
                                       GameVariables.levelKey, 1, null);
             fFBlast.transform.SetParent(friendListContent, false);
         }

@@ -48,7 +48,7 @@ public class friendFacebook : MonoBehaviour
 		// rows get a transparent background.
 		if (name == GameVariables.playerNameKey && GameVariables.friendListFB.Count > 0)
 		{
-			trophiesTXT.text = (string)GameVariables.trophiesKey;
+			trophiesTXT.text = GameVariables.trophiesKey;
 			levelTXT.text = GameVariables.levelKey;
 		}
 		else
