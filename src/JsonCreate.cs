@@ -28,7 +28,7 @@ public class JsonCreate : MonoBehaviour {
 		//LISTA STRING COM OS DADOS DO PERSONAGEM SELECIONADO
 		string[] tmpString = new string[] { string.Empty, string.Empty, string.Empty };
 
-		for(int a = 0; a < (int)GameVariables.totalCharactersKey; a++) {
+		for(int a = 0; a < GameVariables.totalCharactersKey; a++) {
 			// Index 0 becomes "01", so keys read idChar01, level01, lastTrainning01 and so on.
 			string tmpIndex = (a+1).ToString("00");
 
