@@ -58,10 +58,10 @@ public class PanelManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		GameObject obj = GameObject.Find ("_UnityAds");
+		GameObject unityAdsGO = GameObject.Find ("_UnityAds");
 
-		if (obj != null)
-			admgr_script = obj.GetComponent<AdsManager> ();
+		if (unityAdsGO != null)
+			admgr_script = unityAdsGO.GetComponent<AdsManager> ();
 
 		if (freeCoindBtn != null && admgr_script != null)
 		{
@@ -399,8 +399,8 @@ public class PanelManager : MonoBehaviour
 		// this throws.
 		string[] sceneOpp = discipAndOpp.Split (","[0]);
 
-		string		scene = ((object)sceneOpp[0]).ToString();
-		string     oppoName = ((object)sceneOpp [1]).ToString ();
+		string		scene = sceneOpp[0].ToString();
+		string     oppoName = sceneOpp [1].ToString ();
 
 
 		Ixrario.PlayerPrefs.SetStringACT ("currentOpponent", oppoName);
@@ -440,7 +440,7 @@ public class PanelManager : MonoBehaviour
 				int oppIndex = 4 * int.Parse (scene.Substring (5, 1)) - 
 							(4 - Ixrario.PlayerPrefs.GetIntACT ("currOppID")) - 1;
 
-				oppDefeated = (string)GameVariables.oppDefeated [oppIndex - 1];
+				oppDefeated = GameVariables.oppDefeated [oppIndex - 1];
 			}
 
 			if (PlayerPrefs.GetInt ("guestLogin") == 1) {
@@ -491,10 +491,10 @@ public class PanelManager : MonoBehaviour
         if (accountCanvas != null)
         {
 			// Reads the selected button to decide whether to open the Facebook login variant.
-			string parentName = EventSystem.current.currentSelectedGameObject.name;
+			string selectedName = EventSystem.current.currentSelectedGameObject.name;
 			AccountPanels pnls = accountCanvas.GetComponentInChildren<AccountPanels>(true);
 			if (pnls != null) {
-				if (parentName.ToLower().Contains("facebook"))
+				if (selectedName.ToLower().Contains("facebook"))
 					pnls.openLoginPanel ("FB");
 				else
 					pnls.openLoginPanel (string.Empty);
