@@ -59,7 +59,7 @@ public class chestManager : MonoBehaviour
 	List<Image> backChestImg = new List<Image>();
 	List<Color> backColor = new List<Color>();
 	List<RectTransform> loadingPanel = new List<RectTransform>();
-	int timeElapsed;
+	int timeRemaining;
 	double timeDiff;
 	int secDiff;
 	int percRemaining;
@@ -230,13 +230,13 @@ public class chestManager : MonoBehaviour
 	{
 		_chestPrice [id] = 0;
 		_state [id] = Ixrario.chestStates.ready;
-		bool noMoreClocks = false;
+		bool anyCounting = false;
 		for(int i=0; i<_state.Count; i++){
 			if(_state[i] == Ixrario.chestStates.counting){
-				noMoreClocks = true;
+				anyCounting = true;
 			}
 		}
-		if(!noMoreClocks){
+		if(!anyCounting){
 			countingDown = false;
 			StopCoroutine("doCountdown");
 		}
@@ -403,9 +403,9 @@ public class chestManager : MonoBehaviour
 		_duration [id] *= 3600;
 		timeDiff = (serverDateTime - startDate).TotalSeconds;
 		secDiff = Mathf.RoundToInt((float)timeDiff);
-		timeElapsed = _duration [id] - secDiff;
+		timeRemaining = _duration [id] - secDiff;
 		if(_state[id] == Ixrario.chestStates.counting || _state[id] == Ixrario.chestStates.ready){
-			if(timeElapsed <= 0 || _state[id] == Ixrario.chestStates.ready){
+			if(timeRemaining <= 0 || _state[id] == Ixrario.chestStates.ready){
 				ready = true;
 				setChestReady(id, delay);
 			}
@@ -414,7 +414,7 @@ public class chestManager : MonoBehaviour
 		_priceCurrency[id] = priceCurrency;
 		if (!ready) {
 			readyTexts [id].gameObject.SetActive (false);
-			_timeAmount [id] = timeElapsed;
+			_timeAmount [id] = timeRemaining;
 			if(_price [id] > 0){
 				stateTexts[id].text = "Open Now";
 				priceCurrency = _priceCurrency [id];
