@@ -240,10 +240,7 @@ public class chestManager : MonoBehaviour
 			countingDown = false;
 			StopCoroutine("doCountdown");
 		}
-		float d = delay;
-		int idC = id;
-		StartCoroutine("delayToReady",new object[]{d,
-			idC});
+		StartCoroutine("delayToReady",new object[]{delay, id});
 	}
 	
 	IEnumerator delayToReady(object[] parms)
