@@ -518,13 +518,13 @@ public class chestManager : MonoBehaviour
 		SceneManager.LoadScene("Character_Selection");
 	}
 
-	public void getPlayerChests(string allData, bool nGm, float delay)
+	public void getPlayerChests(string allData, bool isInGame, float delay)
 	{
 		GetTimeRequest request = new GetTimeRequest ();
 		PlayFabClientAPI.GetTime(request, continueGettingChests, getDataError);
 		doCheckConnection (20);
 		allChestData = allData;
-		inGame = nGm;
+		inGame = isInGame;
 		showDelay = delay;
 	}
 
