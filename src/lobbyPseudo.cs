@@ -277,12 +277,11 @@ public class lobbyPseudo : MonoBehaviour {
         foreach (var kvp in result.Data)
         {
             //------------------------the current event
-            if (((string)kvp.Key).ToLower().Contains("mp_event"+eventId+"_list1"))
+            if (kvp.Key.ToLower().Contains("mp_event"+eventId+"_list1"))
 			{
-                string dataList = kvp.Value;
 				// Each entry is "id,name[,record]" separated by semicolons; empty ids and the
 				// logged-in player are skipped.
-				string[] items = dataList.Split(";"[0]);
+				string[] items = kvp.Value.Split(";"[0]);
 
 				idPF_Array.Clear();
 				name_Array.Clear();
