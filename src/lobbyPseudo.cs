@@ -292,29 +292,29 @@ public class lobbyPseudo : MonoBehaviour {
                 bestOpp_list.Clear();
 				for(;i < items.Length; i++)
 				{
-					var g = items[i].Split(","[0]);
-                    if (g[0] != string.Empty && g[0] != GameVariables.playerIdKey)//not null and not equal a logged user
+					var fields = items[i].Split(","[0]);
+                    if (fields[0] != string.Empty && fields[0] != GameVariables.playerIdKey)//not null and not equal a logged user
                     {
-						idPF_Array.Add (g[0]);
-						name_Array.Add (g[1]);
-                        if (g.Length > 2) {
+						idPF_Array.Add (fields[0]);
+						name_Array.Add (fields[1]);
+                        if (fields.Length > 2) {
                             if (eventId == "1") {
                                 if (GameVariables.recordEvent [0] == (ObscuredString)"9999" || GameVariables.recordEvent [0] == (ObscuredString)"RecordEvent1") {
                                     // A player with no record of their own takes only the last 16
                                     // entries of the list as candidates.
                                     if(i > items.Length - 17)//case first to play
-                                        bestOpp_list.Add (g [0]);                                    
+                                        bestOpp_list.Add (fields [0]);                                    
                                 }
                             }
 
                             if (eventId == "2") {
                                 if (GameVariables.recordEvent [1] == (ObscuredString)"9999" || GameVariables.recordEvent [1] == (ObscuredString)"RecordEvent2") {
                                     if(i > items.Length - 17)//case first to play
-                                        bestOpp_list.Add (g [0]);
+                                        bestOpp_list.Add (fields [0]);
                                 }
                             }
                         }
-                        record_Array.Add (g.Length > 2 ? g[2] : "0");
+                        record_Array.Add (fields.Length > 2 ? fields[2] : "0");
 						count++;
 					}
 				}
@@ -327,20 +327,20 @@ public class lobbyPseudo : MonoBehaviour {
                         score = 99;
 
                     //return list of users with record best then player
-                    int count2 = 0;
+                    int added = 0;
                     for (int i2 = 0; i2 < record_Array.Count; i2++)
                     {
                         // Lower time is better, so this takes up to 15 entries whose record is
                         // greater than the player's last score; with no saved score 99 is used.
-                        if (score < float.Parse(record_Array[i2]) && count2 < 15)
+                        if (score < float.Parse(record_Array[i2]) && added < 15)
                         {
                             bestOpp_list.Add(idPF_Array[i2]);
-                            count2++;
+                            added++;
                         }
                     }
 
                     //control variable to final list
-                    if (count2 == 0)
+                    if (added == 0)
                     {
                         for (int i2 = 0; i2 < record_Array.Count; i2++)
                         {
