@@ -61,11 +61,11 @@ public class leaderBoard : MonoBehaviour {
         bool recordOk = true;
 
         switch(eventName) {
-            case "Event1": tempRecord = float.Parse((string)GameVariables.recordEvent[0]); break;
-            case "Event2": tempRecord = float.Parse((string)GameVariables.recordEvent[1]); break;
-            case "Event3": tempRecord = float.Parse((string)GameVariables.recordEvent[2]); break;
-            case "Event4": tempRecord = float.Parse((string)GameVariables.recordEvent[3]); break;
-            case "Event5": tempRecord = float.Parse((string)GameVariables.recordEvent[4]); break;
+            case "Event1": tempRecord = float.Parse(GameVariables.recordEvent[0]); break;
+            case "Event2": tempRecord = float.Parse(GameVariables.recordEvent[1]); break;
+            case "Event3": tempRecord = float.Parse(GameVariables.recordEvent[2]); break;
+            case "Event4": tempRecord = float.Parse(GameVariables.recordEvent[3]); break;
+            case "Event5": tempRecord = float.Parse(GameVariables.recordEvent[4]); break;
         }
         // A stored record of 9999 means the player has no time for this event, so no mid-list
         // insertion is made for them.
@@ -160,7 +160,7 @@ public class leaderBoard : MonoBehaviour {
         GameObject go_instance = Instantiate(playerRecordGO) as GameObject;
         playerRecord pr_script = go_instance.GetComponent<playerRecord>();
 
-        pr_script.setData((idPlayer+1).ToString(), rec.ToString(),GameVariables.playerNameKey,(string)GameVariables.trophiesKey,GameVariables.levelKey,1);
+        pr_script.setData((idPlayer+1).ToString(), rec.ToString(),GameVariables.playerNameKey,GameVariables.trophiesKey,GameVariables.levelKey,1);
 
         go_instance.transform.SetParent(playerListContent, false);
     }

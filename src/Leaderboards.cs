@@ -41,7 +41,7 @@ public class Leaderboards : MonoBehaviour {
 		// events.
 		if (yourRecord1 != null) {
 
-			auxTime = float.Parse ((string)GameVariables.recordEvent [0]);
+			auxTime = float.Parse (GameVariables.recordEvent [0]);
 			if (auxTime == 9999f || auxTime == 20f) {
 				yourRecord1.text = "-----";
 			} else {
@@ -53,7 +53,7 @@ public class Leaderboards : MonoBehaviour {
 
 		if (yourRecord2 != null) {
 
-			auxTime = float.Parse ((string)GameVariables.recordEvent [1]);
+			auxTime = float.Parse (GameVariables.recordEvent [1]);
 			if (auxTime == 9999f || auxTime == 20f) {
 				yourRecord2.text = "-----";
 			} else {
@@ -65,7 +65,7 @@ public class Leaderboards : MonoBehaviour {
 
 		if (yourRecord3 != null) {
 
-			auxTime = float.Parse ((string)GameVariables.recordEvent [2]);
+			auxTime = float.Parse (GameVariables.recordEvent [2]);
 			if (auxTime == 9999f || auxTime == 80f) {
 				yourRecord3.text = "-----";
 			} else {
@@ -77,7 +77,7 @@ public class Leaderboards : MonoBehaviour {
 
 		if (yourRecord4 != null) {
 			
-			auxTime = float.Parse ((string)GameVariables.recordEvent [3]);
+			auxTime = float.Parse (GameVariables.recordEvent [3]);
 			if (auxTime == 9999f) {
 				yourRecord4.text = "-----";
 			} else {
@@ -89,7 +89,7 @@ public class Leaderboards : MonoBehaviour {
 
 		if (yourRecord5 != null) {
 			
-			auxTime = float.Parse ((string)GameVariables.recordEvent [4]);
+			auxTime = float.Parse (GameVariables.recordEvent [4]);
 			if (auxTime == 9999f) {
 				yourRecord5.text = "-----";
 			} else {
@@ -137,23 +137,23 @@ public class Leaderboards : MonoBehaviour {
 
             switch (eventName) {
             case "Event1":
-                recordPlayer = float.Parse((string)GameVariables.recordEvent[0]);
+                recordPlayer = float.Parse(GameVariables.recordEvent[0]);
                 playerHaveRecord = haveRecord1;
                 break;
             case "Event2":
-                recordPlayer = float.Parse((string)GameVariables.recordEvent[1]);
+                recordPlayer = float.Parse(GameVariables.recordEvent[1]);
                 playerHaveRecord = haveRecord2;
                 break;
             case "Event3":
-                recordPlayer = float.Parse((string)GameVariables.recordEvent[2]);
+                recordPlayer = float.Parse(GameVariables.recordEvent[2]);
                 playerHaveRecord = haveRecord3;
                 break;
             case "Event4":
-                recordPlayer = float.Parse((string)GameVariables.recordEvent[3]);
+                recordPlayer = float.Parse(GameVariables.recordEvent[3]);
                 playerHaveRecord = haveRecord4;
                 break;
             case "Event5":
-                recordPlayer = float.Parse((string)GameVariables.recordEvent[4]);
+                recordPlayer = float.Parse(GameVariables.recordEvent[4]);
                 playerHaveRecord = haveRecord5;
                 break;
             }
@@ -196,7 +196,7 @@ public class Leaderboards : MonoBehaviour {
                     timesArray [timesArray.Length - 1] = recordPlayer.ToString ("00.000", CultureInfo.InvariantCulture);
                     namesArray [namesArray.Length - 1] = GameVariables.playerNameKey;
                     idsArray [idsArray.Length - 1] = GameVariables.playerIdKey;
-					trophiesArray [trophiesArray.Length - 1] = (string)GameVariables.trophiesKey;
+					trophiesArray [trophiesArray.Length - 1] = GameVariables.trophiesKey;
 
 				} else {
 

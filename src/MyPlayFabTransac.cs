@@ -205,7 +205,7 @@ public class MyPlayFabTransac : MonoBehaviour
         Debug.Log("OpponentDefeated" + idOpp + eventName);
         var dataDict = new Dictionary<string, string>();
 
-        for (int iter = 1; iter <= (int)GameVariables.totalEventsKey; iter++)
+        for (int iter = 1; iter <= GameVariables.totalEventsKey; iter++)
         { 
             for (int j = 1; j <= 4;)
             {
@@ -245,7 +245,7 @@ public class MyPlayFabTransac : MonoBehaviour
     {        
         Debug.Log("Event: " + eventName + " - Record: " + record + " - Char: " + idChar);
         var dataDict = new Dictionary<string, string>();
-        for (int iter = 1; iter <= (int)GameVariables.totalEventsKey; iter++)
+        for (int iter = 1; iter <= GameVariables.totalEventsKey; iter++)
         {
             int currIndex = iter-1;
             if (eventName.Substring(eventName.Length - 1, 1).Equals(iter.ToString()))

@@ -155,7 +155,7 @@ public class prizeGui : MonoBehaviour {
         // Only "SC" and "HC" prize types set an icon and sound; any other type leaves ptype empty.
         if(DBmanager.savedData.chests[chestIndex].prizeType[prizeIndex] == "SC") {
             
-            ptype = (string)GameVariables.SCname;
+            ptype = GameVariables.SCname;
             prizeImage.sprite = prizeIcon[0];
             backImage.color = new Color(0.89f, 0.89f, 0.039f, 1f); //yellow
             textType.color = Color.yellow;
@@ -164,7 +164,7 @@ public class prizeGui : MonoBehaviour {
 
         if( DBmanager.savedData.chests[chestIndex].prizeType[prizeIndex] == "HC") {
 
-            ptype = (string)GameVariables.HCname;
+            ptype = GameVariables.HCname;
             prizeImage.sprite = prizeIcon[1];
             backImage.color = new Color(0.113f, 0.85f, 0.019f, 1f); //green
             textType.color = Color.green;

@@ -20,7 +20,7 @@ public class topBarManager : MonoBehaviour {
     void Awake() {
 
         if(hardCurrencyTXT != null) {
-            int hc = int.Parse((string)GameVariables.hardCurrencyKey);
+            int hc = int.Parse(GameVariables.hardCurrencyKey);
             // "###,###" prints nothing for zero, hence the check below; group separators become
             // dots, e.g. 1234567 shows as "1.234.567".
             hardCurrencyTXT.text = "" + hc.ToString("###,###");
@@ -30,7 +30,7 @@ public class topBarManager : MonoBehaviour {
         }
 
         if(softCurrencyTXT != null) {
-            int sc = int.Parse((string)GameVariables.softCurrencyKey);
+            int sc = int.Parse(GameVariables.softCurrencyKey);
             softCurrencyTXT.text = "" + sc.ToString("###,###");
             softCurrencyTXT.text = softCurrencyTXT.text.Replace(",",".");
             if(sc == 0) 
@@ -63,7 +63,7 @@ public class topBarManager : MonoBehaviour {
         string[] tempTrophy = Ixrario.PlayerPrefs.GetStringArrayACT("trophiesXLevel", ",");
 
         // Example: thresholds 0,100,250 at level 2 with 180 trophies give 80 of 150.
-        int trophiesLevelAmount     = int.Parse((string)GameVariables.trophiesKey) - int.Parse(tempTrophy[levelOne-1]);
+        int trophiesLevelAmount     = int.Parse(GameVariables.trophiesKey) - int.Parse(tempTrophy[levelOne-1]);
         if(trophCurrLevelTXT != null) trophCurrLevelTXT.text = trophiesLevelAmount.ToString();    
 
         // The top level has no entry past it, so its bar is full.
