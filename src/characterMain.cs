@@ -17,15 +17,15 @@ public class characterMain : MonoBehaviour {
 	}
 
 	public void setCharacter() {
-		int tempInt = int.Parse(GameVariables.currentCharacterKey.Substring(1, 2));
-		tempInt--;
+		int charIndex = int.Parse(GameVariables.currentCharacterKey.Substring(1, 2));
+		charIndex--;
 		for(int i = 0; i < characterList.Count; i++) {
-			if(i != tempInt) { characterList[i].SetActive(false); }
+			if(i != charIndex) { characterList[i].SetActive(false); }
 			else { characterList[i].SetActive(true); }
 		}
 		string[] _charNames = new string[(int)GameVariables.totalCharactersKey];
 		_charNames = Ixrario.PlayerPrefs.GetStringArrayACT ("characterNames", ",");
-		if(_charNames.Length > 0) { Ixrario.PlayerPrefs.SetString ("currentRunnerName", _charNames[tempInt]); }
+		if(_charNames.Length > 0) { Ixrario.PlayerPrefs.SetString ("currentRunnerName", _charNames[charIndex]); }
 		else { Ixrario.PlayerPrefs.SetString ("currentRunnerName", "DIGIT"); }
 	}
 }
