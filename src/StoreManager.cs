@@ -56,47 +56,47 @@ public class StoreManager : MonoBehaviour {
 
     void onGetStoreCallback(GetStoreItemsResult result)
     {
-        threeItems inTr;
+        threeItems storeItem;
         int i = 0;
         // Entries are appended and never cleared, so calling loadPlayFabItems twice duplicates
         // every item in both lists.
         for (; i < result.Store.Count; i++)
         {
-            inTr.ID = result.Store[i].ItemId;
-            inTr.HARDPRICE = string.Empty;
-            inTr.SOFTPRICE = string.Empty;
+            storeItem.ID = result.Store[i].ItemId;
+            storeItem.HARDPRICE = string.Empty;
+            storeItem.SOFTPRICE = string.Empty;
 
             // A price missing from the store entry stays an empty string rather than zero, so
             // callers must check for empty before parsing.
             if (result.Store[i].VirtualCurrencyPrices.ContainsKey("HC"))
             {
-                inTr.HARDPRICE = result.Store[i].VirtualCurrencyPrices["HC"].ToString();                
+                storeItem.HARDPRICE = result.Store[i].VirtualCurrencyPrices["HC"].ToString();                
             }
             if (result.Store[i].VirtualCurrencyPrices.ContainsKey("SC"))
             {
-                inTr.SOFTPRICE = result.Store[i].VirtualCurrencyPrices["SC"].ToString();              
+                storeItem.SOFTPRICE = result.Store[i].VirtualCurrencyPrices["SC"].ToString();              
             }
-            itemsStore.Add(inTr);
+            itemsStore.Add(storeItem);
 
         }
     }
 
     void onGetCatalogCallback(GetCatalogItemsResult result)
     {
-        fourItems fItems;
+        fourItems catalogItem;
         int i = 0;
         for(; i < result.Catalog.Count; i++)
         {
-            fItems.ID = result.Catalog[i].ItemId;
-            fItems.NAME = result.Catalog[i].DisplayName;
-            fItems.HARDPRICE = string.Empty;
-            fItems.SOFTPRICE = string.Empty;
+            catalogItem.ID = result.Catalog[i].ItemId;
+            catalogItem.NAME = result.Catalog[i].DisplayName;
+            catalogItem.HARDPRICE = string.Empty;
+            catalogItem.SOFTPRICE = string.Empty;
 
             // Only items priced in both HC and SC are kept; the price fields stay empty here even
             // for kept items.
             if (result.Catalog[i].VirtualCurrencyPrices.ContainsKey("HC") && result.Catalog[i].VirtualCurrencyPrices.ContainsKey("SC"))
             {
-                itemsCatalog.Add(fItems);
+                itemsCatalog.Add(catalogItem);
             }
         }
     }
