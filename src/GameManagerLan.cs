@@ -73,9 +73,8 @@ public class GameManagerLan : NetworkBehaviour {
 
     PlayerPrefs.SetString("gameState", "init");
     if (FindObjectsOfType(typeof(AudioSource)).Length > 0)
-      foreach (AudioSource o in FindObjectsOfType(typeof(AudioSource))) {
-        var audio = (AudioSource)o;
-        if (!o.name.Contains("music") && !o.name.Contains("Music")) {
+      foreach (AudioSource audio in FindObjectsOfType(typeof(AudioSource))) {
+        if (!audio.name.Contains("music") && !audio.name.Contains("Music")) {
           if (PlayerPrefs.GetInt("sfxOn") == 1) {
             audio.volume = 1.0f;
           } else {
