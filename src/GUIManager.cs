@@ -118,11 +118,11 @@ public class GUIManager : NetworkBehaviour {
             if (marks.Length == 3) {    
                 // "attempt" is read as a 1-based count before this result is added, so marks
                 // 0..attempt-1 are shown. Only the last mark turns green on a win.
-                int num = Ixrario.PlayerPrefs.GetInt("attempt");
-                num = num - 1;
-                for (int i = 0; i <= num; i++) {
+                int attempt = Ixrario.PlayerPrefs.GetInt("attempt");
+                attempt = attempt - 1;
+                for (int i = 0; i <= attempt; i++) {
                     marks[i].enabled = true;
-                    if (Ixrario.PlayerPrefs.GetBool("playerWin") && i == num) {
+                    if (Ixrario.PlayerPrefs.GetBool("playerWin") && i == attempt) {
                         marks[i].color = Color.green;
                     }
                     else {
@@ -211,8 +211,7 @@ public class GUIManager : NetworkBehaviour {
  
     public override bool OnSerialize (NetworkWriter writer, bool forceAll)
     {
-        bool wroteSyncVars = default(bool);
-        return wroteSyncVars;
+        return false;
     }
  
     public override void OnDeserialize (NetworkReader reader, bool initialState)

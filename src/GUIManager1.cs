@@ -156,11 +156,11 @@ public class GUIManager1 : MonoBehaviour {
         yield return new WaitForSeconds(delay);
         if(SceneManager.GetActiveScene().name.Contains("High Jump")) { 
             if (marks.Length == 3) {    
-                int num = Ixrario.PlayerPrefs.GetInt("attempt");
-                num = num - 1;
-                for (int i = 0; i <= num; i++) {
+                int attempt = Ixrario.PlayerPrefs.GetInt("attempt");
+                attempt = attempt - 1;
+                for (int i = 0; i <= attempt; i++) {
                     marks[i].enabled = true;
-                    if (Ixrario.PlayerPrefs.GetBool("playerWin") && i == num) {
+                    if (Ixrario.PlayerPrefs.GetBool("playerWin") && i == attempt) {
                         marks[i].color = Color.green;
                     }
                     else {
