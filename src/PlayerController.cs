@@ -622,23 +622,23 @@ public class PlayerController : NetworkBehaviour
 
     void changeCollider(float sizeY, bool onAir)
     {
-        CapsuleCollider _capsuleCamera = transform.GetComponent<CapsuleCollider>();
-        if (_capsuleCamera != null)
+        CapsuleCollider capsule = transform.GetComponent<CapsuleCollider>();
+        if (capsule != null)
         {
             if (SceneManager.GetActiveScene().name.Contains("High Jump"))
             {
                 if (onAir)
                 {
-                    _capsuleCamera.direction = 2;
-                    _capsuleCamera.height = 0.0f;
-                    _capsuleCamera.center = new Vector3(0, 1.6f, 0.6f);
-                    _capsuleCamera.radius = 0.7f;
+                    capsule.direction = 2;
+                    capsule.height = 0.0f;
+                    capsule.center = new Vector3(0, 1.6f, 0.6f);
+                    capsule.radius = 0.7f;
                 }
                 else
                 {
-                    _capsuleCamera.direction = 1;
-                    _capsuleCamera.height = 3f;
-                    _capsuleCamera.center = new Vector3(0, 1.8f, 0f);
+                    capsule.direction = 1;
+                    capsule.height = 3f;
+                    capsule.center = new Vector3(0, 1.8f, 0f);
                 }
             }
         }
