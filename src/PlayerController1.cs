@@ -54,19 +54,19 @@ public class PlayerController1 : MonoBehaviour {
             _gm = manager.GetComponent<GameManager>();
         }
 
-        GameObject tmp02 = GameObject.Find("GUI");
-        if(tmp02 != null)
+        GameObject gui = GameObject.Find("GUI");
+        if(gui != null)
         {
-            _guiManager = tmp02.GetComponent<GUIManager1>();
+            _guiManager = gui.GetComponent<GUIManager1>();
         }
 
         // Stamina is only tracked in scenes whose name contains "400"; elsewhere stamineMngr stays
         // null.
         if (SceneManager.GetActiveScene().name.Contains("400"))
         {
-            if (tmp02 != null)
+            if (gui != null)
             {
-                stamineMngr = tmp02.GetComponentInChildren<StamineManager>(true);
+                stamineMngr = gui.GetComponentInChildren<StamineManager>(true);
             }
             
             StartCoroutine(stamineControl());
