@@ -104,9 +104,9 @@ public class GUIManagerCampaign : MonoBehaviour
 		GameObject _gmGO = GameObject.Find ("GameManager");
 		if(_gmGO != null)
 		{
-			_gm = _gmGO.GetComponent<GameManagerCampaign>() as GameManagerCampaign;
+			_gm = _gmGO.GetComponent<GameManagerCampaign>();
 			//
-			_gmMultip = _gmGO.GetComponent<GameManagerMultiplayer>() as GameManagerMultiplayer;
+			_gmMultip = _gmGO.GetComponent<GameManagerMultiplayer>();
 		}
 
 		//--Find Player
@@ -114,13 +114,13 @@ public class GUIManagerCampaign : MonoBehaviour
 		if(_pcGO != null)
 		{
 			//--Swimming
-			_pcSW = _pcGO.GetComponent<PlayerControllerSwimming>() as PlayerControllerSwimming;
+			_pcSW = _pcGO.GetComponent<PlayerControllerSwimming>();
 		}
 
         //--Find Recorder
         GameObject _tmpGO = GameObject.FindGameObjectWithTag("Recorder");
         if (_tmpGO != null) {
-            _rc = _tmpGO.GetComponent<Recorder>() as Recorder;
+            _rc = _tmpGO.GetComponent<Recorder>();
         }
 
         //--Camera
@@ -317,7 +317,7 @@ public class GUIManagerCampaign : MonoBehaviour
 			//--setup the next button
 			if (btnNext != null) 
 			{
-				Text buttonText = btnNext.GetComponentInChildren<Text> (true) as Text;
+				Text buttonText = btnNext.GetComponentInChildren<Text> (true);
 				if (buttonText != null) 
 				{
 					//--if the attempt was a success
@@ -472,7 +472,7 @@ public class GUIManagerCampaign : MonoBehaviour
 					if (oppImage != null) 
 					{
 						string imgResource = "characters/" + opp + "Img";
-						oppImage.sprite = Resources.Load<Sprite>(imgResource) as Sprite;
+						oppImage.sprite = Resources.Load<Sprite>(imgResource);
 					}
 					//--opponent name
 					if (nameOppTXT != null) 
@@ -584,7 +584,7 @@ public class GUIManagerCampaign : MonoBehaviour
 		}
 		if (msgTrophy != null) 
 		{
-			Animation _anim = msgTrophy.GetComponent<Animation>() as Animation;
+			Animation _anim = msgTrophy.GetComponent<Animation>();
 			// The text is shown only when an Animation component is present, but the sound below
 			// plays regardless.
 			if (_anim != null) 
@@ -615,7 +615,7 @@ public class GUIManagerCampaign : MonoBehaviour
 	{
 		if (msgSoft != null) 
 		{
-			Animation _anim = msgSoft.GetComponent<Animation>() as Animation;
+			Animation _anim = msgSoft.GetComponent<Animation>();
 			if (_anim != null) 
 			{
 				msgSoft.text = "+" + amount + " Coins";
@@ -635,7 +635,7 @@ public class GUIManagerCampaign : MonoBehaviour
 	{
 		if (msgHard != null) 
 		{
-			Animation _anim = msgHard.GetComponent<Animation>() as Animation;
+			Animation _anim = msgHard.GetComponent<Animation>();
 			if (_anim != null) 
 			{
 				msgHard.text = "+" + amount + " Gems";
@@ -655,7 +655,7 @@ public class GUIManagerCampaign : MonoBehaviour
 	{
 		if (msgLevel != null) 
 		{
-			Animation _anim = msgLevel.GetComponent<Animation>() as Animation;
+			Animation _anim = msgLevel.GetComponent<Animation>();
 			if (_anim != null) 
 			{
 				msgLevel.text = "Level " + amount + " reached!";
@@ -683,7 +683,7 @@ public class GUIManagerCampaign : MonoBehaviour
 	{
 		yield return new WaitForSeconds (1f);
 
-		Animation _anim = msgAchiev.GetComponent<Animation>() as Animation;
+		Animation _anim = msgAchiev.GetComponent<Animation>();
 		if (_anim != null) 
 		{
 			msgAchiev.text = "Gold Medal !!";
@@ -863,7 +863,7 @@ public class GUIManagerCampaign : MonoBehaviour
 
                 //--show panel with message for guest to sign in
                 if (registerPanel != null) { 
-                    Text regText = registerPanel.GetComponentInChildren<Text>() as Text;
+                    Text regText = registerPanel.GetComponentInChildren<Text>();
                     if (regText != null) {
                         regText.text = "to continue you have to sign up!";
                     }
@@ -953,7 +953,7 @@ public class GUIManagerCampaign : MonoBehaviour
 				podium.SetActive (true);
 				if (_store != null && _store != null) 
 				{
-					GameObject _obj = Instantiate (_store) as GameObject;
+					GameObject _obj = Instantiate (_store);
 					_obj.transform.SetParent (podium.transform);
 					_obj.transform.localPosition = new Vector3 (33.86f, 0.85f, 18.86f);
 					_obj.transform.localScale = new Vector3 (0.75f, 0.75f, 0.75f);
@@ -1231,11 +1231,11 @@ public class GUIManagerCampaign : MonoBehaviour
 		//--get user score
 		if (_gmMultip != null) 
 		{
-			MyPlayFabTransac _ptran = _gmMultip.GetComponent <MyPlayFabTransac>() as MyPlayFabTransac;
+			MyPlayFabTransac _ptran = _gmMultip.GetComponent <MyPlayFabTransac>();
 			if (_ptran != null) 
 			{
 				//--get the number of trophies in the multiplayer mode
-				int tra = (int)int.Parse (GameVariables.trophiesKey);
+				int tra = int.Parse (GameVariables.trophiesKey);
 
 				int extract = PlayerPrefs.GetIntACT ("trophiesXMultip");
 
@@ -1272,7 +1272,7 @@ public class GUIManagerCampaign : MonoBehaviour
 
 
 				//--update trophies - level
-				_ptran.updateTrophiesAndLevel ((string)GameVariables.trophiesKey, GameVariables.levelKey);
+				_ptran.updateTrophiesAndLevel (GameVariables.trophiesKey, GameVariables.levelKey);
 			}
 		}
 
