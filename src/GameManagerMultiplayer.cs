@@ -83,7 +83,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		if (charObjEnableOnStart != null) {
 			GameObject PlayerPos = GameObject.Find("playerPosition"); 
 			player = Instantiate(charObjEnableOnStart, Vector3.zero, 
-			                     Quaternion.Euler(new Vector3(0f, 90f, 0f))) as GameObject;
+			                     Quaternion.Euler(new Vector3(0f, 90f, 0f)));
 			player.name = player.name.Replace("(Clone)", string.Empty);
 			if (PlayerPos != null) {
 				player.transform.position = PlayerPos.transform.position;
@@ -105,7 +105,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		
 		if (oppToInstantiate != null) {
 			GameObject oppGO = Instantiate(oppToInstantiate, Vector3.zero, 
-			                               Quaternion.Euler(new Vector3(0f, 90f, 0f))) as GameObject;
+			                               Quaternion.Euler(new Vector3(0f, 90f, 0f)));
 			oppGO.name = oppGO.name.Replace("(Clone)", string.Empty);
 			if (OpponentPos != null) {
 				oppGO.transform.position = OpponentPos.transform.position;
@@ -120,7 +120,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 			GameObject ghostOpponent = (GameObject) Resources.Load("charShadow");
 			if (ghostOpponent != null) {
 				GameObject oppShadowGO = Instantiate(ghostOpponent, Vector3.zero, 
-				                                     Quaternion.Euler(new Vector3(90f, 0f, 0f))) as GameObject;
+				                                     Quaternion.Euler(new Vector3(90f, 0f, 0f)));
 				oppShadowGO.transform.SetParent(player.transform);
 				oppShadowGO.transform.localPosition = Vector3.zero;
 			}

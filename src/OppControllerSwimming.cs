@@ -65,7 +65,7 @@ public class OppControllerSwimming : MonoBehaviour {
     }
 
     if (skimParticle != null) {
-      _skimP = Instantiate (skimParticle) as GameObject;
+      _skimP = Instantiate (skimParticle);
       if (_skimP != null) {
         _skimP.transform.SetParent(transform);
         if (transform.name.ToLower().Contains("thumby")) {
@@ -86,7 +86,7 @@ public class OppControllerSwimming : MonoBehaviour {
     }
 
     if (idleParticle != null) {
-      _idleP = Instantiate (idleParticle) as GameObject;
+      _idleP = Instantiate (idleParticle);
       if (_idleP != null) {
         _idleP.transform.SetParent(transform);
         if (transform.name.ToLower().Contains("thumby")) {
@@ -300,7 +300,7 @@ public class OppControllerSwimming : MonoBehaviour {
     if (coll.gameObject.name.Contains("splashColl") && !splashing) {
       splashing = true;
       if (splashParticle != null) {
-        GameObject sp = Instantiate (splashParticle) as GameObject;
+        GameObject sp = Instantiate (splashParticle);
         if (sp != null) {
           sp.transform.position = coll.transform.position;
         }

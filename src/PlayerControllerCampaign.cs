@@ -115,7 +115,7 @@ public class PlayerControllerCampaign : MonoBehaviour {
 		}
 
 		//Instancia GUI do jogador
-		GameObject tempGUI = (GameObject)Instantiate( m_GUI );
+		GameObject tempGUI = Instantiate( m_GUI );
 		tempGUI.name = "GUI_Player";
 		if ( tempGUI != null ) {
 			_guiPlayer = tempGUI.GetComponent<GUIPlayerCampaign>();
@@ -786,7 +786,7 @@ public class PlayerControllerCampaign : MonoBehaviour {
 					_rb.AddForce( -transform.forward * 2, ForceMode.VelocityChange );
 				}
 				else {
-					_rb.AddForce( -transform.forward * (float)veloc, ForceMode.VelocityChange );
+					_rb.AddForce( -transform.forward * veloc, ForceMode.VelocityChange );
 				}
 			}
 			else {

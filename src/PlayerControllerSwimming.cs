@@ -95,7 +95,7 @@ public class PlayerControllerSwimming : MonoBehaviour {
 		}
 
 		if(skimParticle != null) {
-			_skimP = Instantiate(skimParticle) as GameObject;
+			_skimP = Instantiate(skimParticle);
 			if(_skimP != null) {
 				_skimP.transform.SetParent(transform);
 				_skimP.transform.localPosition = new Vector3(0, 0.8f, -1.73f);
@@ -105,7 +105,7 @@ public class PlayerControllerSwimming : MonoBehaviour {
 		}
 
 		if(idleParticle != null) {
-			_idleP = Instantiate(idleParticle) as GameObject;
+			_idleP = Instantiate(idleParticle);
 			if(_idleP != null) {
 				_idleP.transform.SetParent(transform);
 				_idleP.transform.localPosition = new Vector3(0, 0.8f, -1.34f);
@@ -114,7 +114,7 @@ public class PlayerControllerSwimming : MonoBehaviour {
 			}
 		}
 
-		GameObject GUI = Instantiate(m_GUI) as GameObject;
+		GameObject GUI = Instantiate(m_GUI);
 		GUI.name = "GUI_Player";
 		if(GUI != null) {
 			_guiPlayer = GUI.GetComponent<GUIPlayerSwimming>();
@@ -542,7 +542,7 @@ public class PlayerControllerSwimming : MonoBehaviour {
 		if(coll.gameObject.name.Contains("splashColl") && !splashing) {
 			splashing = true;
 			if(splashParticle != null) {
-				GameObject splash = Instantiate(splashParticle) as GameObject;
+				GameObject splash = Instantiate(splashParticle);
 				if(splash != null) {
 					splash.transform.position = coll.transform.position;
 				}

@@ -53,7 +53,7 @@ public class playerRecord : MonoBehaviour {
         // The local player's row shows current trophies and level instead of the passed values,
         // and keeps its highlight background.
         if(name == GameVariables.playerNameKey) {
-            trophiesTXT.text    = (string)GameVariables.trophiesKey;
+            trophiesTXT.text    = GameVariables.trophiesKey;
             levelTXT.text       = GameVariables.levelKey;
         } else {
             backImage.color = new Color(0,0,0,0);
