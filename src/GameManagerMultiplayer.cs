@@ -70,7 +70,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		// Characters 1 and 2 of the stored character key are read as an index into the sequence,
 		// so "x03..." selects entry 3; a shorter key throws.
 		int myCharN = int.Parse(myChar.Substring(1, 2));
-		string myCharSzn = sequenceChars[myCharN];
+		string myCharName = sequenceChars[myCharN];
 		
 		GameObject charObjEnableOnStart;
 		// Scenes whose name contains "110" always use the hurdles character, ignoring the chosen
@@ -78,7 +78,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		if (SceneManager.GetActiveScene().name.Contains("110")) {
 			charObjEnableOnStart = (GameObject) Resources.Load("characters/digitHurdles");
 		}else{
-			charObjEnableOnStart = (GameObject) Resources.Load("characters/Principal/"+myCharSzn);
+			charObjEnableOnStart = (GameObject) Resources.Load("characters/Principal/"+myCharName);
 		}
 		if (charObjEnableOnStart != null) {
 			GameObject PlayerPos = GameObject.Find("playerPosition"); 
@@ -92,15 +92,15 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		
 		GameObject OpponentPos = GameObject.Find("Spawn Position 2"); 
 		int myRecordChar = IxrarioPrefs.GetIntACT("recordCharacter");
-		string recCharSzn = sequenceChars[myRecordChar];
+		string recCharName = sequenceChars[myRecordChar];
 		
 		GameObject oppToInstantiate = null;
 		// Two identical digit characters would look alike, so the rival gets the blue variant
 		// instead.
-		if (myCharSzn == recCharSzn && recCharSzn.ToLower().Contains("digit")) {
+		if (myCharName == recCharName && recCharName.ToLower().Contains("digit")) {
 			oppToInstantiate = (GameObject) Resources.Load("characters/Opponent/digit_opp_blue");
 		}else{
-			oppToInstantiate = (GameObject) Resources.Load("characters/Opponent/"+recCharSzn+"_opp");
+			oppToInstantiate = (GameObject) Resources.Load("characters/Opponent/"+recCharName+"_opp");
 		}
 		
 		if (oppToInstantiate != null) {
@@ -116,7 +116,7 @@ public class GameManagerMultiplayer : MonoBehaviour {
 		
 		// Same character on both sides: a shadow is parented under the player at local zero. This
 		// assumes the player prefab loaded, otherwise player is null here.
-		if (myCharSzn == recCharSzn) { //ghost opponent
+		if (myCharName == recCharName) { //ghost opponent
 			GameObject ghostOpponent = (GameObject) Resources.Load("charShadow");
 			if (ghostOpponent != null) {
 				GameObject oppShadowGO = Instantiate(ghostOpponent, Vector3.zero, 
@@ -408,22 +408,22 @@ public class GameManagerMultiplayer : MonoBehaviour {
 			StartCoroutine(showMessages(tropheysToReward, softCoinsToReward.ToString(), levRes));
 		}
 
-        int ddc = int.Parse(GameVariables.currentCharacterKey.Substring(1, 2));
+        int charID = int.Parse(GameVariables.currentCharacterKey.Substring(1, 2));
 
-        float recordDDC = 0f;
+        float savedRecord = 0f;
         if (SceneManager.GetActiveScene().name.ToLower().Contains("event1")) {
-            recordDDC = float.Parse(GameVariables.recordEvent[0]);
+            savedRecord = float.Parse(GameVariables.recordEvent[0]);
         }
         if (SceneManager.GetActiveScene().name.ToLower().Contains("event2")) {
-            recordDDC = float.Parse(GameVariables.recordEvent[1]);
+            savedRecord = float.Parse(GameVariables.recordEvent[1]);
         }
         if (SceneManager.GetActiveScene().name.ToLower().Contains("event3")) {
-            recordDDC = float.Parse(GameVariables.recordEvent[2]);
+            savedRecord = float.Parse(GameVariables.recordEvent[2]);
         }
         
 		// Lower time is better: a record of 0 means none yet, so any score is saved.
-		if (recordDDC == 0f || recordDDC > PlayerPrefs.GetFloat("playerScore")) {
-		    StartCoroutine(saveRecordInPlayFab(PlayerPrefs.GetFloat("playerScore"),ddc));
+		if (savedRecord == 0f || savedRecord > PlayerPrefs.GetFloat("playerScore")) {
+		    StartCoroutine(saveRecordInPlayFab(PlayerPrefs.GetFloat("playerScore"),charID));
         }
 		StartCoroutine(goHome());
 	}
