@@ -76,11 +76,11 @@ public class CameraControllerCampaign : MonoBehaviour
             _gmMultip = aux.GetComponent<GameManagerMultiplayer>();
         }
 
-        GameObject x = GameObject.Find("GUI");
-        if (x != null)
+        GameObject targetGUI = GameObject.Find("GUI");
+        if (targetGUI != null)
         {
             //Campaign
-            _guiManager = x.GetComponent<GUIManagerCampaign>();
+            _guiManager = targetGUI.GetComponent<GUIManagerCampaign>();
         }        
 
         //Move in to position
