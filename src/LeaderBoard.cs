@@ -143,7 +143,7 @@ public class leaderBoard : MonoBehaviour {
 
         if(playerRecordGO == null || playerListContent == null) return;
 
-        GameObject go_instance = Instantiate(playerRecordGO) as GameObject;
+        GameObject go_instance = Instantiate(playerRecordGO);
         playerRecord pr_script = go_instance.GetComponent<playerRecord>();
 
         // -99 marks the empty trailing row; every other id indexes the cached arrays.
@@ -157,7 +157,7 @@ public class leaderBoard : MonoBehaviour {
 
         if(playerRecordGO == null || playerListContent == null) return;
 
-        GameObject go_instance = Instantiate(playerRecordGO) as GameObject;
+        GameObject go_instance = Instantiate(playerRecordGO);
         playerRecord pr_script = go_instance.GetComponent<playerRecord>();
 
         pr_script.setData((idPlayer+1).ToString(), rec.ToString(),GameVariables.playerNameKey,GameVariables.trophiesKey,GameVariables.levelKey,1);

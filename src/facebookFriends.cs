@@ -325,7 +325,7 @@ public class facebookFriends : MonoBehaviour
                 else
                 { 
                     // With no Facebook friends the list shows only the player, ranked first.
-                    GameObject fFBf = Instantiate(facebookFriendGO) as GameObject;
+                    GameObject fFBf = Instantiate(facebookFriendGO);
                     friendFacebook ff_script = fFBf.GetComponent<friendFacebook>();
                     ff_script.setData("1", GameVariables.playerNameKey, GameVariables.trophiesKey, GameVariables.levelKey, 1, null);
                     fFBf.transform.SetParent(friendListContent, false);
@@ -400,7 +400,7 @@ public class facebookFriends : MonoBehaviour
         {               
             if (friendTrophies[i0] != "-1")
             {
-                GameObject fFB = Instantiate(facebookFriendGO) as GameObject;
+                GameObject fFB = Instantiate(facebookFriendGO);
                 friendFacebook ff_script = fFB.GetComponent<friendFacebook>();
 
                 // The player goes above the first friend with equal or fewer trophies, so ties
@@ -434,7 +434,7 @@ public class facebookFriends : MonoBehaviour
         // friends. With 5 friends, 2 skipped, the player is rank 4.
         if (!playerProcessed)
         {
-            GameObject fFBlast = Instantiate(facebookFriendGO) as GameObject;
+            GameObject fFBlast = Instantiate(facebookFriendGO);
             friendFacebook ff_scriptLast = fFBlast.GetComponent<friendFacebook>();
             ff_scriptLast.setData((i0 + 1 - lessFriends).ToString(), GameVariables.playerNameKey, GameVariables.trophiesKey,
                                       GameVariables.levelKey, 1, null);

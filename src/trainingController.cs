@@ -44,7 +44,7 @@ public class trainingController : MonoBehaviour {
 	void Awake () {
 		_anim = GetComponent <Animator> ();
 		_as = GetComponent <AudioSource> ();
-		GameObject guiInstance = (GameObject)Instantiate(_GUI);
+		GameObject guiInstance = Instantiate(_GUI);
 		guiInstance.name = "GUI_Player";
 		if(guiInstance != null) {
 			_guiPlayer = guiInstance.GetComponent <GUIPlayerTraining> ();
@@ -54,13 +54,13 @@ public class trainingController : MonoBehaviour {
 	
 	void Start () {
 		if(dustParticle != null) {
-			_dust = (GameObject)Instantiate(dustParticle);
+			_dust = Instantiate(dustParticle);
 			_dust.name = "dustParticle";
 			_dust.transform.position = Vector3.zero;
 			_dust.SetActive (false);
 		}
 		if(cryParticle != null) {
-			_cry = (GameObject)Instantiate(cryParticle);
+			_cry = Instantiate(cryParticle);
 			_cry.name = "cryParticle";
 			_cry.transform.position = cryPos.position;
 			_cry.SetActive (false);
