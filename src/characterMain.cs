@@ -23,7 +23,7 @@ public class characterMain : MonoBehaviour {
 			if(i != charIndex) { characterList[i].SetActive(false); }
 			else { characterList[i].SetActive(true); }
 		}
-		string[] _charNames = new string[(int)GameVariables.totalCharactersKey];
+		string[] _charNames = new string[GameVariables.totalCharactersKey];
 		_charNames = Ixrario.PlayerPrefs.GetStringArrayACT ("characterNames", ",");
 		if(_charNames.Length > 0) { Ixrario.PlayerPrefs.SetString ("currentRunnerName", _charNames[charIndex]); }
 		else { Ixrario.PlayerPrefs.SetString ("currentRunnerName", "DIGIT"); }
