@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using Facebook.Unity;
 using System;
 using System.Collections;
